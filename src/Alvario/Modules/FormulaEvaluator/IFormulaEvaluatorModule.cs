@@ -3,7 +3,7 @@ namespace Alvario.Modules.FormulaEvaluator
     /// <summary>
     /// Calculator for functions.
     /// </summary>
-    public interface IFormulaEvaluatorModule
+    public interface IFormulaEvaluatorModule : Core.IModule
     {
 
         /// <summary>

@@ -1,0 +1,9 @@
+namespace Alvario.Modules.PortalAds
+{
+	public enum OperatingSystems
+	{
+		Android,
+		IOS,
+		Windows
+	}
+}

@@ -1,0 +1,8 @@
+namespace Alvario.Modules.PortalAds
+{
+	public enum Orientations
+	{
+		Landscape,
+		Portrait
+	}
+}

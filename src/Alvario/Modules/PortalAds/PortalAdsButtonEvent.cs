@@ -1,0 +1,4 @@
+namespace Alvario.Modules.PortalAds
+{
+	public delegate void PortalAdsButtonEvent();
+}

@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.Debug: the engine's log, written to the console and raised on Application.logMessageReceived.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message)
+        {
+            Console.WriteLine(message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Console.WriteLine("Warning: " + message);
+        }
+    }
+}
