@@ -14,5 +14,15 @@ namespace UnityEngine
         {
             Console.WriteLine("Warning: " + message);
         }
+
+        public static void LogError(object message)
+        {
+            Console.WriteLine("Error: " + message);
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Console.WriteLine("Exception: " + exception);
+        }
     }
 }

@@ -1,0 +1,44 @@
+// Stand-in for UnityEngine.Component and UnityEngine.Behaviour: parts of a GameObject, forwarding the
+// GameObject's lookups.
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        GameObject owner;
+
+        internal void Attach(GameObject go) => owner = go;
+
+        public GameObject gameObject => owner;
+        public Transform transform => owner.transform;
+        public string tag { get => owner.tag; set => owner.tag = value; }
+
+        public T GetComponent<T>() => owner.GetComponent<T>();
+        public Component GetComponent(System.Type type) => owner.GetComponent(type);
+        public T[] GetComponents<T>() => owner.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
+        public void SendMessage(string methodName) => owner.SendMessage(methodName);
+        public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
+        public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
+    }
+
+    public class Behaviour : Component
+    {
+        bool isEnabled = true;
+
+        public bool enabled
+        {
+            get => isEnabled;
+            set
+            {
+                if (isEnabled == value) return;
+                isEnabled = value;
+                if (this is MonoBehaviour b && gameObject.activeInHierarchy)
+                    b.EnabledChanged(value);
+            }
+        }
+
+        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
+    }
+}

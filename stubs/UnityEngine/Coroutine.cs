@@ -1,0 +1,103 @@
+// Stand-in for UnityEngine's coroutine types: Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame and
+// CustomYieldInstruction. A coroutine runs at once up to its first yield, then is resumed by the frame loop
+// (stubs/UnityEngine/Engine.cs): null waits a frame, WaitForSeconds the scaled time, WaitForEndOfFrame the end of
+// the frame, a nested IEnumerator (WWW too) or Coroutine until it has finished.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float Seconds;
+        public WaitForSeconds(float seconds) { Seconds = seconds; }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+        public bool MoveNext() => keepWaiting;
+        public virtual void Reset() { }
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        readonly MonoBehaviour owner;
+        readonly IEnumerator first;
+        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        float resumeAt;
+        int stepFrame;
+        Coroutine awaited;
+        internal bool AtEndOfFrame;
+        internal bool Done { get; private set; }
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            this.owner = owner;
+            first = routine;
+            stack.Push(routine);
+        }
+
+        internal bool Started(IEnumerator routine) => ReferenceEquals(first, routine);
+
+        internal void Stop()
+        {
+            Done = true;
+            stack.Clear();
+        }
+
+        internal bool Ready => !Done && Time.time >= resumeAt && (awaited == null || awaited.Done) && (AtEndOfFrame || Time.frameCount > stepFrame);
+
+        /// <summary>Runs the routine until its next yield.</summary>
+        internal void Step()
+        {
+            awaited = null;
+            AtEndOfFrame = false;
+            stepFrame = Time.frameCount;
+            while (!Done && stack.Count > 0)
+            {
+                IEnumerator top = stack.Peek();
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (System.Exception e)
+                {
+                    Debug.LogException(e);
+                    Stop();
+                    break;
+                }
+                if (!more)
+                {
+                    stack.Pop();
+                    continue;
+                }
+                object current = top.Current;
+                if (current is WaitForSeconds wait)
+                    resumeAt = Time.time + wait.Seconds;
+                else if (current is WaitForEndOfFrame)
+                    AtEndOfFrame = true;
+                else if (current is Coroutine other)
+                    awaited = other;
+                else if (current is IEnumerator nested)
+                {
+                    stack.Push(nested);
+                    continue;
+                }
+                return;
+            }
+            Done = true;
+            owner.Routines.Remove(this);
+        }
+    }
+}

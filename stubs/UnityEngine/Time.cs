@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.Time: advanced by the stand-in's frame loop (Engine.RunFrame).
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup => unscaledTime;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(float unscaled)
+        {
+            frameCount++;
+            unscaledDeltaTime = unscaled;
+            unscaledTime += unscaled;
+            deltaTime = unscaled * timeScale;
+            time += deltaTime;
+        }
+    }
+}
