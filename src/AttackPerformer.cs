@@ -101,7 +101,7 @@ damageHealthAttacker = {7}
     /// Works on the Calculation values after copying the real values into them, and returns the
     /// Difference of each.
     /// </summary>
-    public static AttackResult CalculateAttack(bool usePerSecond, IFighter attacker, IFighter defender, bool isCriticalHit)
+    public static AttackResult CalculateAttack(bool usePerSecond, IFighter attacker, IFighter defender, bool isCriticalHit = false)
     {
         ResetDamageAndHealing();
 

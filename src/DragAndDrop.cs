@@ -198,7 +198,7 @@ public class DragAndDrop : MonoBehaviour
 
                             MoveToSlot(this, desiredParent, false);
 
-                            if (bonusSlot.Mode == UIBonusItemSlot.Modes.Normal && item.MergeLinkPartner != null)
+                            if (bonusSlot.Mode == UIBonusItemSlot.Modes.Default && item.MergeLinkPartner != null)
                             {
                                 // The merge copy is cleared from its slot once its original is
                                 // placed in a normal slot.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using CraftClicker.Monster;
+using CraftClicker.Bonus;
 using Alvario.Modules.Core;
 using Alvario.Modules.FormulaEvaluator;
 

@@ -9,7 +9,7 @@ public class MenuController : MonoBehaviour, IInitializable
 		private set;
 	}
 	public delegate void PopupEvent(bool popupActive);
-	public event PopupEvent OnPopupOpen, OnPopupClose;
+	public PopupEvent OnPopupOpen, OnPopupClose;
 	public UIErrorOverlay Error
 	{
 		get

@@ -256,7 +256,7 @@ public class ResourceClicker : Clicker
             // Several bars can fill at once, for example 25 points on a 10 point bar gives 2
             // rewards and leaves 5.
             var filledTimes = (int) Math.Floor(PointsCurrent/PointsPerFillbar);
-            GameResources.Add(Reward*filledTimes, RewardType, respectCrystalShop: false);
+            GameResources.Add(Reward*filledTimes, RewardType, suppressAudio: false);
             PointsCurrent -= PointsPerFillbar*filledTimes;
 
             if (OnFilled != null)
@@ -285,14 +285,14 @@ public class ResourceClicker : Clicker
         {
             var filledTimes = (int) Math.Floor(PointsCurrent/PointsPerFillbar);
 
-            // The crystal shop is not applied to a currency while its own clicker screen is open,
-            // and is applied on every other screen.
+            // The currency sound plays only while its own clicker screen is open and is
+            // suppressed on every other screen.
             var respectCrystalShop = MenuController.Instance.CurrentScreen != Screens.ClickerGold || ProducedCurrency != GameCurrencies.Gold;
             respectCrystalShop = respectCrystalShop && (MenuController.Instance.CurrentScreen != Screens.ClickerStone || ProducedCurrency != GameCurrencies.Stone);
             respectCrystalShop = respectCrystalShop && (MenuController.Instance.CurrentScreen != Screens.ClickerWood || ProducedCurrency != GameCurrencies.Wood);
             respectCrystalShop = respectCrystalShop && (MenuController.Instance.CurrentScreen != Screens.ClickerGems || ProducedCurrency != GameCurrencies.Gems);
 
-            GameResources.Add(Reward*filledTimes, RewardType, respectCrystalShop: respectCrystalShop);
+            GameResources.Add(Reward*filledTimes, RewardType, suppressAudio: respectCrystalShop);
             PointsCurrent -= PointsPerFillbar*filledTimes;
 
             if (OnFilled != null)

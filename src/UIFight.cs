@@ -108,13 +108,13 @@ public class UIFight : UIScreen
 
     public void RefreshHud()
     {
-        HUD.RefreshHealthBars(ClickerController.Instance.FightClicker.Player, refreshNames: true);
-        HUD.RefreshHealthBars(ClickerController.Instance.FightClicker.Enemy, refreshNames: true);
+        HUD.RefreshHealthBars(ClickerController.Instance.FightClicker.Player, forceRefresh: true);
+        HUD.RefreshHealthBars(ClickerController.Instance.FightClicker.Enemy, forceRefresh: true);
     }
 
     private void OnCriticalHit(Entity e)
     {
-        if (e.Party != Party.Player)
+        if (e.Party != Parties.Player)
         {
             return;
         }

@@ -123,7 +123,7 @@ public class UIQuickNavigationButton : MonoBehaviour
 			associatedBuilding.Unlock.Buy();
 			SetState(States.Inactive);
 			MenuController.Instance.SwitchScreen(MenuController.Instance.CurrentScreen, Screen);
-		}, allowUnlock: true);
+		}, showStatusbar: true);
 		popup.SetTitle("popup_UnlockBuildingTitle");
 	}
 }

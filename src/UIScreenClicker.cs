@@ -107,7 +107,7 @@ public class UIScreenClicker : UIScreenList
         base.TriggerOpen();
 
         Content.TriggerOpen();
-        Statusbar.Activate(true, SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType).ProducedCurrency != GameCurrencies.Gold);
+        Statusbar.Activate(true, SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType).ProducedCurrency != GameCurrencies.Gold, true);
     }
 
     public override void TriggerClose()

@@ -339,7 +339,7 @@ public class UIScreenItems : UIScreen {
 			Debug.Log(modifierChoosingMethod);
 			// The result is built from both inputs with the player's Fire modifier rank preference
 			// and increase chance, and the current modifier choosing method.
-			BonusItemData bonusItemData = new BonusItemData(this.MergeLeft.ItemInSlot.Data, this.MergeRight.ItemInSlot.Data, ValueMediators.Player.GetItemModifierRankPreference(MonsterTypes.Fire), (int)ValueMediators.Player.GetItemModifierRankIncreaseChance(MonsterTypes.Fire), modifierChoosingMethod);
+			BonusItemData bonusItemData = new BonusItemData(this.MergeLeft.ItemInSlot.Data, this.MergeRight.ItemInSlot.Data, (float)ValueMediators.Player.GetItemModifierRankPreference(MonsterTypes.Fire), (int)ValueMediators.Player.GetItemModifierRankIncreaseChance(MonsterTypes.Fire), modifierChoosingMethod);
 
             RectTransform tempTransform = Instantiate(ItemPrefab);
 

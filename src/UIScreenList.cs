@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Data;
+using UpgradeTypes = Data.UpgradeTypes;
 
 /// <summary>
 /// Base for screens that show a vertical list of big list items and animate them in one after

@@ -358,7 +358,7 @@ public static class Values
     /// <param name="skillType"></param>
     /// <param name="skillLevel"></param>
     /// <returns></returns>
-    public static float SpellDuration(UpgradeTypes spell, int level)
+    public static float SpellDuration(UpgradeTypes spell, int level = -1)
     {
         var crystalData = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.CrystalShop).BuildingData;
 

@@ -168,7 +168,7 @@ namespace CraftClicker.Bonus
 		/// Adds name plus name+type for every DamageTypes value; mode variants only when mode is
 		/// not empty.
 		/// </summary>
-		public double GetFactorForDamageTypes(string name, string mode) {
+		public double GetFactorForDamageTypes(string name, string mode = null) {
 			List<string> names = new List<string>();
 			names.Add(name);
 			if (!string.IsNullOrEmpty(mode)) {

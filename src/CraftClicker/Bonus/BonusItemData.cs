@@ -130,7 +130,7 @@ namespace CraftClicker.Bonus
 		}
 
 		/// <summary>
-		/// Schema is chosen 50/50; with UseLeft or UseRight the modifier array is shared with that
+		/// Schema is chosen 50/50; with Left or Right the modifier array is shared with that
 		/// parent, not copied.
 		/// </summary>
 		public BonusItemData (BonusItemData left, BonusItemData right, float preference, int upgradeProbability, UIScreenItems.ModifierChoosingMethod modifierChoosing)
@@ -144,7 +144,7 @@ namespace CraftClicker.Bonus
 					modifiers [i] = Random.Range (0f, 1f) > 0.5f ? left.modifiers [i] : right.modifiers [i];
 				}
 			} else {
-				modifiers = modifierChoosing == UIScreenItems.ModifierChoosingMethod.UseLeft ? left.modifiers : right.modifiers;
+				modifiers = modifierChoosing == UIScreenItems.ModifierChoosingMethod.Left ? left.modifiers : right.modifiers;
 			}
 		
 			// Only slot 0 or 1 can be upgraded, because the upper bound of Range is exclusive.

@@ -1,115 +1,194 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using CraftClicker.Bonus;
+using Alvario.Modules.Core;
 using UnityEngine;
 
 namespace CraftClicker.Bonus
 {
 	/// <summary>
-	/// Modifier catalogue; same SetRaw-then-Initialize rule as the schema container.
+	/// Lazy singleton holding the parsed modifier sheet; call SetRaw before Initialize or
+	/// Initialize does nothing.
 	/// </summary>
-	public class SModifierContainer
+	internal class SModifierContainer : IInitializable
 	{
-		private static SModifierContainer instance;
+		// -- members
 
-		private bool canBeInitialized = false;
-		private CSVSheet csv;
+		//singleton
+		private static SModifierContainer unique;
 		private string raw = string.Empty;
-	
-		private readonly Dictionary<string, Modifier> idMap = new Dictionary<string, Modifier> ();
-		private readonly Dictionary<int, List<Modifier>> typeMap = new Dictionary<int, List<Modifier>> ();
+		private CSVSheet csv;
+		private bool canBeInitialized;
+		//general
+		private readonly Ranks[] ranks = Enum.GetValues(typeof(Ranks)) as Ranks[];
+		private Dictionary<string, Modifier> modifiers = new Dictionary<string, Modifier>();
+		private Dictionary<Ranks, List<Modifier>> rankMap = new Dictionary<Ranks, List<Modifier>>();
+		/// <summary>
+		/// Shift binds looser than addition, so this is 1 &lt;&lt; (rankCount + 1); with 4 ranks
+		/// that is 32.
+		/// </summary>
+		private readonly int maxPool = 1 << Enum.GetValues(typeof(Ranks)).Length + 1;
+		/// <summary>
+		/// Never assigned, so it stays 0 and pool must be at least 1.
+		/// </summary>
+		private readonly int minPool;
 
-		private SModifierContainer ()
+		// -- properties
+
+		public static SModifierContainer Instance
 		{
-		}
-
-		public static SModifierContainer Instance {
-			get {
-				if (instance == null) {
-					instance = new SModifierContainer ();
+			get
+			{
+				if (unique == null)
+				{
+					unique = new SModifierContainer();
 				}
-				return instance;
-			}
-		}
-	
-		public bool IsInitialized { get; private set; }
-		
-		public int Count { get { return idMap.Count; } }
 
-		public void Initialize ()
-		{
-			if (!IsInitialized && canBeInitialized) {
-				try {
-					if (csv == null) {
-						csv = new CSVSheet (false, raw);
-					}
-				
-					Modifier modifier;
-					string identifier;
-					for (int i = 0; i < csv.Rows; i++) {
-						identifier = csv.GetString ("identifier", i);
-						if (!idMap.ContainsKey (identifier)) {
-							modifier = new Modifier (
-								identifier,
-								csv.GetInt ("rank", i),
-								csv.GetInt ("type", i),
-								csv.GetBool ("limited", i),
-								csv.GetFloat ("baseValue", i),
-								csv.GetFloat ("stepValue", i),
-								csv.GetBool ("isReduction", i),
-								csv.GetString ("unit", i)
-							);
-							idMap.Add (identifier, modifier);
-						}
-					}
+				return unique;
+			}
+		}
 
-					foreach (Modifier schema in idMap.Values) {
-						if (!typeMap.ContainsKey (schema.Type)) {
-							typeMap.Add (schema.Type, new List<Modifier> ());
-						}
-						typeMap [schema.Type].Add (schema);
-					}
-				
-					IsInitialized = true;
-				} catch (Exception e) {
-					Debug.Log (e);
-				}
-			}
-		}
-	
-		public Modifier Get (string name)
-		{
-			if (idMap.ContainsKey (name)) {
-				return idMap [name];
-			}
-			throw new Exception ("Unable to find " + typeof(Modifier) + " for name = " + name);
-		}
+		// -- methods
 
 		/// <summary>
-		/// Here pool must equal the rank exactly, not as a bitmask.
+		/// Sets the content of all modifiers.
 		/// </summary>
-		public Modifier PickRandomFromPool (int type, int pool)
-		{
-			var list = new List<Modifier> ();
-		
-			foreach (Modifier m in typeMap[type]) {
-				if ((int)m.Rank == pool) {
-					list.Add (m);
-				}
-			}
-		
-			if (list.Count == 0) {
-				throw new Exception ("No modifiers fit to the pool = " + pool);
-			}
-		
-			return list [UnityEngine.Random.Range (0, list.Count)];
-		}
-
-		public void SetRaw (string content)
+		/// <param name="content"></param>
+		public void SetRaw(string content)
 		{
 			raw = content;
 			canBeInitialized = true;
+		}
+
+		/// <summary>
+		/// Picks a random modifier from the given pool and a type.
+		/// </summary>
+		/// <param name="type"></param>
+		/// <param name="pool"></param>
+		/// <returns></returns>
+		public Modifier PickRandomFromPool(int type, int pool)
+		{
+			// Only types 1 to 8 are accepted; 0 and 9 or more throw.
+			if (0 >= type || type >= 9 )
+			{
+				throw new ModifierException("Invalid type! " + type);
+			}
+
+			// Pool is a bit mask of Ranks flags, so 0 selects nothing and is rejected.
+			if (minPool >= pool || pool >= maxPool)
+			{
+				throw new ModifierException("Invalid pool! " + pool);
+			}
+
+			//filter pool
+			List<Modifier> filtered = new List<Modifier>();
+			foreach (Ranks r in ranks)
+			{
+				//check if rank is part of pool
+				if((r & (Ranks) pool) != 0)
+				{
+					// Throws KeyNotFoundException if a rank in the pool has no modifiers in the
+					// sheet, because rankMap only gets keys for ranks that occur.
+					foreach (Modifier m in rankMap[r])
+					{
+						if (m.MatchesType(type))
+						{
+							filtered.Add(m);
+						}
+					}
+				}
+			}
+
+			// A pool whose ranks hold no modifier of this type ends here rather than indexing an
+			// empty list.
+			if (filtered.Count == 0)
+			{
+				throw new RankException("No modifiers in pool matching the type! Pool = " + pool + ", Type = " + type);
+			}
+
+			//pick random by chance
+			return filtered[UnityEngine.Random.Range(0, filtered.Count)];
+		}
+
+		public Modifier Get(string name)
+		{
+			// Unknown names throw instead of returning null.
+			if(modifiers.ContainsKey(name))
+			{
+				return modifiers[name];
+			}
+
+			throw new Exception("Unable to find modifier for name = " + name);
+		}
+
+		public void Initialize()
+		{
+			// Runs at most once after success; a failed parse is only logged, so a later call can
+			// retry with the same raw text.
+			if (IsInitialized == false && canBeInitialized)
+			{
+				try
+				{
+					// The parsed sheet is kept, so a retry after an exception skips reparsing.
+					if (csv == null)
+					{
+						//parse the lines
+						csv = new CSVSheet(false, raw, ';', '\n');
+					}
+
+					//extract the modifiers
+					for (int i = 0; i < csv.Rows; ++i)
+					{
+						string name = csv.GetString("name", i);
+						int rank = csv.GetInt("rank", i);
+						// Duplicate names keep the first row, and rows with rank 0 are skipped
+						// entirely.
+						if (modifiers.ContainsKey(name) == false && rank != 0)
+						{
+							//new modifier
+							modifiers.Add(name,
+								new Modifier(
+								name,
+								rank,
+								csv.GetInt("type", i),
+								csv.GetBool("limited", i),
+								(float) csv.GetDouble("baseValue", i),
+								(float) csv.GetDouble("stepValue", i),
+								csv.GetBool("isReduction", i),
+								csv.GetString("unit", i)));
+						}
+					}
+
+					//create map
+					foreach (Modifier m in modifiers.Values)
+					{
+						if (rankMap.ContainsKey(m.Rank) == false)
+						{
+							//add key
+							rankMap.Add(m.Rank, new List<Modifier>());
+						}
+
+						rankMap[m.Rank].Add(m);
+					}
+
+					// Raw text is dropped only after a full success.
+					raw = string.Empty;
+					IsInitialized = true;
+				}
+				catch (Exception e)
+				{
+					Debug.LogError(e);
+				}
+			}
+		}
+		
+		private SModifierContainer()
+		{
+
+		}
+
+		public bool IsInitialized
+		{
+			get; set;
 		}
 	}
 }

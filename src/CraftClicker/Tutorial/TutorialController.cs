@@ -4,6 +4,7 @@ namespace CraftClicker.Tutorial {
     using Alvario.Modules.Core;
     using Alvario.Modules.FormulaEvaluator;
     using UnityEngine;
+    using UnityEngine.Events;
     using UnityEngine.UI;
     using System;
 

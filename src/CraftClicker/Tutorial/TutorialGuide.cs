@@ -216,7 +216,7 @@ namespace CraftClicker.Tutorial {
 
                 // Negated because the step's value increases downward while anchoredPosition y
                 // increases upward.
-                SetNormalizedPosition(-step.GuideVerticalPosition);
+                SetNormalizedPosition((float)-step.GuideVerticalPosition);
 
                 SetText();
             } else {

@@ -1,0 +1,4 @@
+namespace CraftClicker.Tutorial
+{
+    public delegate void TutorialGuideEvent();
+}

@@ -1,0 +1,4 @@
+namespace CraftClicker.Tutorial
+{
+    internal delegate void TutorialRequirementEvent(TutorialStep step, TutorialRequirement requirement);
+}

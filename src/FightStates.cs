@@ -1,0 +1,9 @@
+public enum FightStates
+{
+	Empty,
+	Starting,
+	Running,
+	Ending,
+	Aborting,
+	Paused
+}

@@ -1,0 +1,5 @@
+public enum Notifications
+{
+	Win,
+	Lose
+}

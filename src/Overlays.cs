@@ -1,0 +1,7 @@
+public enum Overlays
+{
+	Win,
+	WinBoss,
+	Repeat,
+	CatchMonster
+}

@@ -1,0 +1,5 @@
+public enum Parties
+{
+	Player,
+	Enemy
+}

@@ -1,0 +1,8 @@
+public enum Popups
+{
+	Pay,
+	Reset,
+	StackItem,
+	ReceiveResources,
+	Confirm
+}
