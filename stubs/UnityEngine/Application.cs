@@ -1,0 +1,53 @@
+// Stand-in for UnityEngine.Application: the running program. This host acts like the editor on
+// a desktop (the game then takes its mouse path). Members marked "not a Unity API" let the host
+// or a test read what the game asked for, or pretend another platform or language.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        /// <summary>Raised for every Debug message.</summary>
+        public static event LogCallback logMessageReceived;
+
+        /// <summary>The editor of this machine's system; the setter is not a Unity API.</summary>
+        public static RuntimePlatform platform { get; set; } =
+            RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsEditor :
+            RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXEditor : RuntimePlatform.LinuxEditor;
+
+        public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor;
+        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.WP8Player;
+        public static bool isWebPlayer => false;
+
+        public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
+
+        /// <summary>The language of the current UI culture; the setter is not a Unity API.</summary>
+        public static SystemLanguage systemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
+
+        /// <summary>Not a Unity API: set once the game has asked to quit; the host decides what to do.</summary>
+        public static bool QuitRequested { get; private set; }
+
+        /// <summary>Not a Unity API: every URL the game asked to open, in order; nothing is opened.</summary>
+        public static List<string> OpenedURLs { get; } = new List<string>();
+
+        public static void Quit() => QuitRequested = true;
+
+        public static void OpenURL(string url) => OpenedURLs.Add(url);
+
+        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+
+        private static SystemLanguage LanguageOf(CultureInfo culture)
+        {
+            // The English name of the neutral culture, e.g. "German" or "Norwegian Bokmål" -> Norwegian.
+            string name = culture.IsNeutralCulture || culture.Parent.Equals(CultureInfo.InvariantCulture) ? culture.EnglishName : culture.Parent.EnglishName;
+            string word = name.Split(' ', '(')[0];
+            return !char.IsLetter(word, 0) || !Enum.TryParse(word, out SystemLanguage language) ? SystemLanguage.Unknown : language;
+        }
+    }
+}
