@@ -37,15 +37,5 @@ namespace UnityEngine
             Console.WriteLine(prefix + condition);
             Application.RaiseLogMessage(condition, new StackTrace(2, false).ToString(), type);
         }
-
-        public static void LogError(object message)
-        {
-            Console.WriteLine("Error: " + message);
-        }
-
-        public static void LogException(Exception exception)
-        {
-            Console.WriteLine("Exception: " + exception);
-        }
     }
 }
