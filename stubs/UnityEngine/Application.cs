@@ -40,7 +40,21 @@ namespace UnityEngine
 
         public static void OpenURL(string url) => OpenedURLs.Add(url);
 
-        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+        // As in the engine, a listener that throws does not reach the code that logged.
+        internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)
+        {
+            foreach (LogCallback listener in logMessageReceived?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    listener(condition, stackTrace, type);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("Exception in a log listener: " + e);
+                }
+            }
+        }
 
         private static SystemLanguage LanguageOf(CultureInfo culture)
         {
