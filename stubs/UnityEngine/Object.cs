@@ -68,7 +68,8 @@ namespace UnityEngine
 
         internal Object ShallowCopy() => (Object)MemberwiseClone();
 
-        // Fields of a copied component that point into the copied hierarchy point to the copies, as in Unity.
+        // Fields of a copied component that point into the copied hierarchy point to the copies, and its UnityEvents
+        // start without the listeners added at run time, as in Unity.
         static void RemapReferences(Component component, Dictionary<Object, Object> map)
         {
             for (Type t = component.GetType(); t != null && t != typeof(Component); t = t.BaseType)
@@ -76,7 +77,9 @@ namespace UnityEngine
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     object value = field.GetValue(component);
-                    if (value is Object o && map.TryGetValue(o, out Object mapped))
+                    if (value is Events.UnityEventBase)
+                        field.SetValue(component, Activator.CreateInstance(value.GetType(), true));
+                    else if (value is Object o && map.TryGetValue(o, out Object mapped))
                         field.SetValue(component, mapped);
                     else if (value is Array array && typeof(Object).IsAssignableFrom(field.FieldType.GetElementType()))
                     {
@@ -123,7 +126,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() => GameObject.Live
             .Where(g => g.activeInHierarchy)
-            .SelectMany(g => g.Components)
+            .SelectMany(g => g.Components.Cast<Object>().Prepend(g))
             .Where(c => !(c is Behaviour b) || b.enabled)
             .OfType<T>()
             .ToArray();
