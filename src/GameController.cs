@@ -270,6 +270,9 @@ public class GameController : MonoBehaviour, IInitializable
 				toInitialize.Add(ClickerController.Instance);
 				toInitialize.Add(DataTraps.Instance);
 				toInitialize.Add(NotificationController.Instance);
+				toInitialize.Add(ScreenController.Instance);
+				toInitialize.Add(PopupController.Instance);
+				toInitialize.Add(OverlayController.Instance);
 			}
 
 			foreach (IInitializable itu in toInitialize)
@@ -444,6 +447,7 @@ public class GameController : MonoBehaviour, IInitializable
 
 			DataCrystal.Instance.CalculateAdditiveBonus(GameResources.CrystalsCommitted);
 			AdHandler.Initialize();
+			ModuleManager.OnFinishLoading();
 		}
 	}
 

@@ -15,8 +15,9 @@ public class UIFight : UIScreen
     /// <summary>
     /// Only the first instance is kept. Destroy(this) removes only the component from a duplicate.
     /// </summary>
-    private void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         if (Instance == null)
         {
             Instance = this;

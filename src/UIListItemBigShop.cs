@@ -19,11 +19,6 @@ public class UIListItemBigShop : UIListItemBig
     // -------------------------------------------------
     // Initialization
     // -------------------------------------------------
-	private void Awake()
-	{
-		// DO Nothing
-	}
-
     bool reachedMaximum = false;
 
 	public override void Setup (Data.UpgradeTypes upgradeType, global::Building building)

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's coroutine types: Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame and
 // CustomYieldInstruction. A coroutine runs at once up to its first yield, then is resumed by the frame loop
 // (stubs/UnityEngine/Engine.cs): null waits a frame, WaitForSeconds the scaled time, WaitForEndOfFrame the end of
-// the frame, a nested IEnumerator (WWW too) or Coroutine until it has finished.
+// the frame, a CustomYieldInstruction (WWW) from the next frame on until it stops waiting, a nested IEnumerator or
+// Coroutine until it has finished.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -37,6 +38,7 @@ namespace UnityEngine
         float resumeAt;
         int stepFrame;
         Coroutine awaited;
+        CustomYieldInstruction instruction;
         internal bool AtEndOfFrame;
         internal bool Done { get; private set; }
 
@@ -55,12 +57,13 @@ namespace UnityEngine
             stack.Clear();
         }
 
-        internal bool Ready => !Done && Time.time >= resumeAt && (awaited == null || awaited.Done) && (AtEndOfFrame || Time.frameCount > stepFrame);
+        internal bool Ready => !Done && Time.time >= resumeAt && (awaited == null || awaited.Done) && (instruction == null || !instruction.keepWaiting) && (AtEndOfFrame || Time.frameCount > stepFrame);
 
         /// <summary>Runs the routine until its next yield.</summary>
         internal void Step()
         {
             awaited = null;
+            instruction = null;
             AtEndOfFrame = false;
             stepFrame = Time.frameCount;
             while (!Done && stack.Count > 0)
@@ -89,6 +92,8 @@ namespace UnityEngine
                     AtEndOfFrame = true;
                 else if (current is Coroutine other)
                     awaited = other;
+                else if (current is CustomYieldInstruction custom)
+                    instruction = custom;
                 else if (current is IEnumerator nested)
                 {
                     stack.Push(nested);
