@@ -3,6 +3,9 @@
 // no editor-set objects, runs frames on the engine stand-in's loop until the game's state stops changing (or a frame
 // limit), and prints what the game logged and its state.
 using System;
+using Alvario.Modules.Core;
+using Alvario.Modules.FormulaEvaluator;
+using CraftClicker.Bonus;
 using UnityEngine;
 
 static class Program
@@ -41,5 +44,9 @@ static class Program
             last = now;
         }
         Console.WriteLine("After " + frame + " frames: " + last);
+        Console.WriteLine("Language: popup_Quit = " + LanguageLoader.Instance.GetTranslation("popup_Quit"));
+        Console.WriteLine("Formula module registered: " + (ModuleManager.GetModule<IFormulaEvaluatorModule>() != null));
+        Console.WriteLine("Item schemas: " + SItemSchemaContainer.Instance.Count + ", modifier critBonus: " + (SModifierContainer.Instance.Get("critBonus") != null));
+        Console.WriteLine("Crystal bonus: " + DataCrystal.Instance.AbsoluteBonus);
     }
 }
