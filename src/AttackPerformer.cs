@@ -252,6 +252,9 @@ damageHealthAttacker = {7}
 
         damage += damageHealthAttacker;
         damage += damageShieldAttacker;
+        // The pain is taken above; the wounds left for the end are those of a reflected attack.
+        damageShieldAttacker = 0;
+        damageHealthAttacker = 0;
 
         /// An attacker or defender may restore its shield power, if the shield is above 0
         defenderStealsShield = defender.Shield.Steal;

@@ -34,8 +34,7 @@ public class FighterProperty : IFighterProperty
 	#region boolean props
 	
 	/// <summary>
-	/// Unlike the Fighter chances, these values are stored exactly as the mediator returns them and
-	/// are not scaled by 0.01.
+	/// Like the Fighter chances, the mediator's percentages are scaled by 0.01 in Setup.
 	/// </summary>
 	private float chanceFull = 0f;
 	
@@ -197,13 +196,13 @@ public class FighterProperty : IFighterProperty
 
 	public void Setup(ValueMediator mediator, string type, string mode)
 	{
-		this.LeechBonus = (float)mediator.GetLeech(type,mode);
+		this.LeechBonus = (float)mediator.GetLeech(type,mode) * 0.01f;
 		this.LeechDamageBonus = (float)mediator.GetLeechDamage(type,mode);
 
-		this.chanceFull = (float)mediator.GetFullHealChance(type,mode);
-		this.chanceOneHitKill = (float)mediator.GetOneHitKillChance(type,mode);
+		this.chanceFull = (float)mediator.GetFullHealChance(type,mode) * 0.01f;
+		this.chanceOneHitKill = (float)mediator.GetOneHitKillChance(type,mode) * 0.01f;
 		// Steal chance depends only on the type, not on the mode.
-		this.chanceSteal =(float)mediator.GetStealChance(type);
+		this.chanceSteal =(float)mediator.GetStealChance(type) * 0.01f;
 
 		// Absorption is set only for "Shield"; health keeps the default of 0.
 		if(type == "Shield")
@@ -211,8 +210,8 @@ public class FighterProperty : IFighterProperty
             this.Absorption = mediator.GetShieldAbsorption();
 		}
 
-		this.Pain = (float)mediator.GetPain(type,mode);
-		this.Restore = (float)mediator.GetRestoreFactor(type,mode);
+		this.Pain = (float)mediator.GetPain(type,mode) * 0.01f;
+		this.Restore = (float)mediator.GetRestoreFactor(type,mode) * 0.01f;
 	}
 
 	/// <summary>

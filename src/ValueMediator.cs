@@ -595,7 +595,7 @@ public class ValueMediator
     /// <returns></returns>
     public double GetSlowFactor()
     {
-        return Boni.GetFactor("slowFactor");
+        return Boni.GetValue("slowFactor");
     }
     #endregion
 
