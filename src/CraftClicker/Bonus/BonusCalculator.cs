@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using System.Globalization;
 using Alvario.Modules.FormulaEvaluator;
 using Alvario.Modules.Core;
 
@@ -218,8 +219,8 @@ namespace CraftClicker.Bonus
 			}
 			
 			InitializeEvaluator();
-			// Numbers are turned into formula text with the current culture's default formatting.
-			double result = values.Aggregate((x, y) => evaluator.Evaluate("LimitedSum(" + x + "," + y + ")"));
+			// Numbers are turned into formula text with the invariant culture, as the evaluator reads them.
+			double result = values.Aggregate((x, y) => evaluator.Evaluate("LimitedSum(" + x.ToString(CultureInfo.InvariantCulture) + "," + y.ToString(CultureInfo.InvariantCulture) + ")"));
 			return result * 100;
 		}
 		

@@ -130,8 +130,7 @@ namespace CraftClicker.Bonus
 		}
 
 		/// <summary>
-		/// Schema is chosen 50/50; with Left or Right the modifier array is shared with that
-		/// parent, not copied.
+		/// Schema is chosen 50/50; with Left or Right the modifiers are copied from that parent.
 		/// </summary>
 		public BonusItemData (BonusItemData left, BonusItemData right, float preference, int upgradeProbability, UIScreenItems.ModifierChoosingMethod modifierChoosing)
 		{
@@ -144,7 +143,7 @@ namespace CraftClicker.Bonus
 					modifiers [i] = Random.Range (0f, 1f) > 0.5f ? left.modifiers [i] : right.modifiers [i];
 				}
 			} else {
-				modifiers = modifierChoosing == UIScreenItems.ModifierChoosingMethod.Left ? left.modifiers : right.modifiers;
+				modifiers = (modifierChoosing == UIScreenItems.ModifierChoosingMethod.Left ? left.modifiers : right.modifiers).ToArray ();
 			}
 		
 			// Only slot 0 or 1 can be upgraded, because the upper bound of Range is exclusive.
@@ -152,7 +151,7 @@ namespace CraftClicker.Bonus
 			if (Random.Range (0, 100) < upgradeProbability) {
 				int rank = (int)modifiers [index].Rank;
 				int start = (int)(Math.Floor (rank / 16f) * 16);
-				rank = (((rank - start * 16) * 2) % (16)) + start;
+				rank = (((rank - start * 16) * 2) % (32)) + start;
 			
 				modifiers [index] = SModifierContainer.Instance.PickRandomFromPool (Type, rank);
 			}

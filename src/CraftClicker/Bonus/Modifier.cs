@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Alvario.Modules.Core;
 using Alvario.Modules.FormulaEvaluator;
 
@@ -62,7 +63,7 @@ namespace CraftClicker.Bonus
 			InitializeEvaluator ();
 		
 			if (IsLimited) {
-				return (double)evaluator.Evaluate ("LimitedSum(" + (BaseValue * 0.01) + ", LimitedMult(" + (StepValue * 0.01) + "," + (level - 1) + "))") * 100.0;
+				return (double)evaluator.Evaluate ("LimitedSum(" + (BaseValue * 0.01).ToString (CultureInfo.InvariantCulture) + ", LimitedMult(" + (StepValue * 0.01).ToString (CultureInfo.InvariantCulture) + "," + (level - 1) + "))") * 100.0;
 			} else {
 				return (double)(BaseValue + (level - 1) * StepValue);
 			}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Alvario.Modules.Core;
+using Alvario.Modules.FormulaEvaluator;
+using CraftClicker.Bonus;
+using UnityEngine;
+using Xunit;
+
+namespace CraftClicker.Tests
+{
+    [Collection("Game")]
+    public class BonusItemTests
+    {
+        static string Invariant(double value)
+        {
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void ContainerStacksLoadsMergesAndSavesItemsThatTurnIntoFactors()
+        {
+            SBonusItemDataContainer items = FightTests.Stage();
+            BonusItemData left = items.GenerateAndAdd(MonsterTypes.Ice, Ranks.Two);
+            BonusItemData right = items.GenerateAndAdd(MonsterTypes.Ice, Ranks.Two);
+            Assert.True(left.IsActive && right.IsActive);
+            right.IsActive = false; // dragged to the storage, as DragAndDrop does
+            items.MoveItem(right);
+            string entry = left.GetSaveEntry();
+            Assert.Equal(entry, PlayerPrefs.GetString("BonusItem_" + left.ID, null));
+            Assert.Equal(left.ID.ToString(), PlayerPrefs.GetString("BonusItemsActive", null));
+            Assert.Equal(right.ID.ToString(), PlayerPrefs.GetString("BonusItemsStacked", null));
+
+            FightTests.Reload(items);
+            left = Assert.Single(items.ActiveItems);
+            right = Assert.Single(items.StackedItems);
+            Assert.Equal(entry, left.GetSaveEntry());
+
+            // the Items screen's merge keeping the left item's modifiers (UIScreenItems.PerformMerge)
+            var merged = new BonusItemData(left, right, 0f, 0, UIScreenItems.ModifierChoosingMethod.Left);
+            items.Remove(left);
+            items.Remove(right);
+            merged.Save();
+            items.Add(merged);
+            items.AddToActive(merged);
+            Assert.Equal(entry.Replace(";1;", ";2;"), PlayerPrefs.GetString("BonusItem_" + merged.ID, null));
+            Assert.Equal(merged.ID.ToString(), PlayerPrefs.GetString("BonusItemsActive", null));
+            Assert.Equal("", PlayerPrefs.GetString("BonusItemsStacked", null));
+            Assert.False(PlayerPrefs.HasKey("BonusItem_" + left.ID));
+
+            // the player's calculator turns the active item's modifier into a factor
+            Modifier modifier = merged.AvailableModifiers[0];
+            Assert.Equal(1 + 0.01 * modifier.GetBonus(2), ValueMediators.Player.Boni.GetFactor(modifier.Name), 9);
+        }
+
+        [Fact]
+        public void SchemasComeByPageAndModifiersGrowByLevel()
+        {
+            FightTests.Stage();
+            SItemSchemaContainer schemas = SItemSchemaContainer.Instance;
+            // four pages to a rank
+            Assert.Equal(Ranks.Two, schemas.Get((int)MonsterTypes.Fire, 5).Rank);
+            Assert.Equal(Ranks.Five, schemas.Get((int)MonsterTypes.Fire, 19).Rank);
+            Assert.ThrowsAny<Exception>(() => schemas.Get((int)MonsterTypes.Fire, 20));
+            Assert.ThrowsAny<Exception>(() => schemas.Get("unknownCharm"));
+            Assert.ThrowsAny<Exception>(() => SModifierContainer.Instance.Get("unknownBonus"));
+
+            Modifier plain = SModifierContainer.Instance.Get("critBonus"), limited = SModifierContainer.Instance.Get("critChance");
+            Assert.Equal(plain.BaseValue + 2 * plain.StepValue, plain.GetBonus(3), 5);
+            IFormulaEvaluatorModule f = ModuleManager.GetModule<IFormulaEvaluatorModule>();
+            string sheet = "100*LimitedSum(" + Invariant(limited.BaseValue / 100.0) + ",LimitedMult(" + Invariant(limited.StepValue / 100.0) + ",2))";
+            Assert.Equal(f.Evaluate(sheet), limited.GetBonus(3), 5);
+        }
+
+        [Fact]
+        public void LevelOpensSlotsAndLimitedBonusesCombineAlsoUnderADecimalComma()
+        {
+            FightTests.Stage();
+            Assert.Single(new BonusItemData(0, "fireRelic;3;critBonus;critBonus;critBonus").AvailableModifiers);
+            Assert.Equal(2, new BonusItemData(0, "fireRelic;6;critBonus;critBonus;critBonus").AvailableModifiers.Length);
+            var plain = new List<BonusItemData> { new BonusItemData(0, "fireRelic;7;critBonus;critBonus;critBonus") };
+            Assert.Equal(1 + 0.03 * plain[0].Modifiers[0].GetBonus(7), new BonusCalculator(plain).GetFactor("critBonus"), 9);
+
+            var limited = new List<BonusItemData> { new BonusItemData(0, "fireRelic;7;critChance;critChance;critChance") };
+            string one = Invariant(limited[0].Modifiers[0].GetBonus(7) / 100);
+            double expected = ModuleManager.GetModule<IFormulaEvaluatorModule>().Evaluate("LimitedSum(LimitedSum(" + one + "," + one + ")," + one + ")");
+            Assert.Equal(expected, new BonusCalculator(limited).GetValue("critChance"), 9);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(expected, new BonusCalculator(limited).GetValue("critChance"), 9);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void MergeLiftsAModifierToTheNextRankUpToFive()
+        {
+            FightTests.Stage();
+            string[] byRank = { "critBonus", "critChance", "reduceDamage", "leechHealth", "deathblow" };
+            for (int i = 0; i < byRank.Length; i++)
+            {
+                var item = new BonusItemData(0, "fireCrown;1;" + byRank[i] + ";" + byRank[i] + ";critBonus");
+                var merged = new BonusItemData(item, item, 0f, 100, UIScreenItems.ModifierChoosingMethod.Random);
+                Assert.Contains((Ranks)(2 << Math.Min(i, 3)), merged.Modifiers.Select(m => m.Rank));
+            }
+        }
+
+        [Fact]
+        public void FullContainerParksTheNextItemAndAnUnsavedItemDoesNotLoad()
+        {
+            SBonusItemDataContainer items = FightTests.Stage();
+            while (!items.IsActiveFull || !items.IsStackFull)
+            {
+                items.GenerateAndAdd(MonsterTypes.Poison, Ranks.One);
+            }
+            BonusItemData extra = items.GenerateAndAdd(MonsterTypes.Poison, Ranks.One);
+            Assert.Same(extra, items.Temporary);
+            Assert.DoesNotContain(extra, items.ActiveItems.Concat(items.StackedItems));
+            Assert.ThrowsAny<Exception>(() => items.AddToActive(extra));
+            Assert.Throws<BonusItemException>(() => new BonusItemData(extra.ID + 1000));
+            FightTests.Stage();
+        }
+    }
+}
