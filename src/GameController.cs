@@ -39,6 +39,7 @@ public class GameController : MonoBehaviour, IInitializable
 	private bool loaded;
 	private float bulletTimeRemaining;
 	private float bulletTimeMax;
+	private States stateBeforePause;
 	private IInitializable ui;
 	public IInitializable UI
 	{
@@ -495,6 +496,7 @@ public class GameController : MonoBehaviour, IInitializable
 		// saves.
 		if (State != States.Paused)
 		{
+			stateBeforePause = State;
 			State = States.Paused;
 
 			if (OnPause != null)
@@ -506,11 +508,11 @@ public class GameController : MonoBehaviour, IInitializable
 
 	public void ResumeGame()
 	{
-		// Only a paused game resumes. Any bullet time that was active before the pause resumes as
-		// Running, not as BulletTime.
+		// Only a paused game resumes, to the state it was paused in (Starting, Running or
+		// BulletTime).
 		if (State == States.Paused)
 		{
-			State = States.Running;
+			State = stateBeforePause;
 			if (OnResume != null)
 			{
 				OnResume();
@@ -565,8 +567,9 @@ public class GameController : MonoBehaviour, IInitializable
 	private void Save()
 	{
 		// The saved time is WorldTime plus the seconds played this session, written in invariant
-		// culture so that SetTime can parse it back.
-		PlayerPrefs.SetString("SavedTime", WorldTime.AddSeconds(currentTimePlayed).ToString(CultureInfo.InvariantCulture));
+		// culture so that SetTime can parse it back; before SetTime there is no time to save.
+		if (WorldTime != DateTime.MinValue)
+			PlayerPrefs.SetString("SavedTime", WorldTime.AddSeconds(currentTimePlayed).ToString(CultureInfo.InvariantCulture));
 		PlayerPrefs.Save();
 	}
 

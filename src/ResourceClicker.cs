@@ -217,7 +217,9 @@ public class ResourceClicker : Clicker
     {
         try
         {
+            GameController.Instance.OnGameTick -= PerformTick;
             GameController.Instance.OnGameTick += PerformTick;
+            GameController.Instance.OnBulletTick -= PerformTick;
             GameController.Instance.OnBulletTick += PerformTick;
 
             EnableDrive(ProducedCurrency);

@@ -254,8 +254,7 @@ public static class Values
                 return mediator.GetSpellDuration(data, upgradeType, level);
 
             case UpgradeTypes.CrystalShopIncreaseCrystals:
-                // This case looks up the crystal shop data again instead of using the passed data.
-                return mediator.GetCrystalLevelAfterReset(GetData(upgradeType, GameCurrencies.Default), level);
+                return data.GetValue(upgradeType, level);
 
             case UpgradeTypes.CrystalShopStartAtLaterLevel:
             case UpgradeTypes.CrystalShopReduceUpgradeCost:
