@@ -34,13 +34,11 @@ public class ConnectionResult
 		}
 
 		//the end
-		if(site.isDone)
+		if(site.isDone && string.IsNullOrEmpty(site.error))
 		{
 			//succeeded
 			if(OnSucceeded != null)
 			{
-				// isDone is also true on a failed request, so this can report success with error
-				// or empty text.
 				OnSucceeded(site.text);
 			}
 		}
