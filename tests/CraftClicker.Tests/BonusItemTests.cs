@@ -52,6 +52,7 @@ namespace CraftClicker.Tests
             // the player's calculator turns the active item's modifier into a factor
             Modifier modifier = merged.AvailableModifiers[0];
             Assert.Equal(1 + 0.01 * modifier.GetBonus(2), ValueMediators.Player.Boni.GetFactor(modifier.Name), 9);
+            FightTests.Stage();
         }
 
         [Fact]

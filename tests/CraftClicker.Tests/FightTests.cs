@@ -18,7 +18,7 @@ namespace CraftClicker.Tests
 
         /// <summary>
         /// The scene's part that fights and items read, stood up in place of its prefabs (VillageInitializer cannot load
-        /// them here): one Building of each type and a fight HUD with only the player's health bar, the trap bar and the
+        /// them here): one Building of each type not yet standing and a fight HUD with only the player's health bar, the trap bar and the
         /// boss fog. Then the containers GameController initializes after the village, in its order, and no bonus items.
         /// </summary>
         internal static SBonusItemDataContainer Stage()
@@ -26,8 +26,10 @@ namespace CraftClicker.Tests
             if (!staged)
             {
                 staged = true;
+                var standing = UnityEngine.Object.FindObjectsOfType<Building>().Select(b => b.BuildingType).ToList();
                 foreach (BuildingTypes type in Enum.GetValues(typeof(BuildingTypes)))
                 {
+                    if (type == BuildingTypes.Default || standing.Contains(type)) continue;
                     SBuildingsContainer.Instance.AddBuilding(Game.Root<Building>(b =>
                     {
                         b.BuildingType = type;
