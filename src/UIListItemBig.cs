@@ -300,9 +300,9 @@ public class UIListItemBig : UIListItem
         // popups.
         if(MenuController.Instance.ActivePopup == null)
         {
-            // Price tier from the current maximum stack. Example: MaximumStack 12 gives (12-9)/3+1
-            // = 2.
-            Price price = SBonusItemDataContainer.GetStackedUpgradePrice((SBonusItemDataContainer.Instance.MaximumStack - 9) / 3 + 1);
+            // Price tier from the current maximum stack, as on the Items screen. Example: MaximumStack
+            // 12 gives 12/3+1 = 5.
+            Price price = SBonusItemDataContainer.GetStackedUpgradePrice(SBonusItemDataContainer.Instance.MaximumStack / 3 + 1);
 
             UIPopupPay popup = MenuController.Instance.ShowPopup(Popups.Pay) as UIPopupPay;
             popup.SetTitle("popup_AddStackBecauseFull");

@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using Alvario.Modules.Core;
 using Alvario.Modules.FormulaEvaluator;
 using CraftClicker.Bonus;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace CraftClicker.Tests
@@ -126,6 +128,51 @@ namespace CraftClicker.Tests
             Assert.ThrowsAny<Exception>(() => items.AddToActive(extra));
             Assert.Throws<BonusItemException>(() => new BonusItemData(extra.ID + 1000));
             FightTests.Stage();
+        }
+
+        [Fact]
+        public void StackUpgradeCostsTheSameFromTheShopRowAndTheItemsScreen()
+        {
+            SBonusItemDataContainer items = FightTests.Stage();
+            // the Pay popup in place of its prefab: pay and cancel buttons, an animator and an inactive statusbar below it
+            Game.Root<UIPopupPay>(popup =>
+            {
+                popup.Type = Popups.Pay;
+                popup.UnlockPrices = new UIUnlockItem[0];
+                popup.Unlock = popup.gameObject.AddComponent<Button>();
+                popup.Cancel = popup.gameObject.AddComponent<Button>();
+                popup.gameObject.AddComponent<Animator>();
+                var bar = new GameObject("panel_Statusbar");
+                bar.SetActive(false);
+                bar.AddComponent<UIStatusbar>();
+                bar.transform.SetParent(popup.transform);
+            });
+            var pay = (UIPopupPay)PopupController.Instance.Get(Popups.Pay);
+            pay.Initialize();
+            // the Items screen and a premium shop row, never opened (their Awake wants the scene's layout)
+            var rows = new GameObject("panel_Shop");
+            rows.SetActive(false);
+            UIScreenItems screen = rows.AddComponent<UIScreenItems>();
+            UIListItemBig row = rows.AddComponent<UIListItemBig>();
+            Action[] offers =
+            {
+                screen.PerformStackUpgrade,
+                // what a click on the random item row offers when both storages are full
+                () => typeof(UIListItemBig).GetMethod("PerformStackUpgrade", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(row, null)
+            };
+            IFormulaEvaluatorModule f = ModuleManager.GetModule<IFormulaEvaluatorModule>();
+            foreach (Action offer in offers)
+            {
+                double price = f.Evaluate("PriceItemStorageUpgradeInactive(" + (items.MaximumStack / 3 + 1) + ")");
+                int stack = items.MaximumStack;
+                GameResources.Set(1000000, GameCurrencies.Premium);
+                MenuController.Instance.ActivePopup = null;
+                offer();
+                pay.Unlock.onClick.Invoke();
+                pay.PerformClose(); // the Close animation's event
+                Assert.Equal(1000000 - price, GameResources.Get(GameCurrencies.Premium), 6);
+                Assert.Equal(stack + 3, items.MaximumStack);
+            }
         }
     }
 }
