@@ -111,6 +111,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void EnemyAtLevelTakesDamageFromTheArchersAndWinAndLossMoveTheLevel()
         {
+            Stage();
             IFormulaEvaluatorModule f = ModuleManager.GetModule<IFormulaEvaluatorModule>();
             int level = FightController.Instance.HighestLevelAchieved + 1;
             FightController fight = Fight(level);
