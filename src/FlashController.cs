@@ -109,7 +109,7 @@ public class FlashController : FXController
     {
         if (!IsProcessing && SpellController.Instance.IsSpellActive(Spells.Flash))
         {
-            // Reset empties the flash list, so flashes must be re-added before Tick can fire any.
+            // Reset keeps the flash list; only flags and visibility are cleared.
             Reset();
 
             flashsTriggered = 0;
@@ -145,7 +145,5 @@ public class FlashController : FXController
             f.Triggered = false;
             f.gameObject.SetActive(false);
         }
-
-        flashs.Clear();
     }
 }

@@ -69,7 +69,7 @@ public class Spell
 						if (Type == Spells.DarkRitual)
 								(SBuildingsContainer.Instance.GetBuilding (BuildingTypes.MagesAcademy)
 										.BuildingData as DataMage).DarkRitualCounter++;
-						if (Type == Spells.MeteorAttack) {
+						if (Type == Spells.Meteor) {
 								IFormulaEvaluatorModule formulaEval = ModuleManager.GetModule<IFormulaEvaluatorModule> ();
 								actionsPerSecond = (int)formulaEval.Evaluate ("meteorValueBase");
 						}
@@ -114,7 +114,7 @@ public class Spell
 				if (!cooldown) {
 						if (IsActive) {
 								Duration -= deltaTime;
-								if (Type == Spells.MeteorAttack) {
+								if (Type == Spells.Meteor) {
 										meteorAttackTimer += deltaTime;
 										if (OnPerformAction != null && actionsPerSecond > 0) {
 												var calls = 1f / ((float)actionsPerSecond);

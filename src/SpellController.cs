@@ -54,6 +54,7 @@ public class SpellController
 		};
 
 		activeSpells = new List<Spell>();
+		GameController.Instance.OnGameTick += delta => Initialize();
 	}
 
 	public bool IsSpellActive(Spells spell)
@@ -67,8 +68,8 @@ public class SpellController
 	/// </summary>       
 	private void SetSpellActive(Spells spell)
 	{
-		// Subscriptions are set up lazily, on the first cast. SBuildingsContainer must exist by
-		// then, or the setup is put off until a later cast.
+		// Subscriptions are set up on the first game tick or the first cast, whichever comes
+		// first, so restored cooldowns tick before any cast.
 		Initialize();
 
 		if (spells.ContainsKey(spell))

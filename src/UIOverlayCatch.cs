@@ -78,7 +78,7 @@ public class UIOverlayCatch : UIOverlay {
                 {
                     //Show monster silouette
                     showMonster = mon != caught && mon.TimesCaught > 0;
-                    cage.CaughtAgain = mon == caught && mon.TimesCaught > 0;
+                    cage.CaughtAgain = mon == caught && mon.TimesCaught > 1;
                     // A cage glows unless it holds the only monster at the minimum count.
                     cage.Glow = (minCount < mon.TimesCaught || catchesWithMinimumCount > 1);
                     cage.Monster.gameObject.SetActive(showMonster);

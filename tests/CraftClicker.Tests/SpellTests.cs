@@ -1,0 +1,187 @@
+using System;
+using System.Reflection;
+using Alvario.Modules.Core;
+using Alvario.Modules.FormulaEvaluator;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace CraftClicker.Tests
+{
+    [Collection("Game")]
+    public class SpellTests
+    {
+        static bool scene;
+
+        /// <summary>
+        /// What GameController's init list and the village would have made: the item container (the player's values
+        /// read its active items) and the buildings. Stands in for the village's building prefabs and the fight
+        /// screen's health bar and details panel with plain scene objects.
+        /// </summary>
+        static void Scene()
+        {
+            SBonusItemDataContainer.Instance.Initialize();
+            if (scene) return;
+            scene = true;
+            foreach (BuildingTypes type in Enum.GetValues(typeof(BuildingTypes)))
+            {
+                SBuildingsContainer.Instance.AddBuilding(Game.Root<Building>(b =>
+                {
+                    b.BuildingType = type;
+                    b.gameObject.AddComponent<BuildingButton>();
+                }));
+            }
+            if (UIFightHUD.Instance == null)
+            {
+                var bar = new GameObject("healthbar_Player");
+                bar.SetActive(false);
+                UIHealthBar health = bar.AddComponent<UIHealthBar>();
+                health.RectShieldbar = (RectTransform)bar.transform;
+                health.ImageHealthbar = bar.AddComponent<Image>();
+                Game.Root<UIFightHUD>(hud =>
+                {
+                    hud.Player = health;
+                    hud.TextHealthBarPlayer = bar.AddComponent<Text>();
+                    hud.BossFogImage = new GameObject("img_BossFog");
+                    // trap and boss changes reach the HUD's trap button
+                    hud.TrapBar = new GameObject("panel_TrapBar");
+                    hud.TrapButtonCounter = hud.TrapBar.AddComponent<Text>();
+                    hud.TrapButton = hud.TrapBar.AddComponent<Button>();
+                    hud.TrapLock = new GameObject("img_TrapLock");
+                    hud.Counter = new GameObject("img_Counter");
+                });
+            }
+            Game.Root<FightDetails>(details =>
+            {
+                details.EnemyDamageText = details.gameObject.AddComponent<Text>();
+                details.PlayerDamageText = details.EnemyDamageText;
+                details.PlayerDamageClickText = details.EnemyDamageText;
+                details.FlashDamageText = details.EnemyDamageText;
+            });
+            ClickerController.Instance.Initialize();
+            ClickerController.Instance.FightClicker.InitializeEntities();
+        }
+
+        /// <summary>A spell ready to cast: no cooldown left and not active.</summary>
+        static Spell Ready(Spells type)
+        {
+            Scene();
+            Spell spell = SpellController.Instance.GetSpell(type);
+            spell.EndActive();
+            spell.EndCooldown();
+            return spell;
+        }
+
+        /// <summary>The spell bar's button.</summary>
+        static void Cast(string name)
+        {
+            // FightVFX's static placement list loads the fight prefabs (Prefabs/Fight/...), which only the engine's
+            // project has: on the stand-in SetSpellActive throws there, after the spell is enabled.
+            try { SpellController.Instance.SetSpellActive(name); }
+            catch (TypeInitializationException) { }
+        }
+
+        /// <summary>FightController raises OnTick every game tick while a fight runs.</summary>
+        static void FightTick(float seconds)
+        {
+            FightController.Instance.OnTick(seconds);
+        }
+
+        [Fact]
+        public void MeteorCastActsRunsOutAndCoolsDownWithItsCooldownSaved()
+        {
+            Spell meteor = Ready(Spells.Meteor);
+            int actions = 0;
+            meteor.OnPerformAction += s => actions++;
+
+            Cast("Meteor");
+            Assert.True(meteor.IsActive);
+            Assert.Equal(meteor.DurationMax, meteor.Duration);
+            Assert.False(meteor.IsUsable);
+            // SpellController hooks the fight tick on its first game tick
+            Engine.RunFrame();
+
+            // FightClicker turns each action into a click on the enemy
+            FightTick(1.01f);
+            Assert.Equal((int)ModuleManager.GetModule<IFormulaEvaluatorModule>().Evaluate("meteorValueBase"), actions);
+            FightTick(meteor.Duration);
+            Assert.False(meteor.IsActive);
+            Assert.True(meteor.IsCooling);
+            Assert.InRange(meteor.Cooldown, meteor.CooldownMax / 2, meteor.CooldownMax);
+
+            FightTick(1f);
+            Assert.Equal(meteor.Cooldown, PlayerPrefs.GetFloat("Meteor", -1f));
+            float cooldown = meteor.Cooldown;
+            Engine.RunFrame();
+            Assert.True(meteor.Cooldown < cooldown);
+
+            FightTick(meteor.Cooldown);
+            Assert.False(meteor.IsCooling);
+            Assert.True(meteor.IsUsable);
+        }
+
+        [Fact]
+        public void CastNeedsAReadySpellAndAnExactNameAndDarkRitualIsCounted()
+        {
+            Spell ritual = Ready(Spells.DarkRitual);
+            DataMage mage = (DataMage)SBuildingsContainer.Instance.GetBuilding(BuildingTypes.MagesAcademy).BuildingData;
+            int counted = mage.DarkRitualCounter;
+
+            Cast("darkRitual");
+            Assert.False(ritual.IsActive);
+            Cast("DarkRitual");
+            Assert.True(ritual.IsActive);
+            Assert.Equal(counted + 1, PlayerPrefs.GetInt("DarkRitualCounter", -1));
+
+            // neither an active nor a cooling spell casts again
+            Cast("DarkRitual");
+            ritual.EndActive();
+            Cast("DarkRitual");
+            Assert.False(ritual.IsActive);
+            Assert.Equal(counted + 1, mage.DarkRitualCounter);
+
+            SpellController.Instance.EndCooldowns();
+            Assert.True(ritual.IsUsable);
+        }
+
+        [Fact]
+        public void SavedCooldownIsRestoredAndTicksBeforeAnyCast()
+        {
+            Scene();
+            PlayerPrefs.SetFloat("Rocket", 2f);
+            // A new session: the spell controller is a singleton without a reset, so it is built again from the save.
+            typeof(SpellController).GetField("unique", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Spell rocket = SpellController.Instance.GetSpell(Spells.Rocket);
+            Assert.True(rocket.IsCooling);
+            Assert.False(rocket.IsUsable);
+
+            Engine.RunFrames(3);
+            Assert.InRange(rocket.Cooldown, 0.01f, 1.99f);
+        }
+
+        [Fact]
+        public void FlashShowsItsFlashesOnEveryCast()
+        {
+            Spell spell = Ready(Spells.Flash);
+            // Stands in for a spell_Flash prefab that FightVFX places and hands to the flash controller.
+            Flash flash = Game.Root<Flash>(f => f.gameObject.AddComponent<Animator>());
+            flash.gameObject.SetActive(false);
+            FlashController.Instance.Add(flash);
+            FlashController.Instance.Initialize();
+
+            for (int cast = 0; cast < 2; cast++)
+            {
+                Cast("Flash");
+                Assert.True(spell.IsActive);
+                // FightVFX.Activate's part of the cast
+                FlashController.Instance.ActivateFX();
+                FightTick(0.01f);
+                Assert.True(flash.gameObject.activeSelf);
+
+                flash.AnimationEnd();
+                FightTick(spell.Duration);
+                SpellController.Instance.EndCooldowns();
+            }
+        }
+    }
+}
