@@ -18,10 +18,12 @@ namespace CraftClicker.Tests
 
         /// <summary>
         /// The collection and traps as GameController's init list makes them (the item container first, as the
-        /// player's catch rate reads its active items), with no monster caught, no boss pending and no traps stored.
+        /// player's catch rate reads its active items), with no monster caught, no boss pending and no traps stored;
+        /// no fight runs (a boss announced in a fight needs the fight screen's announcement).
         /// </summary>
         static DataMonsterCollection Fresh()
         {
+            FightController.Instance.AbortFight();
             SBonusItemDataContainer.Instance.Initialize();
             DataTraps.Instance.Initialize();
             DataMonsterCollection collection = DataMonsterCollection.Instance;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Alvario.Modules.Core;
 using Alvario.Modules.FormulaEvaluator;
@@ -23,8 +24,10 @@ namespace CraftClicker.Tests
             SBonusItemDataContainer.Instance.Initialize();
             if (scene) return;
             scene = true;
+            var standing = UnityEngine.Object.FindObjectsOfType<Building>().Select(b => b.BuildingType).ToList();
             foreach (BuildingTypes type in Enum.GetValues(typeof(BuildingTypes)))
             {
+                if (type == BuildingTypes.Default || standing.Contains(type)) continue;
                 SBuildingsContainer.Instance.AddBuilding(Game.Root<Building>(b =>
                 {
                     b.BuildingType = type;
@@ -62,10 +65,12 @@ namespace CraftClicker.Tests
             ClickerController.Instance.FightClicker.InitializeEntities();
         }
 
-        /// <summary>A spell ready to cast: no cooldown left and not active.</summary>
+        /// <summary>A spell ready to cast: no cooldown left and not active; no fight runs.</summary>
         static Spell Ready(Spells type)
         {
             Scene();
+            // a fight ended by a spell would need the fight screen (UIFight)
+            FightController.Instance.AbortFight();
             Spell spell = SpellController.Instance.GetSpell(type);
             spell.EndActive();
             spell.EndCooldown();

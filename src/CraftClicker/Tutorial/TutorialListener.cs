@@ -126,7 +126,7 @@ namespace CraftClicker.Tutorial {
                         FightController.Instance.OnNext += WinFight;
                     } else if (step.HasRequirement("loseFight")) {
                         FightController.Instance.OnRepeat += LoseFight;
-                    } else if (step.HasRequirement(new[] {"Gold", "Stone", "Wood", "Gem", "Crystal"})) {
+                    } else if (step.HasRequirement(new[] {"Gold", "Stone", "Wood", "Gems", "Crystal"})) {
                         GameResources.OnValueChanged += Currency;
 
                         // Sends current balances at once, so a step whose amount is already
@@ -162,7 +162,7 @@ namespace CraftClicker.Tutorial {
                     if (step.HasRequirement("loseFight")) {
                         FightController.Instance.OnRepeat -= LoseFight;
                     }
-                    if (step.HasRequirement(new[] {"Gold", "Stone", "Wood", "Gem", "Crystal"})) {
+                    if (step.HasRequirement(new[] {"Gold", "Stone", "Wood", "Gems", "Crystal"})) {
                         GameResources.OnValueChanged -= Currency;
                     }
                     break;
@@ -251,7 +251,7 @@ namespace CraftClicker.Tutorial {
         private void TimeReset() {
             // Restarting or ending a fight clears time progress, so the waiting time must be spent
             // in one fight.
-            TutorialController.Instance.Current.Reset("time");
+            TutorialController.Instance.Current.Reset("seconds");
         }
 
         private void PopupClose(UIPopup trigger) {
