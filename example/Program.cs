@@ -1,8 +1,9 @@
 // The start: does the Unity host's part and no more. In Unity the engine loads the game's scene and calls the
 // behaviours on it; scenes and prefabs are not written here, so this creates the scene's root controllers that need
-// no editor-set objects, runs frames on the engine stand-in's loop until the game's state stops changing (or a frame
+// no editor-set objects, runs frames on the engine stand-in's loop at a host's pace until the game's state stops changing (or a frame
 // limit), and prints what the game logged and its state.
 using System;
+using System.Threading;
 using Alvario.Modules.Core;
 using Alvario.Modules.FormulaEvaluator;
 using CraftClicker.Bonus;
@@ -39,6 +40,7 @@ static class Program
         for (; frame < 600 && unchanged < 60; frame++)
         {
             Engine.RunFrame();
+            Thread.Sleep(33);
             string now = State();
             unchanged = now == last ? unchanged + 1 : 0;
             last = now;

@@ -17,33 +17,6 @@ namespace CraftClicker.Tests
 
         static Data Of(BuildingTypes type) => SBuildingsContainer.Instance.GetBuilding(type).BuildingData;
 
-        /// <summary>
-        /// Scene objects in place of the village's building prefabs (VillageInitializer's are not written), registered
-        /// with SBuildingsContainer as its Initialize would; the item container and BuildingUnlockController initialized
-        /// as GameController's list and SBuildingsContainer.Initialize would.
-        /// </summary>
-        static void Village()
-        {
-            SBonusItemDataContainer.Instance.Initialize();
-            foreach (BuildingTypes type in Enum.GetValues(typeof(BuildingTypes)))
-            {
-                if (type == BuildingTypes.Default || type == BuildingTypes.Crystal || Registered(type)) continue;
-                var go = new GameObject(type.ToString());
-                go.SetActive(false);
-                go.AddComponent<BuildingButton>();
-                go.AddComponent<Building>().BuildingType = type;
-                go.SetActive(true);
-                SBuildingsContainer.Instance.AddBuilding(go.GetComponent<Building>());
-            }
-            BuildingUnlockController.Instance.Initialize();
-        }
-
-        static bool Registered(BuildingTypes type)
-        {
-            try { return SBuildingsContainer.Instance.GetBuilding(type) != null; }
-            catch (KeyNotFoundException) { return false; }
-        }
-
         /// <summary>GameController's retry: it clears the flags of its list and initializes them again.</summary>
         static void InitializeClickers()
         {
@@ -97,7 +70,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void AnAbsenceEarnsByProductionUpToTheOfflineLimit()
         {
-            Village();
+            Game.Village();
             Data wood = Of(BuildingTypes.Lumberjack), premium = Of(BuildingTypes.PremiumShop);
             premium.SetLevel(UpgradeTypes.PremiumPermanentOfflineLimit, 0);
             wood.SetLevel(UpgradeTypes.ClickerPPS, 0);
@@ -158,7 +131,7 @@ namespace CraftClicker.Tests
         public void ClickersInitializedAgainOnRetryTickOnce()
         {
             // GAPS 7.1
-            Village();
+            Game.Village();
             GameController.Instance.ResumeGame();
             InitializeClickers();
             InitializeClickers();
@@ -174,7 +147,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void UpgradeLevelsAreSavedAndPricedByTheFormulas()
         {
-            Village();
+            Game.Village();
             Data archer = Of(BuildingTypes.ArchersAcademy), crystalShop = Of(BuildingTypes.CrystalShop);
             archer.SetLevel(UpgradeTypes.ArcherDPS, 2);
             archer.Upgrade(UpgradeTypes.ArcherDPS);
@@ -203,7 +176,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void ClickerFillbarAndRewardShareOneLevel()
         {
-            Village();
+            Game.Village();
             Data stone = Of(BuildingTypes.StonePit);
             PlayerPrefs.SetInt("Upgrade_ClickerPPFStone", 5);
             PlayerPrefs.SetInt("Upgrade_ClickerRewardStone", 2);
@@ -221,7 +194,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void CombatDataUseBaseValuesBelowLevelOneAndRejectForeignTypes()
         {
-            Village();
+            Game.Village();
             Data archer = Of(BuildingTypes.ArchersAcademy), wall = Of(BuildingTypes.Wall);
             DataMage mage = (DataMage)Of(BuildingTypes.MagesAcademy);
             Assert.Equal(F.Evaluate("resourcePriceBase"), archer.GetUpgradePrice(UpgradeTypes.ArcherDPS, 0));
@@ -247,7 +220,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void UpgradesUnlockAtTheirMinimumLevel()
         {
-            Village();
+            Game.Village();
             Data archer = Of(BuildingTypes.ArchersAcademy);
             int fire = archer.GetUpgradeUnlockLevel(UpgradeTypes.ArcherBonusFire), ice = archer.GetUpgradeUnlockLevel(UpgradeTypes.ArcherBonusIce);
             Assert.Equal(0, archer.GetUpgradeUnlockLevel(UpgradeTypes.ArcherDPS));
@@ -269,7 +242,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void ShopUpgradesStopAtTheirMaximum()
         {
-            Village();
+            Game.Village();
             Data crystalShop = Of(BuildingTypes.CrystalShop);
             UpgradeTypes capped = UpgradeTypes.CrystalShopArcherCriticalBonus;
             int max = crystalShop.GetMaxLevel(capped);
@@ -291,7 +264,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void CommittedCrystalsRaiseGoldIncomeOnly()
         {
-            Village();
+            Game.Village();
             InitializeClickers();
             Data gold = Of(BuildingTypes.GoldMine), stone = Of(BuildingTypes.StonePit);
             GameResources.Set(0, GameCurrencies.Crystal);
@@ -311,7 +284,7 @@ namespace CraftClicker.Tests
         [Fact]
         public void CrystalsForALevelLieWithinItsBoundsTimesTheShopFactor()
         {
-            Village();
+            Game.Village();
             Data crystalShop = Of(BuildingTypes.CrystalShop);
             crystalShop.SetLevel(UpgradeTypes.CrystalShopIncreaseCrystals, 2);
             // GAPS 7.7: the factor is the shop's "more crystals" value

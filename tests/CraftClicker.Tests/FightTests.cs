@@ -14,46 +14,11 @@ namespace CraftClicker.Tests
     [Collection("Game")]
     public class FightTests
     {
-        static bool staged;
-
-        /// <summary>
-        /// The scene's part that fights and items read, stood up in place of its prefabs (VillageInitializer cannot load
-        /// them here): one Building of each type not yet standing and a fight HUD with only the player's health bar, the trap bar and the
-        /// boss fog. Then the containers GameController initializes after the village, in its order, and no bonus items.
-        /// </summary>
+        /// <summary>The village stood up (Game.Village) and no bonus items.</summary>
         internal static SBonusItemDataContainer Stage()
         {
-            if (!staged)
-            {
-                staged = true;
-                var standing = UnityEngine.Object.FindObjectsOfType<Building>().Select(b => b.BuildingType).ToList();
-                foreach (BuildingTypes type in Enum.GetValues(typeof(BuildingTypes)))
-                {
-                    if (type == BuildingTypes.Default || standing.Contains(type)) continue;
-                    SBuildingsContainer.Instance.AddBuilding(Game.Root<Building>(b =>
-                    {
-                        b.BuildingType = type;
-                        b.gameObject.AddComponent<BuildingButton>();
-                    }));
-                }
-                BuildingUnlockController.Instance.Initialize();
-
-                var bar = new GameObject("healthbar_Player");
-                bar.SetActive(false);
-                UIHealthBar health = bar.AddComponent<UIHealthBar>();
-                health.ImageHealthbar = bar.AddComponent<Image>();
-                health.RectShieldbar = (RectTransform)bar.transform;
-                Game.Root<UIFightHUD>(hud =>
-                {
-                    hud.Player = health;
-                    hud.TextHealthBarPlayer = hud.TrapButtonCounter = bar.AddComponent<Text>();
-                    hud.TrapBar = new GameObject("panel_TrapBar");
-                    hud.BossFogImage = new GameObject("img_BossFog");
-                });
-            }
+            Game.Village();
             SBonusItemDataContainer items = SBonusItemDataContainer.Instance;
-            items.Initialize();
-            ClickerController.Instance.Initialize();
             foreach (BonusItemData item in items.ActiveItems.Concat(items.StackedItems).ToList())
             {
                 items.Remove(item);

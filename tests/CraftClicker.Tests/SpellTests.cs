@@ -12,56 +12,10 @@ namespace CraftClicker.Tests
     [Collection("Game")]
     public class SpellTests
     {
-        static bool scene;
-
-        /// <summary>
-        /// What GameController's init list and the village would have made: the item container (the player's values
-        /// read its active items) and the buildings. Stands in for the village's building prefabs and the fight
-        /// screen's health bar and details panel with plain scene objects.
-        /// </summary>
+        /// <summary>The village stood up (Game.Village) and the fight clicker's entities made.</summary>
         static void Scene()
         {
-            SBonusItemDataContainer.Instance.Initialize();
-            if (scene) return;
-            scene = true;
-            var standing = UnityEngine.Object.FindObjectsOfType<Building>().Select(b => b.BuildingType).ToList();
-            foreach (BuildingTypes type in Enum.GetValues(typeof(BuildingTypes)))
-            {
-                if (type == BuildingTypes.Default || standing.Contains(type)) continue;
-                SBuildingsContainer.Instance.AddBuilding(Game.Root<Building>(b =>
-                {
-                    b.BuildingType = type;
-                    b.gameObject.AddComponent<BuildingButton>();
-                }));
-            }
-            if (UIFightHUD.Instance == null)
-            {
-                var bar = new GameObject("healthbar_Player");
-                bar.SetActive(false);
-                UIHealthBar health = bar.AddComponent<UIHealthBar>();
-                health.RectShieldbar = (RectTransform)bar.transform;
-                health.ImageHealthbar = bar.AddComponent<Image>();
-                Game.Root<UIFightHUD>(hud =>
-                {
-                    hud.Player = health;
-                    hud.TextHealthBarPlayer = bar.AddComponent<Text>();
-                    hud.BossFogImage = new GameObject("img_BossFog");
-                    // trap and boss changes reach the HUD's trap button
-                    hud.TrapBar = new GameObject("panel_TrapBar");
-                    hud.TrapButtonCounter = hud.TrapBar.AddComponent<Text>();
-                    hud.TrapButton = hud.TrapBar.AddComponent<Button>();
-                    hud.TrapLock = new GameObject("img_TrapLock");
-                    hud.Counter = new GameObject("img_Counter");
-                });
-            }
-            Game.Root<FightDetails>(details =>
-            {
-                details.EnemyDamageText = details.gameObject.AddComponent<Text>();
-                details.PlayerDamageText = details.EnemyDamageText;
-                details.PlayerDamageClickText = details.EnemyDamageText;
-                details.FlashDamageText = details.EnemyDamageText;
-            });
-            ClickerController.Instance.Initialize();
+            Game.Village();
             ClickerController.Instance.FightClicker.InitializeEntities();
         }
 
