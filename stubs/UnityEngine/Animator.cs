@@ -1,9 +1,8 @@
 // Stand-in for UnityEngine.Animator and its controller types. The authored controllers are editor assets that are
-// not here, so an Animator acts as if its controller had every state and parameter the game names: it keeps the
-// parameters set on it (their type from the setter, defaults 0/false) and the state played; playing the current
+// not here, so an Animator acts as if its controller had every state and parameter the game names: it lists the
+// parameters set on it (their type from the setter, defaults 0/false) and keeps the state played; playing the current
 // state again goes on from where it is. A state has no clip here to give it a length, so its normalized time runs
-// over one second of scaled time times speed. Disabling it or Rebind returns it to its default state and parameter
-// defaults, as Unity does. Clips and their events are not played. It is a MonoBehaviour here (a Behaviour in
+// over one second of scaled time times speed. Disabling it or Rebind returns it to its default state, as Unity does. Clips and their events are not played. It is a MonoBehaviour here (a Behaviour in
 // Unity) so the frame loop advances it.
 using System.Collections.Generic;
 using System.Linq;
@@ -43,7 +42,6 @@ namespace UnityEngine
         const float StateLength = 1f;
 
         List<AnimatorControllerParameter> declared = new List<AnimatorControllerParameter>();
-        Dictionary<string, object> values = new Dictionary<string, object>();
         AnimatorStateInfo state;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -59,32 +57,24 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
 
-        public void SetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, true);
-        public void ResetTrigger(string name) => Set(name, AnimatorControllerParameterType.Trigger, false);
-        public void SetFloat(string name, float value) => Set(name, AnimatorControllerParameterType.Float, value);
-        public void SetInteger(string name, int value) => Set(name, AnimatorControllerParameterType.Int, value);
-        public void SetBool(string name, bool value) => Set(name, AnimatorControllerParameterType.Bool, value);
+        public void SetTrigger(string name) => Declare(name, AnimatorControllerParameterType.Trigger);
+        public void ResetTrigger(string name) => Declare(name, AnimatorControllerParameterType.Trigger);
+        public void SetFloat(string name, float value) => Declare(name, AnimatorControllerParameterType.Float);
+        public void SetInteger(string name, int value) => Declare(name, AnimatorControllerParameterType.Int);
+        public void SetBool(string name, bool value) => Declare(name, AnimatorControllerParameterType.Bool);
 
-        void Set(string name, AnimatorControllerParameterType type, object value)
+        // Nothing reads a parameter's value back (no clip plays), so only the parameter is kept.
+        void Declare(string name, AnimatorControllerParameterType type)
         {
             if (declared.All(p => p.name != name))
                 declared.Add(new AnimatorControllerParameter { name = name, type = type });
-            values[name] = value;
         }
 
-        /// <summary>Back to the default state, with every parameter at its default.</summary>
-        public void Rebind()
-        {
-            values.Clear();
-            state = default(AnimatorStateInfo);
-        }
+        /// <summary>Back to the default state.</summary>
+        public void Rebind() => state = default(AnimatorStateInfo);
 
-        // A copy (Instantiate) shares the controller's parameters but not the original's values.
-        void Awake()
-        {
-            declared = new List<AnimatorControllerParameter>(declared);
-            values = new Dictionary<string, object>();
-        }
+        // A copy (Instantiate) gets its own parameter list.
+        void Awake() => declared = new List<AnimatorControllerParameter>(declared);
 
         void OnDisable() => Rebind();
 

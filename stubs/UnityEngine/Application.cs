@@ -1,8 +1,7 @@
 // Stand-in for UnityEngine.Application: the running program. This host acts like the editor on
-// a desktop (the game then takes its mouse path). Members marked "not a Unity API" let the host
-// or a test read what the game asked for, or pretend another platform or language.
+// a desktop (the game then takes its mouse path). The setters marked "not a Unity API" let a test
+// pretend another platform or language.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
 
@@ -30,15 +29,13 @@ namespace UnityEngine
         /// <summary>The language of the current UI culture; the setter is not a Unity API.</summary>
         public static SystemLanguage systemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
 
-        /// <summary>Not a Unity API: set once the game has asked to quit; the host decides what to do.</summary>
-        public static bool QuitRequested { get; private set; }
+        /// <summary>The host decides when the program ends: nothing happens here.</summary>
+        public static void Quit()
+        {
+        }
 
-        /// <summary>Not a Unity API: every URL the game asked to open, in order; nothing is opened.</summary>
-        public static List<string> OpenedURLs { get; } = new List<string>();
-
-        public static void Quit() => QuitRequested = true;
-
-        public static void OpenURL(string url) => OpenedURLs.Add(url);
+        /// <summary>There is no browser here: the URL is only logged.</summary>
+        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
 
         // As in the engine, a listener that throws does not reach the code that logged.
         internal static void RaiseLogMessage(string condition, string stackTrace, LogType type)

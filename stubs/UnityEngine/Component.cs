@@ -38,7 +38,5 @@ namespace UnityEngine
                     b.EnabledChanged(value);
             }
         }
-
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 }

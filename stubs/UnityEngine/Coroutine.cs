@@ -33,7 +33,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         readonly MonoBehaviour owner;
-        readonly IEnumerator first;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         float resumeAt;
         int stepFrame;
@@ -45,11 +44,8 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            first = routine;
             stack.Push(routine);
         }
-
-        internal bool Started(IEnumerator routine) => ReferenceEquals(first, routine);
 
         internal void Stop()
         {

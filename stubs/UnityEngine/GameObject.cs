@@ -24,12 +24,6 @@ namespace UnityEngine
             Components.Add(rect);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-                AddComponent(type);
-        }
-
         public Transform transform => (Transform)Components[0];
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
@@ -111,24 +105,8 @@ namespace UnityEngine
             return default(T);
         }
 
-        /// <summary>The active object of that name, or null; a path "a/b" walks down from a root.</summary>
-        public static GameObject Find(string name)
-        {
-            string[] parts = name.Trim('/').Split('/');
-            foreach (GameObject go in Live.ToArray())
-            {
-                if (go.name != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
-                Transform t = go.transform;
-                bool match = true;
-                for (int i = parts.Length - 2; i >= 0 && match; i--)
-                {
-                    t = t.parent;
-                    match = t != null && t.name == parts[i];
-                }
-                if (match) return go;
-            }
-            return null;
-        }
+        /// <summary>The first active object of that name, or null.</summary>
+        public static GameObject Find(string name) => Live.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);

@@ -76,15 +76,11 @@ namespace UnityEngine
             Routines.Remove(routine);
         }
 
-        public void StopCoroutine(IEnumerator routine) => StopCoroutine(Routines.FirstOrDefault(r => r.Started(routine)));
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Routines.ToArray())
                 c.Stop();
             Routines.Clear();
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

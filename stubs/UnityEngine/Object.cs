@@ -35,16 +35,6 @@ namespace UnityEngine
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            Object clone = Instantiate(original);
-            GameObject go = clone as GameObject ?? (clone as Component)?.gameObject;
-            go?.transform.SetParent(parent, false);
-            return clone;
-        }
-
         public static Object Instantiate(Object original)
         {
             if (IsNull(original))

@@ -5,9 +5,7 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
@@ -16,7 +14,6 @@ namespace UnityEngine
         {
             frameCount++;
             unscaledDeltaTime = unscaled;
-            unscaledTime += unscaled;
             deltaTime = unscaled * timeScale;
             time += deltaTime;
         }

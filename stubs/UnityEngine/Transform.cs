@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Transform and RectTransform: the parent/child hierarchy with sibling order, and plain
 // positions (a world position is the parent's plus the local one; rotation is kept, not applied to children).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,7 +10,7 @@ namespace UnityEngine
         Self
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal List<Transform> Children = new List<Transform>();
@@ -19,7 +18,7 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Vector3 eulerAngles { get; set; }
+        Vector3 eulerAngles;
 
         internal void ResetHierarchy()
         {
@@ -62,15 +61,13 @@ namespace UnityEngine
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-        public void SetSiblingIndex(int index)
+        void SetSiblingIndex(int index)
         {
             if (parentTransform == null) return;
             List<Transform> siblings = parentTransform.Children;
             siblings.Remove(this);
             siblings.Insert(System.Math.Min(System.Math.Max(index, 0), siblings.Count), this);
         }
-
-        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.Children.IndexOf(this);
 
         public void Rotate(Vector3 eulers) => Rotate(eulers.x, eulers.y, eulers.z);
 
@@ -81,8 +78,6 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) => localPosition = localPosition + translation;
-
-        public IEnumerator GetEnumerator() => new List<Transform>(Children).GetEnumerator();
     }
 
     public sealed class RectTransform : Transform

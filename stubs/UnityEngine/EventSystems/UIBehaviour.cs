@@ -4,6 +4,6 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive() => isActiveAndEnabled;
+        public virtual bool IsActive() => enabled && gameObject.activeInHierarchy;
     }
 }
