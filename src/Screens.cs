@@ -17,5 +17,10 @@ public enum Screens
 	ClickerStone,
 	ClickerWood,
 	ClickerGems,
+	Wall,
+	ArchersAcademy,
+	MagesAcademy,
+	PremiumShop,
+	CrystalShop,
 	None
 }

@@ -1,23 +1,36 @@
 using UnityEngine;
 
 /// <summary>
-/// Request to rate the game, asked before an ad on the way back to the city. When to ask is not
-/// known, so it never asks: ShowRating returns false and the time since it was last shown counts
-/// from the start of the game.
+/// Request to rate the game, the scene's None screen: asked before an ad on the way back to the
+/// city, it is shown the first time and never again once shown, also after a restart.
 /// </summary>
-public class UIScreenRating : MonoBehaviour
+public class UIScreenRating : UIScreen
 {
 	public static UIScreenRating Instance;
 
-	public float TimeSinceLastShown { get { return Time.time; } }
+	private float lastShown;
 
-	private void Awake()
+	public float TimeSinceLastShown { get { return Time.time - lastShown; } }
+
+	protected override void Awake()
 	{
+		base.Awake();
 		Instance = this;
 	}
 
 	public bool ShowRating()
 	{
-		return false;
+		if (PlayerPrefs.GetString("RatingShown", "False") == "True")
+			return false;
+
+		PlayerPrefs.SetString("RatingShown", "True");
+		lastShown = Time.time;
+		IsActive = true;
+		TriggerOpen();
+		return true;
+	}
+
+	protected override void InitializeCustom()
+	{
 	}
 }

@@ -1,0 +1,66 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace CraftClicker.Tests
+{
+    [Collection("Game")]
+    public class ScreenTests
+    {
+        /// <summary>A screen of the scene with nothing of its own to set up.</summary>
+        class PlainScreen : UIScreen
+        {
+            protected override void InitializeCustom()
+            {
+            }
+        }
+
+        [Fact]
+        public void ATapOnABuildingOpensItsScreenAndTheRatingIsAskedOnce()
+        {
+            Game.Village();
+            // the scene's menu with its buttons, and one screen for each member, None the rating request
+            Game.Root<UIMenu>(m =>
+            {
+                m.FightButton = new GameObject("btn_Fight");
+                new GameObject("panel_Main").AddComponent<Animator>().transform.SetParent(m.transform);
+                foreach (string button in new[] { "btn_MenuClosed", "btn_MenuOpened", "btn_Shop", "btn_Help", "btn_Settings" })
+                    new GameObject(button).AddComponent<Button>().transform.SetParent(m.transform);
+            });
+            foreach (Screens member in Enum.GetValues(typeof(Screens)))
+            {
+                if (member == Screens.None)
+                    Game.Root<UIScreenRating>(s => { s.Identifier = member; s.HasStatusbar = false; });
+                else
+                    Game.Root<PlainScreen>(s => { s.Identifier = member; s.HasStatusbar = false; });
+            }
+            ScreenController.Instance.Initialize();
+            Assert.True(ScreenController.Instance.IsInitialized);
+
+            Building academy = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.ArchersAcademy);
+            academy.AttachedScreen = Screens.ArchersAcademy;
+            if (!academy.Unlock.HasBeenBought)
+            {
+                foreach (PriceInformation price in academy.Unlock.Prices)
+                    GameResources.Add(price.Price, price.Currency, false);
+                academy.Unlock.Buy();
+            }
+            academy.PerformClick();
+            Assert.Equal(Screens.ArchersAcademy, MenuController.Instance.CurrentScreen);
+            Assert.True(ScreenController.Instance.Get(Screens.ArchersAcademy).IsActive);
+
+            MenuController.Instance.CloseScreen(Screens.ArchersAcademy);
+            MenuController.Instance.OpenScreen(Screens.None);
+            Assert.True(UIScreenRating.Instance.IsActive);
+            Assert.True(UIScreenRating.Instance.gameObject.activeSelf);
+            Assert.Equal("True", PlayerPrefs.GetString("RatingShown"));
+
+            // back from the request (UIScreen.Exit), and on the way to the city again
+            MenuController.Instance.CloseScreen(Screens.None);
+            MenuController.Instance.OpenScreen(Screens.None);
+            Assert.False(UIScreenRating.Instance.IsActive);
+            Assert.Equal(Screens.None, MenuController.Instance.CurrentScreen);
+        }
+    }
+}
