@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Application: the running program. This host acts like the editor on
-// a desktop (the game then takes its mouse path). The setters marked "not a Unity API" let a test
-// pretend another platform or language.
+// a desktop (the game then takes its mouse path). The language setter, not a Unity API, lets a test
+// pretend another language.
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
@@ -14,8 +14,8 @@ namespace UnityEngine
         /// <summary>Raised for every Debug message.</summary>
         public static event LogCallback logMessageReceived;
 
-        /// <summary>The editor of this machine's system; the setter is not a Unity API.</summary>
-        public static RuntimePlatform platform { get; set; } =
+        /// <summary>The editor of this machine's system.</summary>
+        public static RuntimePlatform platform { get; } =
             RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsEditor :
             RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXEditor : RuntimePlatform.LinuxEditor;
 

@@ -11,7 +11,7 @@ namespace UnityEngine
             get
             {
                 Camera[] cameras = FindObjectsOfType<Camera>();
-                return cameras.FirstOrDefault(c => c.tag == "MainCamera") ?? cameras.FirstOrDefault();
+                return cameras.FirstOrDefault(c => c.gameObject.tag == "MainCamera") ?? cameras.FirstOrDefault();
             }
         }
 

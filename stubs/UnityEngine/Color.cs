@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Color: an RGBA colour with float channels from 0 to 1.
-using System;
-
 namespace UnityEngine
 {
     public struct Color
@@ -32,7 +30,5 @@ namespace UnityEngine
             t = Mathf.Clamp01(t);
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        public override string ToString() => FormattableString.Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
     }
 }

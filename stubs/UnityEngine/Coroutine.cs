@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine's coroutine types: Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame and
+// Stand-in for UnityEngine's coroutine types: Coroutine, WaitForSeconds, WaitForEndOfFrame and
 // CustomYieldInstruction. A coroutine runs at once up to its first yield, then is resumed by the frame loop
-// (stubs/UnityEngine/Engine.cs): null waits a frame, WaitForSeconds the scaled time, WaitForEndOfFrame the end of
+// (stubs/UnityEngine/Engine.cs): null waits a frame, WaitForSeconds the game time, WaitForEndOfFrame the end of
 // the frame, a CustomYieldInstruction (WWW) from the next frame on until it stops waiting, a nested IEnumerator or
 // Coroutine until it has finished.
 using System.Collections;
@@ -8,29 +8,22 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float Seconds;
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();

@@ -12,11 +12,11 @@ namespace UnityEngine
     public static class Engine
     {
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> pendingDestroy = new List<Object>();
 
         internal static void Register(MonoBehaviour b) => behaviours.Add(b);
         internal static void Unregister(MonoBehaviour b) => behaviours.Remove(b);
-        internal static void DestroyLater(Object obj, float delay) => pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        internal static void DestroyLater(Object obj) => pendingDestroy.Add(obj);
 
         /// <summary>Runs one frame of deltaTime unscaled seconds.</summary>
         public static void RunFrame(float deltaTime = 1f / 30f)
@@ -41,10 +41,10 @@ namespace UnityEngine
                 if (IsRunning(b)) CallMessage(b, "LateUpdate");
             ResumeCoroutines(true);
 
-            foreach (var entry in pendingDestroy.Where(e => e.Value <= Time.time).ToArray())
+            foreach (Object obj in pendingDestroy.ToArray())
             {
-                pendingDestroy.Remove(entry);
-                Object.DestroyImmediate(entry.Key);
+                pendingDestroy.Remove(obj);
+                Object.DestroyImmediate(obj);
             }
         }
 

@@ -108,10 +108,6 @@ namespace UnityEngine
         /// <summary>The first active object of that name, or null.</summary>
         public static GameObject Find(string name) => Live.FirstOrDefault(go => go.name == name && go.activeInHierarchy);
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
         /// <summary>Calls the method of that name on every MonoBehaviour of this object, as Unity does.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {

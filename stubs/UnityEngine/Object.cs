@@ -91,13 +91,11 @@ namespace UnityEngine
             }
         }
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-
-        /// <summary>Destroyed at the end of the current frame (or after t seconds), as in Unity.</summary>
-        public static void Destroy(Object obj, float t)
+        /// <summary>Destroyed at the end of the current frame, as in Unity.</summary>
+        public static void Destroy(Object obj)
         {
             if (IsNull(obj)) return;
-            Engine.DestroyLater(obj, t);
+            Engine.DestroyLater(obj);
         }
 
         public static void DestroyImmediate(Object obj)

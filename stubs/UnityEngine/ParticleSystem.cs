@@ -16,9 +16,7 @@ namespace UnityEngine
         {
             public Vector3 position { get; set; }
             public float rotation { get; set; }
-            public float startSize { get; set; }
-
-            public float GetCurrentSize(ParticleSystem system) => startSize;
+            public float GetCurrentSize(ParticleSystem system) => 0f;
         }
     }
 }

@@ -4,6 +4,5 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width { get; set; }
-        public int height { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        public static Resolution currentResolution { get; } = new Resolution { width = 1920, height = 1080 };
+        public static Resolution currentResolution { get; } = new Resolution { width = 1920 };
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Unknown;

@@ -5,8 +5,8 @@ namespace UnityEngine
 {
     public static class SystemInfo
     {
-        /// <summary>Desktop here; the setter is not a Unity API (tests may pretend a handheld).</summary>
-        public static DeviceType deviceType { get; set; } = DeviceType.Desktop;
+        /// <summary>Desktop here.</summary>
+        public static DeviceType deviceType { get; } = DeviceType.Desktop;
 
         public static string operatingSystem => RuntimeInformation.OSDescription;
     }

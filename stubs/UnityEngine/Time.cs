@@ -7,14 +7,13 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float unscaled)
         {
             frameCount++;
             unscaledDeltaTime = unscaled;
-            deltaTime = unscaled * timeScale;
+            deltaTime = unscaled;
             time += deltaTime;
         }
     }

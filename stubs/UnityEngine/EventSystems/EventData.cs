@@ -13,9 +13,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left,
-            Right,
-            Middle
+            Left
         }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)

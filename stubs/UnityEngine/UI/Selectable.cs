@@ -13,9 +13,7 @@ namespace UnityEngine.UI
         protected enum SelectionState
         {
             Normal,
-            Highlighted,
             Pressed,
-            Selected,
             Disabled
         }
 
@@ -97,11 +95,8 @@ namespace UnityEngine.UI
     {
         public enum Mode
         {
-            None = 0,
-            Horizontal = 1,
-            Vertical = 2,
-            Automatic = 3,
-            Explicit = 4
+            None,
+            Automatic
         }
 
         public Mode mode { get; set; }
