@@ -14,8 +14,9 @@ namespace UnityEngine
 
         public struct Particle
         {
-            public Vector3 position { get; set; }
-            public float rotation { get; set; }
+            public Vector3 position { get; }
+            public float rotation { get; }
+
             public float GetCurrentSize(ParticleSystem system) => 0f;
         }
     }
