@@ -37,6 +37,28 @@ namespace CraftClicker.Tests
         }
 
         [Fact]
+        public void FormulaReadsNegatedOperandsAndExponents()
+        {
+            IFormulaEvaluatorModule module = Filled();
+            Assert.Equal(13, module.Evaluate("base--3"), 6);
+            Assert.Equal(7, module.Evaluate("base---3"), 6);
+            Assert.Equal(9.99, module.Evaluate("base-1e-2"), 6);
+            Assert.Equal(1000.5, module.Evaluate("1E+3+0.5"), 6);
+        }
+
+        [Fact]
+        public void FormulaFollowsAnOverriddenConstantOrFunction()
+        {
+            IFormulaEvaluatorModule module = Filled();
+            Assert.Equal(22.5, module.Evaluate("Price(2)"), 6);
+            Assert.Equal(11.5, module.Evaluate("base+factor"), 6);
+            module.AddConstant("base", 20);
+            Assert.Equal(21.5, module.Evaluate("base+factor"), 6);
+            module.AddFunction("Price", "base*level", "level");
+            Assert.Equal(40, module.Evaluate("Price(2)"), 6);
+        }
+
+        [Fact]
         public void FormulaRejectsWrongArgumentCountAndUnknownNames()
         {
             IFormulaEvaluatorModule module = Filled();

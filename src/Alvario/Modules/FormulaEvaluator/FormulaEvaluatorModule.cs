@@ -43,8 +43,7 @@ namespace Alvario.Modules.FormulaEvaluator
         public double Evaluate(string expression)
         {
             double value;
-            // Results are cached by expression text, so later changes to constants or functions do
-            // not change the result of an expression that is already cached.
+            // Results are cached by expression text; adding a constant or function clears the cache.
             if (results.Contains(expression))
                 value = results.Get(expression);
             else
@@ -136,6 +135,7 @@ namespace Alvario.Modules.FormulaEvaluator
                 parser = new TreeParser();
 
             ParsedFunction pf = new ParsedFunction(name, functionBody, parameterNames);
+            results = new CalculationResults();
             // Registered before parsing the body, so the body can refer to the function by its own
             // name.
             parsed.Add(name, pf);
@@ -183,6 +183,7 @@ namespace Alvario.Modules.FormulaEvaluator
         public void AddConstant(string name, double value)
         {
             constants.Add(name, new Constant(name, value));
+            results = new CalculationResults();
         }
         /// <summary>
         /// Adds a set of constants from the given file lines.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Alvario.Modules.FormulaEvaluator.Items;
 using Alvario.Modules.FormulaEvaluator.Nodes;
 
@@ -92,11 +93,11 @@ namespace Alvario.Modules.FormulaEvaluator
             {
                 return CreateParameterNode(parent, input, parsed, compiled, constants, parameters);
             }
-            else if (input.Contains("+")) // add node
+            else if (SplitOperands(input, '+').Length > 1) // add node
             {
                 return CreateAddNode(parent, input, parsed, compiled, constants, parameters);
             }
-            else if (input.Contains("-")) // subtract node
+            else if (SplitOperands(input, '-').Length > 1) // subtract node
             {
                 return CreateSubtractNode(parent, input, parsed, compiled, constants, parameters);
             }
@@ -234,7 +235,7 @@ namespace Alvario.Modules.FormulaEvaluator
             OperatorNode node = new OperatorNode(Operators.Add) { Parent = parent }; //new add node
             // Brackets inside an argument are already tokens, so this split only sees top-level
             // plus signs.
-            string[] children = input.Split('+'); //create children by + split
+            string[] children = SplitOperands(input, '+'); //create children by + split
 
             //create children nodes by input formula part
             for (int i = 0; i < children.Length; i++)
@@ -290,7 +291,7 @@ namespace Alvario.Modules.FormulaEvaluator
             // Subtraction becomes Add with negated operands: "a-b-c" becomes a + (-b) + (-c), so
             // it reads left to right.
             OperatorNode node = new OperatorNode(Operators.Add) { Parent = parent }; //create add node first
-            string[] children = input.Split('-'); //split children by - in input
+            string[] children = SplitOperands(input, '-'); //split children by - in input
 
             children[0] = children[0].Trim(); //remove whitespaces
             List<Node> children_nodes = new List<Node>(); //create children node list
@@ -305,16 +306,21 @@ namespace Alvario.Modules.FormulaEvaluator
             }
 
             //run other children if not null and without whitespace in it
+            bool negated = false;
             for (int i = 1; i < children.Length; i++)
             {
                 children[i] = children[i].Trim();
-                // Empty pieces from "a--b" or a trailing minus are skipped, so "a--b" acts as a-b.
-                if (!string.IsNullOrEmpty(children[i]))
+                // An empty piece from "a--b" negates the next piece, so "a--b" acts as a+b; a
+                // trailing minus is skipped.
+                if (string.IsNullOrEmpty(children[i]))
+                    negated = !negated;
+                else
                 {
                     //parse the child
                     Node child = this.Parse(null, children[i], parsedFunctions, functions, constants, parameters);
-                    //create subtract node with the child as operator node's parent
-                    OperatorNode sub_node = new OperatorNode(Operators.Subtract, child) { Parent = node };
+                    //create subtract node with the child as operator node's parent; a negated piece is added as it is
+                    ValueNode sub_node = negated ? new ValueNode(string.Empty, child) { Parent = node } : new OperatorNode(Operators.Subtract, child) { Parent = node };
+                    negated = false;
                     //set the child's parent to the subtract node
                     child.Parent = sub_node;
                     //add tsubtract node to the children node list
@@ -430,6 +436,25 @@ namespace Alvario.Modules.FormulaEvaluator
             }
             else
                 throw new TreeParseException("Unclosed bracket! " + text);
+        }
+        /// <summary>
+        /// Split the text at the given operator, but not at the sign of a number's exponent as in "1e-5".
+        /// </summary>
+        /// <param name="text">the (sub-)formula to split.</param>
+        /// <param name="op">the operator char to split at.</param>
+        /// <returns></returns>
+        private static string[] SplitOperands(string text, char op)
+        {
+            List<string> parts = new List<string>();
+            foreach (string part in text.Split(op))
+            {
+                // A piece ending in a mantissa like "1e" or "2.5E" continues with its exponent.
+                if (parts.Count > 0 && Regex.IsMatch(parts[parts.Count - 1], @"(^|[^\w.])(\d+\.?\d*|\.\d+)[eE]$"))
+                    parts[parts.Count - 1] += op + part;
+                else
+                    parts.Add(part);
+            }
+            return parts.ToArray();
         }
         /// <summary>
         /// Return the index for the corrseponding close bracket of the given open bracket by going over the

@@ -23,18 +23,18 @@ namespace Alvario.Modules.FormulaEvaluator
         public IEnumerable<T> Values { get { return definitions.Values; } }
 
         /// <summary>
-        /// Add a definition to the ValueContainer. Throws an exception, if the definition name
+        /// Add a definition to the ValueContainer. Replaces the definition, if the definition name
         /// is already set.
         /// </summary>
         /// <param name="name">Unique definition name.</param>
         /// <param name="definition">Storage content</param>
         public void Add(string name, T definition)
         {
-            // Duplicate names throw rather than overwrite; a null name throws from Dictionary.
+            // A duplicate name overwrites the earlier definition; a null name throws from Dictionary.
             if (!Contains(name))
                 definitions.Add(name, definition);
             else
-                throw new ValueContainerException("Definition " + name + " is already in the container!");
+                definitions[name] = definition;
         }
         /// <summary>
         /// True if there is a definition with the given name indentifier.

@@ -36,7 +36,7 @@ namespace Alvario.Modules.PortalAds
 		}
 		/// <summary>
 		/// Builds three fallbacks per orientation per language, so 2 orientations give 12 entries
-		/// on Android or iOS; on Windows nothing is added and PickRandom has no candidates.
+		/// on Android or iOS; on Windows nothing is added and PickRandom finds no fallback.
 		/// </summary>
 		private static void InitializeFallbacks()
 		{
@@ -116,9 +116,12 @@ namespace Alvario.Modules.PortalAds
 				// Fallback ads ship with the build, so they work offline; matched on the requested
 				// language, not the one in the response.
 				PortalAdsFallbackResponse fallback = PickRandom();
-				Layout.SetURL(fallback.URL);
-				Layout.SetAd(fallback.Image);
-				Layout.SetRemoveAds(fallback.RemoveAds);
+				if (fallback != null)
+				{
+					Layout.SetURL(fallback.URL);
+					Layout.SetAd(fallback.Image);
+					Layout.SetRemoveAds(fallback.RemoveAds);
+				}
 				Layout.SetLoadingIndicatorEnabled(false);
 				Layout.EnableCloseTimer();
 			}
@@ -171,12 +174,14 @@ namespace Alvario.Modules.PortalAds
 		{
 			InitializeFallbacks();
 			Orientations orientation = PortalAdsUtility.GetOrientation();
-			// Fallbacks exist only for "de" and "en", so any other request language leaves results
-			// empty and indexing it throws.
+			// Fallbacks exist only for "de" and "en", so any other request language takes the
+			// English ones; with none for this platform there is no fallback.
 			var results = fallbacks.Where(f => f.Language == request.Language && f.Orientation == orientation).ToArray();
+			if (results.Length == 0)
+				results = fallbacks.Where(f => f.Language == "en" && f.Orientation == orientation).ToArray();
 			// Random.Range with ints excludes the upper bound, so 3 matches give an index of 0 to
 			// 2.
-			return results[Random.Range(0, results.Length)];
+			return results.Length > 0 ? results[Random.Range(0, results.Length)] : null;
 		}
 		private class PortalAdsControllerException : System.Exception
 		{

@@ -29,9 +29,8 @@ namespace Alvario.Modules.PortalAds
 				loading.Rotate(0, 0, -1.5f);
 			if (closeTimer > 0)
 			{
-				// Counts down by the fixed step each frame, so the real wait depends on frame rate
-				// rather than exactly five seconds.
-				closeTimer -= Time.fixedDeltaTime;
+				// Counts down by the frame time, so close unlocks after five seconds at any frame rate.
+				closeTimer -= Time.deltaTime;
 				if (closeTimer <= 0)
 				{
 					closeTimer = 0;
