@@ -88,7 +88,7 @@ public class SBonusItemDataContainer : IInitializable
 		if (IsActiveFull && IsStackFull) {
 			Temporary = item;
 		} else {
-			items.Add (item);
+			Add (item);
 			
 			if (!IsActiveFull) {
 				AddToActive (item);

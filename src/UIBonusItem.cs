@@ -60,7 +60,7 @@ public class UIBonusItem : MonoBehaviour, IPointerClickHandler, ISubmitHandler
 
     /// <summary>
     /// Events are unsubscribed from the old data before the new data subscribes, so a reused icon
-    /// never refreshes for data it no longer shows. Assigning null keeps the old reference, and
+    /// never refreshes for data it no longer shows. Assigning null clears the reference, and
     /// Refresh(null) then hides the icon.
     /// </summary>
     public BonusItemData Data
@@ -77,9 +77,9 @@ public class UIBonusItem : MonoBehaviour, IPointerClickHandler, ISubmitHandler
                     data.OnChanged -= Refresh;
                 }
 
+                data = value;
                 if (value != null)
                 {
-                    data = value;
                     data.OnChanged += Refresh;
                     data.OnDelete += Refresh;
                     data.OnMerge += Refresh;

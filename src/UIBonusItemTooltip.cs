@@ -52,6 +52,7 @@ public class UIBonusItemTooltip : MonoBehaviour
         for (int i = 0; i < languageModifierTexts.Length; i++)
         {
             textModifierTexts[i].color = Colors.SufficientResources;
+            textModifierValues[i].color = Colors.SufficientResources;
 
             if (obscureModifiers)
             {

@@ -85,6 +85,7 @@ public class UIPopupStackItem : UIPopup
         SBonusItemDataContainer.Instance.UpgradeStack();
         // Stacks the temporary item before OnTrash throws it away, so the upgrade path reuses the
         // discard and close steps.
+        SBonusItemDataContainer.Instance.Add(SBonusItemDataContainer.Instance.Temporary);
         SBonusItemDataContainer.Instance.AddToStacked(SBonusItemDataContainer.Instance.Temporary);
         OnTrash();
     }

@@ -161,9 +161,9 @@ public class UIScreenItems : UIScreen {
         {
             if (container.childCount > maximum)
             {
-                // DestroyImmediate removes each child at once, which shifts the later children
-                // down while childCount drops as i rises.
-                for (int i = maximum; i < container.childCount; i++)
+                // DestroyImmediate removes each child at once, so the surplus is destroyed from the
+                // last child down.
+                for (int i = container.childCount - 1; i >= maximum; i--)
                 {
                     DestroyImmediate(container.GetChild(i).gameObject);
                 }
@@ -334,6 +334,7 @@ public class UIScreenItems : UIScreen {
 	public void CheckMergeArea(Transform t)
 	{
 		MergeResult.ItemInSlot = null;
+		RefreshSlots();
         if(this.MergeLeft.ItemInSlot != null && this.MergeRight.ItemInSlot != null && this.CheckMergeCompatibility(this.MergeLeft.ItemInSlot.Data, this.MergeRight.ItemInSlot.Data))
 		{
 			Debug.Log(modifierChoosingMethod);
@@ -357,7 +358,6 @@ public class UIScreenItems : UIScreen {
 
 		UpdateMergeButton();
 		RecalculateDimensions(false);
-		RefreshSlots();
 	}
 
 	private void UpdateMergeButton()

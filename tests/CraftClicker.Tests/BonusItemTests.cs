@@ -102,6 +102,55 @@ namespace CraftClicker.Tests
         }
 
         [Fact]
+        public void DamageTypeChanceWithoutAModeCountsEachModifierOnce()
+        {
+            FightTests.Stage();
+            var calculator = new BonusCalculator(new List<BonusItemData> { new BonusItemData(0, "fireRelic;7;reflectChance;critBonus;critBonus") });
+            Assert.Equal(calculator.GetProbability("reflectChance"), calculator.GetPropabilityForDamageTypes("reflectChance", ""));
+        }
+
+        [Fact]
+        public void ItemIconAndTooltipShowOnlyTheItemNowGiven()
+        {
+            FightTests.Stage();
+            Func<string, Text> text = name => new GameObject(name).AddComponent<Text>();
+            Func<Language> language = () => text("txt_Language").gameObject.AddComponent<Language>();
+            // an item icon as the Items screen's prefab holds it
+            var go = new GameObject("panel_BonusItem");
+            go.AddComponent<DragAndDrop>();
+            UIBonusItem icon = go.AddComponent<UIBonusItem>();
+            icon.Icon = new GameObject("img_Icon").AddComponent<Image>();
+            icon.Level = text("txt_Level");
+            icon.FrameActive = new GameObject("img_FrameActive");
+            icon.FrameInactive = new GameObject("img_FrameInactive");
+            var low = new BonusItemData(0, "fireCrown;1;critBonus;critBonus;critBonus");
+            icon.Data = low;
+            icon.Data = null;
+            Assert.Null(icon.Data);
+            Assert.False(go.activeSelf);
+
+            // the tooltip: a locked modifier's value is greyed, an unlocked one is not
+            UIBonusItemTooltip tooltip = Game.Root<UIBonusItemTooltip>(t =>
+            {
+                t.icon = icon.Icon;
+                t.languageName = language();
+                t.languageLevel = language();
+                t.textLevel = t.languageLevel.GetComponent<Text>();
+                t.languageDescription = language();
+                t.languageModifierTexts = new[] { language(), language(), language() };
+                t.textModifierTexts = t.languageModifierTexts.Select(l => l.GetComponent<Text>()).ToArray();
+                t.textModifierValues = new[] { text("txt_Value"), text("txt_Value"), text("txt_Value") };
+                t.languageModifierLockedTexts = new[] { language(), language() };
+            });
+            icon.Data = low;
+            tooltip.Setup(icon, false);
+            Assert.NotEqual(tooltip.textModifierValues[0].color, tooltip.textModifierValues[2].color);
+            icon.Data = new BonusItemData(0, "fireCrown;7;critBonus;critBonus;critBonus");
+            tooltip.Setup(icon, false);
+            Assert.Equal(tooltip.textModifierValues[0].color, tooltip.textModifierValues[2].color);
+        }
+
+        [Fact]
         public void MergeLiftsAModifierToTheNextRankUpToFive()
         {
             FightTests.Stage();

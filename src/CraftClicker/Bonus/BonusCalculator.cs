@@ -139,11 +139,15 @@ namespace CraftClicker.Bonus
 		{
 			List<string> names = new List<string>();
 			names.Add(name);
-			names.Add(name + mode);
+			if (!string.IsNullOrEmpty(mode)) {
+				names.Add(name + mode);
+			}
 			foreach (DamageTypes type in Enum.GetValues(typeof(DamageTypes)))
 			{
 				names.Add(name + type);
-				names.Add(name + mode + type);
+				if (!string.IsNullOrEmpty(mode)) {
+					names.Add(name + mode + type);
+				}
 			}
 			return (int) Calculate(names.ToArray());
 		}

@@ -151,7 +151,7 @@ namespace CraftClicker.Bonus
 			if (Random.Range (0, 100) < upgradeProbability) {
 				int rank = (int)modifiers [index].Rank;
 				int start = (int)(Math.Floor (rank / 16f) * 16);
-				rank = (((rank - start * 16) * 2) % (32)) + start;
+				rank = (((rank - start) * 2) % (32)) + start;
 			
 				modifiers [index] = SModifierContainer.Instance.PickRandomFromPool (Type, rank);
 			}
