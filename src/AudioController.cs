@@ -252,8 +252,11 @@ public class AudioController : MonoBehaviour
 		
 		if (source != null)
 		{
-			// StopMusic runs first so the previous track fades out; replaying the current id also
-			// fades it and then fades it back in.
+			// A source still fading out from an earlier change leaves the fade list and fades back
+			// in from its volume.
+			fadingMusicSources.Remove(source);
+			// StopMusic runs before the switch so the previous track fades out; replaying the
+			// current id also fades it and then fades it back in.
 			StopMusic();
 			currentMusicSource = source;
 		}

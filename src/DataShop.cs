@@ -174,8 +174,8 @@ public class DataShop : Data {
 
     private static double GetBalancingUpgradeValue(string function, int level, int maxLevel = -1) {
         if (maxLevel != -1 && level > maxLevel) {
-            // The value is clamped to one below the cap for levels above it.
-            level = maxLevel - 1;
+            // The value is clamped to the cap for levels above it.
+            level = maxLevel;
         }
 
         return Evaluator.Evaluate(function + "(" + level + ")");

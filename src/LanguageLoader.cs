@@ -28,7 +28,7 @@ public class LanguageLoader {
             TextAsset file = Resources.Load<TextAsset>(fileName);
             if (file != null) {
                 try {
-                    String[] lines = file.text.Split('\n');
+                    String[] lines = file.text.Replace("\r", string.Empty).Split('\n');
 
                     // Get translation at Index depending on the system language
                     // If system language is German get column 1, otherwise column 2
@@ -74,8 +74,8 @@ public class LanguageLoader {
 
     public string GetTranslation(string id) {
         if (loaded) {
-            // Splitting on '\n' leaves a trailing '\r' on keys from CRLF files, so it is stripped
-            // here as well.
+            // The table's lines lose their '\r' when loaded; an id taken from CRLF text may still
+            // end in one, so it is stripped here as well.
             id = id.Replace("\r", string.Empty); // Fix for windows/linux.
 
             string translation = string.Empty;

@@ -69,6 +69,8 @@ public class TouchControl : InputControl
                 // release.
                 case TouchPhase.Canceled:
                     PlayerInputEvent.PerformRelease(touch.position);
+                    // A finger that began in the multi-touch path ends its entry here as well.
+                    pressedTimes.Remove(touch.fingerId);
                     // Did user click enough time at the (therefore not translated) same position?
                     if (Mathf.Abs(singlePressTime - Time.time) < ClickThreshold)
                     {
