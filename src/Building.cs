@@ -360,10 +360,8 @@ public class Building : MonoBehaviour
 			btn.onTick.AddListener(OnLongClickButtonTick);
 			btn.onPress.AddListener(OnPress);
 			btn.onRelease.AddListener(OnRelease);
-			// checker.InvokeUpgrade is added before the feedback listener, so checker.IsAvailable
-			// is read after the purchase. That read still reflects the pre-purchase check unless a
-			// currency change has rechecked it.
-			btn.onLongClick.AddListener(checker.InvokeUpgrade);
+			// The feedback listener is added before checker.InvokeUpgrade, so checker.IsAvailable
+			// is read before the purchase, whose currency change rechecks it.
 			btn.onLongClick.AddListener(() =>
 			{
 				if(checker.IsAvailable)
@@ -378,6 +376,15 @@ public class Building : MonoBehaviour
 					btn.OnPointerUp(null);
 				}
 			});
+			btn.onLongClick.AddListener(checker.InvokeUpgrade);
+		}
+	}
+
+	protected virtual void OnDestroy()
+	{
+		if(checker != null)
+		{
+			GameResources.OnValueChanged -= checker.InvokeCheck;
 		}
 	}
 

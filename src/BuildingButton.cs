@@ -67,12 +67,14 @@ public class BuildingButton : Selectable, IPointerClickHandler, IEventSystemHand
             return;
         }
 
-        if (IsInteractable())
+        if (!IsInteractable())
         {
-            if (navigation.mode != Navigation.Mode.None)
-            {
-                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-            }
+            return;
+        }
+
+        if (navigation.mode != Navigation.Mode.None)
+        {
+            EventSystem.current.SetSelectedGameObject(gameObject, eventData);
         }
 
         // Arms the first long press one second out; after it fires, Update rearms at the shorter

@@ -18,6 +18,12 @@ public class BuildingConstructed : Building
 		CheckStatus();
 	}
 
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		GameResources.OnValueChanged -= CurrencyChanged;
+	}
+
 	private void CurrencyChanged(double amount, GameCurrencies currency)
 	{
 		CheckStatus();

@@ -53,8 +53,8 @@ public static class Easings
 			return -1f * Mathf.Pow(2f, 10f * (relativeTime - 1f)) * Mathf.Sin((relativeTime - 1f - period / 4f) * Mathf.PI * 2f / period);
 
 		case EasingTypes.Bounce:
-			// Bounce in is bounce out mirrored: 1 minus the bounce value at the same time.
-			return 1 - GetBounceAmount(relativeTime);
+			// Bounce in is bounce out mirrored: 1 minus the bounce value at the mirrored time.
+			return 1 - GetBounceAmount(1 - relativeTime);
 		}
 
 		// Easing types that are not handled give 0.
@@ -81,8 +81,7 @@ public static class Easings
 			return Mathf.Sin(relativeTime * Mathf.PI / 2);
 
 		case EasingTypes.Quadratic:
-			// Quadratic out uses the same curve as quadratic in.
-			return Mathf.Pow(relativeTime, 2f);
+			return -1f * relativeTime * (relativeTime - 2f);
 
 		case EasingTypes.Cubic:
 			return Mathf.Pow(relativeTime - 1f, 3) + 1f;
@@ -94,7 +93,7 @@ public static class Easings
 			return (Mathf.Pow(relativeTime - 1f, 5) + 1);
 
 		case EasingTypes.Exponential:
-			return -Mathf.Pow(2f, -10f * (relativeTime - 1f)) + 1f;
+			return -Mathf.Pow(2f, -10f * relativeTime) + 1f;
 
 		case EasingTypes.Circular:
 			return Mathf.Sqrt(1f - Mathf.Pow(relativeTime - 1f, 2f));
@@ -138,7 +137,7 @@ public static class Easings
 			relativeTime *= 2;
 			if (relativeTime < 1f)
 				return 0.5f * Mathf.Pow(relativeTime, 2);
-			return -0.5f * ((relativeTime - 1f) * (relativeTime - 2f) - 1f);
+			return -0.5f * ((relativeTime - 1f) * (relativeTime - 3f) - 1f);
 
 		case EasingTypes.Cubic:
 			relativeTime *= 2;
@@ -162,7 +161,7 @@ public static class Easings
 			relativeTime *= 2;
 			if (relativeTime < 1f)
 				return 0.5f * Mathf.Pow(2f, 10f * (relativeTime - 1f));
-			return 0.5f * (-1f * Mathf.Pow(2f, 10f * (relativeTime - 1f)) + 2f);
+			return 0.5f * (-1f * Mathf.Pow(2f, -10f * (relativeTime - 1f)) + 2f);
 
 		case EasingTypes.Circular:
 			relativeTime *= 2;
@@ -181,7 +180,7 @@ public static class Easings
 			// Elastic in-out shifts time to -1..1, so the split between halves is at 0.
 			relativeTime--;
 			if (relativeTime < 0)
-				return -0.5f * Mathf.Pow(2f, 10f * relativeTime) * Mathf.Sin((relativeTime - period / 2f) * Mathf.PI * 2 / period);
+				return -0.5f * Mathf.Pow(2f, 10f * relativeTime) * Mathf.Sin((relativeTime - period / 4f) * Mathf.PI * 2 / period);
 			return Mathf.Pow(2f, -10f * relativeTime) * Mathf.Sin((relativeTime - period / 4f) * Mathf.PI * 2 / period) * 0.5f + 1f;
 
 		case EasingTypes.Bounce:

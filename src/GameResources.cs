@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -135,7 +136,10 @@ public class GameResources
         set
         {
             // Unlike the other setters, this one stores negative values unclamped and saves
-            // immediately.
+            // immediately; it loads first, so Save's getters do not overwrite the new value.
+            if (!loaded)
+                Load();
+
             _crystalsUncomitted = value;
             Save();
             if (OnValueChanged != null)
@@ -325,17 +329,17 @@ public class GameResources
     {
         if (!loaded)
         {
-            // double.Parse uses the current culture, and so does ToString in Save, so values
-            // round-trip only while the culture stays the same.
-            _gold = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Gold, "0"));
-            _gem = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Gems, "0"));
-            _wood = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Wood, "0"));
-            _stone = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Stone, "0"));
-            _crystal = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Crystal, "0"));
-            _crystalPermanent = double.Parse(PlayerPrefs.GetString("CurrencyPermanent_" + GameCurrencies.Crystal, "0"));
-            _crystalsUncomitted = double.Parse(PlayerPrefs.GetString("CurrencyUncomitted_" + GameCurrencies.Crystal, "0"));
-            _crystalsLifetimeEarned = double.Parse(PlayerPrefs.GetString("CurrencyLifetimeEarned_" + GameCurrencies.Crystal, "0"));
-            _premium = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Premium, "0"));
+            // Parsed in invariant culture, as Save writes them, so a change of the device's
+            // culture does not misread them.
+            _gold = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Gold, "0"), CultureInfo.InvariantCulture);
+            _gem = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Gems, "0"), CultureInfo.InvariantCulture);
+            _wood = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Wood, "0"), CultureInfo.InvariantCulture);
+            _stone = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Stone, "0"), CultureInfo.InvariantCulture);
+            _crystal = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Crystal, "0"), CultureInfo.InvariantCulture);
+            _crystalPermanent = double.Parse(PlayerPrefs.GetString("CurrencyPermanent_" + GameCurrencies.Crystal, "0"), CultureInfo.InvariantCulture);
+            _crystalsUncomitted = double.Parse(PlayerPrefs.GetString("CurrencyUncomitted_" + GameCurrencies.Crystal, "0"), CultureInfo.InvariantCulture);
+            _crystalsLifetimeEarned = double.Parse(PlayerPrefs.GetString("CurrencyLifetimeEarned_" + GameCurrencies.Crystal, "0"), CultureInfo.InvariantCulture);
+            _premium = double.Parse(PlayerPrefs.GetString("Currency_" + GameCurrencies.Premium, "0"), CultureInfo.InvariantCulture);
 
             // Set after all fields are read, so the crystal setter's permanent tracking does not
             // apply during loading.
@@ -346,15 +350,15 @@ public class GameResources
     public static void Save()
     {
         // Saving reads every value through its getter, which triggers Load first if needed.
-        PlayerPrefs.SetString("Currency_" + GameCurrencies.Gold, Gold.ToString());
-        PlayerPrefs.SetString("Currency_" + GameCurrencies.Gems, Gem.ToString());
-        PlayerPrefs.SetString("Currency_" + GameCurrencies.Wood, Wood.ToString());
-        PlayerPrefs.SetString("Currency_" + GameCurrencies.Stone, Stone.ToString());
-        PlayerPrefs.SetString("Currency_" + GameCurrencies.Crystal, CrystalsCommitted.ToString());
-        PlayerPrefs.SetString("CurrencyPermanent_" + GameCurrencies.Crystal, CrystalPermanent.ToString());
-        PlayerPrefs.SetString("CurrencyUncomitted_" + GameCurrencies.Crystal, CrystalsUncommitted.ToString());
-        PlayerPrefs.SetString("CurrencyLifetimeEarned_" + GameCurrencies.Crystal, CrystalsLifetimeEarned.ToString());
-        PlayerPrefs.SetString("Currency_" + GameCurrencies.Premium, Premium.ToString());
+        PlayerPrefs.SetString("Currency_" + GameCurrencies.Gold, Gold.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("Currency_" + GameCurrencies.Gems, Gem.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("Currency_" + GameCurrencies.Wood, Wood.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("Currency_" + GameCurrencies.Stone, Stone.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("Currency_" + GameCurrencies.Crystal, CrystalsCommitted.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("CurrencyPermanent_" + GameCurrencies.Crystal, CrystalPermanent.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("CurrencyUncomitted_" + GameCurrencies.Crystal, CrystalsUncommitted.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("CurrencyLifetimeEarned_" + GameCurrencies.Crystal, CrystalsLifetimeEarned.ToString(CultureInfo.InvariantCulture));
+        PlayerPrefs.SetString("Currency_" + GameCurrencies.Premium, Premium.ToString(CultureInfo.InvariantCulture));
 
         PlayerPrefs.Save();
     }

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Long press driven by coroutines on unscaled time, so slow motion does not delay it.
 /// </summary>
-public class LongClickButton : Selectable, IPointerClickHandler
+public class LongClickButton : Selectable, IPointerClickHandler, ISubmitHandler
 {
     private float currentMaximumTime;
     private Coroutine longClickCoroutine;

@@ -78,5 +78,6 @@ public class NotificationController : IInitializable
     public void ClearNotificationEntries()
     {
         entries.Clear();
+        IsInitialized = false;
     }
 }

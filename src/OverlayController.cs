@@ -74,5 +74,6 @@ public class OverlayController : IInitializable
     public void ClearOverlayEntries()
     {
         entries.Clear();
+        IsInitialized = false;
     }
 }

@@ -75,5 +75,6 @@ public class PopupController : IInitializable
     public void ClearPopupEntries()
     {
         entries.Clear();
+        IsInitialized = false;
     }
 }

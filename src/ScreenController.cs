@@ -77,5 +77,6 @@ public class ScreenController : IInitializable
     public void ClearScreenEntries()
     {
         entries.Clear();
+        IsInitialized = false;
     }
 }

@@ -148,7 +148,7 @@ public static class Values
     {
         var d = GetData(upgrade, producedCurrency);
 
-        return Upgrade(mediator, d, upgrade);
+        return Upgrade(mediator, d, upgrade, producedCurrency);
     }
 
     public static double Upgrade(ValueMediator mediator, Data d, UpgradeTypes upgradeType)

@@ -49,6 +49,33 @@ namespace CraftClicker.Tests
         }
 
         [Fact]
+        public void CurrenciesComeBackInAnotherCultureAndUncommittedCrystalsSetOnAFreshStartStay()
+        {
+            FieldInfo loaded = typeof(GameResources).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static);
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                // saved where the decimal separator is a comma, read back where it is a point
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                GameResources.Set(2.5, GameCurrencies.Gold);
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                loaded.SetValue(null, false);
+                Assert.Equal(2.5, GameResources.Gold);
+
+                // set before any getter has loaded the saved values
+                double uncommitted = GameResources.CrystalsUncommitted;
+                loaded.SetValue(null, false);
+                GameResources.CrystalsUncommitted = uncommitted + 3;
+                Assert.Equal(uncommitted + 3, GameResources.CrystalsUncommitted);
+                GameResources.CrystalsUncommitted = uncommitted;
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void SpendingBeyondTheBalanceThrowsAndSpentCrystalsStayInThePermanentTotal()
         {
             GameResources.Set(10, GameCurrencies.Wood);
@@ -174,6 +201,29 @@ namespace CraftClicker.Tests
         }
 
         [Fact]
+        public void DestroyedBuildingsStopListeningToCurrencies()
+        {
+            Game.Village();
+            int listeners = GameResources.OnValueChanged.GetInvocationList().Length;
+            Building mine = Game.Root<Building>(b =>
+            {
+                b.BuildingType = BuildingTypes.GemMine;
+                b.gameObject.AddComponent<BuildingButton>();
+            });
+            BuildingConstructed pit = Game.Root<BuildingConstructed>(b =>
+            {
+                b.BuildingType = BuildingTypes.StonePit;
+                b.gameObject.AddComponent<BuildingButton>();
+                b.ConstructionSite = new GameObject("ConstructionSite");
+                b.Building = new GameObject("Building");
+            });
+            UnityEngine.Object.Destroy(mine.gameObject);
+            UnityEngine.Object.Destroy(pit.gameObject);
+            Engine.RunFrame();
+            Assert.Equal(listeners, GameResources.OnValueChanged.GetInvocationList().Length);
+        }
+
+        [Fact]
         public void ClickerFillbarAndRewardShareOneLevel()
         {
             Game.Village();
@@ -275,6 +325,7 @@ namespace CraftClicker.Tests
             double bonus = 1 + F.Evaluate("GetCrystalBonus(5)");
             Assert.Equal(bonus, DataCrystal.Instance.AbsoluteBonus, 5);
             Assert.Equal(gold0 * bonus, Values.Upgrade(ValueMediators.Player, gold, UpgradeTypes.ClickerPPC, GameCurrencies.Gold), 5);
+            Assert.Equal(gold0 * bonus, Values.Upgrade(ValueMediators.Player, UpgradeTypes.ClickerPPC, GameCurrencies.Gold), 5);
             Assert.Equal(stone0, Values.Upgrade(ValueMediators.Player, stone, UpgradeTypes.ClickerPPC, GameCurrencies.Stone));
             // the gold clicker takes the new bonus when crystals change
             Assert.Equal(gold0 * bonus, ClickerController.Instance.GetResourceClicker(GameCurrencies.Gold).PointsPerClick, 5);

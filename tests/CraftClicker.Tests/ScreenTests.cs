@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -61,6 +62,51 @@ namespace CraftClicker.Tests
             MenuController.Instance.OpenScreen(Screens.None);
             Assert.False(UIScreenRating.Instance.IsActive);
             Assert.Equal(Screens.None, MenuController.Instance.CurrentScreen);
+        }
+
+        [Fact]
+        public void NotificationsAddedAgainAfterClearingAreInitialized()
+        {
+            NotificationController notifications = NotificationController.Instance;
+            UINotification last = null;
+            for (int round = 0; round < 2; round++)
+            {
+                notifications.ClearNotificationEntries();
+                foreach (Notifications member in Enum.GetValues(typeof(Notifications)))
+                    last = Game.Root<UINotification>(n => { n.Identifier = member; new GameObject("panel").transform.SetParent(n.transform); });
+                notifications.Initialize();
+                Assert.True(last.IsInitialized);
+            }
+            notifications.ClearNotificationEntries();
+        }
+
+        [Fact]
+        public void ADisabledBuildingButtonIgnoresPressAndHold()
+        {
+            BuildingButton button = Game.Root<BuildingButton>(b => b.interactable = false);
+            int fired = 0;
+            button.onPress.AddListener(() => fired++);
+            button.onLongClick.AddListener(() => fired++);
+            button.OnPointerDown(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+            Engine.RunFrames(60);
+            Assert.Equal(0, fired);
+            UnityEngine.Object.Destroy(button.gameObject);
+        }
+
+        [Fact]
+        public void EasingCurvesRunFromZeroToOneWithoutJumps()
+        {
+            foreach (EasingTypes type in new[] { EasingTypes.Quadratic, EasingTypes.Exponential, EasingTypes.Elastic, EasingTypes.Bounce })
+            {
+                foreach (Func<float, EasingTypes, float, float, float> ease in new Func<float, EasingTypes, float, float, float>[] { Easings.EaseIn, Easings.EaseOut, Easings.EaseInOut })
+                {
+                    Assert.InRange(ease(0.001f, type, 1.70158f, 0.3f), -0.01f, 0.01f);
+                    Assert.InRange(ease(0.999f, type, 1.70158f, 0.3f), 0.99f, 1.01f);
+                    Assert.InRange(ease(0.5001f, type, 1.70158f, 0.3f) - ease(0.4999f, type, 1.70158f, 0.3f), -0.01f, 0.01f);
+                }
+            }
+            // quadratic out decelerates: three quarters of the way at half the time
+            Assert.Equal(0.75f, Easings.EaseOut(0.5f, EasingTypes.Quadratic), 5);
         }
     }
 }
