@@ -335,12 +335,13 @@ damageHealthAttacker = {7}
         else
         {
             damageShieldDefender = Math.Min(defender.Shield.Absorption * damage, defender.Shield.Calculation);
-            // Shield and health leech on damage depend on what the defender actually loses.
+            // Shield and health leech on damage depend on what the defender actually loses, at most
+            // the shield or health it has.
             healShieldAttacker += damageShieldDefender * attacker.Shield.LeechDamageBonus;
 
             damageHealthDefender += damage - damageShieldDefender;
 
-            healHealthAttacker += damageHealthDefender * attacker.Health.LeechDamageBonus;
+            healHealthAttacker += Math.Min(damageHealthDefender, defender.Health.Calculation) * attacker.Health.LeechDamageBonus;
         }
         healShieldAttacker *= darkRitualHealthBonus;
 

@@ -49,27 +49,38 @@ public class FightClicker : Clicker
             return;
 
         // Any exception during subscription leaves IsInitialized false, so a later Initialize call
-        // retries it; handlers added before the exception stay subscribed.
+        // retries it; each handler is taken off before it is added, so the retry adds it once.
         try
         {
+            FightController.Instance.OnInitialize -= InitializeEntities;
             FightController.Instance.OnInitialize += InitializeEntities;
+            FightController.Instance.OnInitialize -= InitializeData;
             FightController.Instance.OnInitialize += InitializeData;
 
+            FightController.Instance.OnTick -= PerformTick;
             FightController.Instance.OnTick += PerformTick;
 
+            FightController.Instance.OnEndBegan -= DisableDrive;
             FightController.Instance.OnEndBegan += DisableDrive;
+            FightController.Instance.OnAbort -= DisableDrive;
             FightController.Instance.OnAbort += DisableDrive;
 
+            FightController.Instance.OnStartEnd -= EnableDrive;
             FightController.Instance.OnStartEnd += EnableDrive;
+            FightController.Instance.OnStartBegan -= UpdateBonusValues;
             FightController.Instance.OnStartBegan += UpdateBonusValues;
 
+            SpellController.Instance.GetSpell(Spells.Meteor).OnPerformAction -= OnSpellAction;
             SpellController.Instance.GetSpell(Spells.Meteor).OnPerformAction += OnSpellAction;
 
+            SpellController.Instance.GetSpell(Spells.Flash).OnActiveStart -= OnSpellActivate;
             SpellController.Instance.GetSpell(Spells.Flash).OnActiveStart += OnSpellActivate;
             // Flash fires OnSpellAction both when it starts and when it ends; those cases do
             // nothing for Flash.
+            SpellController.Instance.GetSpell(Spells.Flash).OnActiveStart -= OnSpellAction;
             SpellController.Instance.GetSpell(Spells.Flash).OnActiveStart += OnSpellAction;
 
+            SpellController.Instance.GetSpell(Spells.Flash).OnActiveEnd -= OnSpellAction;
             SpellController.Instance.GetSpell(Spells.Flash).OnActiveEnd += OnSpellAction;
 
             ClickEffectPrefab = Resources.Load<GameObject>("Prefabs/Fight/FightClickEffect");

@@ -421,6 +421,8 @@ public class FightController: IInitializable
 		// Start level comes from the crystal shop upgrade, at least 1.
 		LevelStart = Mathf.Max(1, (int) Values.Upgrade(ValueMediators.Player, Data.UpgradeTypes.CrystalShopStartAtLaterLevel, GameCurrencies.Default));
 		bossLevel = -1;
+		bossDataHasBeenSetup = false;
+		PlayerPrefs.SetInt("BossLevel", bossLevel);
 	}
 	
 	#endregion Handling

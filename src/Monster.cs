@@ -79,11 +79,13 @@ public class Monster : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Enable and disable are not paired here: OnDestroy removes these handlers, but re-enabling
-	/// adds them again.
+	/// Enable and disable are not paired here: OnDestroy removes these handlers, so re-enabling
+	/// takes them off before adding them again.
 	/// </summary>
 	private void OnEnable() {
+		GameController.Instance.OnBulletTimeStart		-= SetAnimatorSpeed;
 		GameController.Instance.OnBulletTimeStart		+= SetAnimatorSpeed;
+		GameController.Instance.OnBulletTimeEnd			-= SetAnimatorSpeed;
 		GameController.Instance.OnBulletTimeEnd			+= SetAnimatorSpeed;
 		ResetTriggers();
 		Alive 											= true;

@@ -72,17 +72,25 @@ public class MonsterController : IInitializable {
 
 	public void Initialize() {
 		if(!initialized) {
+			// Boss lookup failing leaves initialized false and a retry subscribes again, so each
+			// handler is taken off before it is added.
+			FightController.Instance.OnEndBegan		-= DisableCatch;
 			FightController.Instance.OnEndBegan		+= DisableCatch;
+			FightController.Instance.OnAbort		-= DisableCatch;
 			FightController.Instance.OnAbort		+= DisableCatch;
+			FightController.Instance.OnLevelIndexChanged	-= Reset;
 			FightController.Instance.OnLevelIndexChanged	+= Reset;
+			SpellController.Instance.GetSpell(Spells.Flash).OnActiveStart	-= ApplySpellState;
 			SpellController.Instance.GetSpell(Spells.Flash).OnActiveStart	+= ApplySpellState;
+			SpellController.Instance.GetSpell(Spells.Flash).OnActiveEnd		-= ApplySpellState;
 			SpellController.Instance.GetSpell(Spells.Flash).OnActiveEnd		+= ApplySpellState;
 
+			FightController.Instance.OnEndBegan		-= ScaleMonstersOut;
 			FightController.Instance.OnEndBegan		+= ScaleMonstersOut;
+			FightController.Instance.OnAbort		-= DeactivateMonsters;
 			FightController.Instance.OnAbort		+= DeactivateMonsters;
+			FightController.Instance.OnStartBegan	-= ActivateMonsters;
 			FightController.Instance.OnStartBegan	+= ActivateMonsters;
-			// Boss lookup failing leaves initialized false, but the fight events above are already
-			// subscribed and would be added again on retry.
 			if(boss == null) {
 				var city = GameObject.Find("City");
 				if(city == null) {
@@ -335,7 +343,7 @@ public class MonsterController : IInitializable {
 	}
 
 	public void AddMonster(Monster monster) {
-		if(currentMonsters.Contains(monster)) {
+		if((monster.IsElite ? monstersElite : monsters).Contains(monster)) {
 			return;
 		} else if(monster is Boss) {
 			return;

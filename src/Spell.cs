@@ -150,9 +150,10 @@ public class Spell
 								}
 						}
 				} else if (IsCooling) {
-						// The cooldown-only path neither moves an active spell nor saves the new
-						// value.
+						// The cooldown-only path does not move an active spell; the cooldown is saved
+						// as above.
 						Cooldown -= deltaTime;
+						Save ();
 						if (Cooldown <= 0) {
 								Cooldown = 0;
 								IsCooling = false;
@@ -200,6 +201,7 @@ public class Spell
 		
 				IsCooling = false;
 				Cooldown = 0;
+				Save ();
 
 				if (OnCooldownEnd != null) {
 						OnCooldownEnd (this);

@@ -62,6 +62,31 @@ public class UISpellBar : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The controllers outlive the bar, so the handlers Initialize added are taken off again.
+	/// </summary>
+	private void OnDestroy()
+	{
+		if (!initialized)
+		{
+			return;
+		}
+		SBuildingsContainer.Instance.GetBuilding(BuildingTypes.MagesAcademy).BuildingData.OnValueChanged -= RefreshData;
+		foreach (Spells spells in Enum.GetValues(typeof(Spells)))
+		{
+			if (spells != Spells.Resource)
+			{
+				Spell spell = SpellController.Instance.GetSpell(spells);
+				spell.OnActiveStart -= Refresh;
+				spell.OnActiveEnd -= Refresh;
+				spell.OnCooldownEnd -= Refresh;
+				spell.OnCooldownStart -= Refresh;
+			}
+		}
+		FightController.Instance.OnTick -= Refresh;
+		FightController.Instance.OnTickInBetween -= Refresh;
+	}
+
 	private void RefreshData(global::Data d)
 	{
 		Refresh(null);

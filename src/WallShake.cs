@@ -46,7 +46,7 @@ public class WallShake : MonoBehaviour {
 
         // Forces a layout pass so RectTransform values are current before Root is set.
         Canvas.ForceUpdateCanvases();
-        Root = Vector2.zero;
+        Root = transform.GetComponent<RectTransform>().anchoredPosition;
     }
 
 	/// <summary>
@@ -74,9 +74,8 @@ public class WallShake : MonoBehaviour {
 		{
 			if(shakeUp)
 			{
-				// Multiplying the lerp result by deltaTime keeps the offset tiny per tick, so the
-				// turn-around test depends on the tick length.
-				shakeDistance = Mathf.Lerp(shakeDistance, shakeDistanceMax, 0.65f) * deltaTime;
+				// Each tick moves the offset 65% of the way to the amplitude, 50% on the way down.
+				shakeDistance = Mathf.Lerp(shakeDistance, shakeDistanceMax, 0.65f);
 				if(Mathf.Abs(shakeDistance - shakeDistanceMax) <= ShakeFraction)
 				{
 					shakeUp = false;
@@ -87,7 +86,7 @@ public class WallShake : MonoBehaviour {
 			}
 			else
 			{
-				shakeDistance = Mathf.Lerp(shakeDistance, -shakeDistanceMax, 0.5f) * deltaTime;
+				shakeDistance = Mathf.Lerp(shakeDistance, -shakeDistanceMax, 0.5f);
 				if(Mathf.Abs(shakeDistance + shakeDistanceMax) <= ShakeFraction)
 				{
 					shakeUp = true;
@@ -115,8 +114,7 @@ public class WallShake : MonoBehaviour {
 
 		shaking = true;
 		shakeDistance = 0f;
-		// The upper bound is the private shakeDistanceMax, not the public ShakeDistanceMax.
-		shakeDistanceMax = Random.Range (ShakeDistanceMin, shakeDistanceMax);
+		shakeDistanceMax = Random.Range (ShakeDistanceMin, ShakeDistanceMax);
 		shakeUp = Random.Range (0f, 1f) <= 0.5f;
 	}
 }

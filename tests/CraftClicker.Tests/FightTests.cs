@@ -122,6 +122,7 @@ namespace CraftClicker.Tests
 
             fight.Reset();
             Assert.False(fight.IsBossFight);
+            Assert.Equal(-1, PlayerPrefs.GetInt("BossLevel", 0));
             Assert.Equal(fight.LevelStart, fight.LevelCurrent);
             fight.HasPlayerWon = true;
             fight.EndFight();
@@ -171,6 +172,12 @@ namespace CraftClicker.Tests
             percent = 100 * leech.Health.LeechBonus;
             Assert.InRange(percent, 1, 5);
             Assert.Equal(percent, AttackPerformer.CalculateAttack(true, leech, defender).HealthDamage, 5);
+
+            // a hit beyond the defender's health leeches a share of the health it had, not of the hit
+            var wounded = new Duelist(Parties.Enemy, new BonusItemData(0, "fireCrown;1;leechHealth;deathblow;deathblow")) { DamagePerSecond = 1000 };
+            wounded.Health.Value = 50;
+            double healed = -AttackPerformer.CalculateAttack(true, wounded, new Duelist(Parties.Player)).HealthBonus;
+            Assert.Equal(percent + (100 - percent) * wounded.Health.LeechDamageBonus, healed, 3);
         }
 
         [Fact]
@@ -192,6 +199,30 @@ namespace CraftClicker.Tests
             double unslowed = AttackPerformer.CalculateAttack(true, enemy, new Duelist(Parties.Player)).HealthDamage;
             Assert.InRange(slowed, unslowed * 0.5, unslowed * 0.99);
             items.Remove(slow);
+        }
+
+        [Fact]
+        public void WallShakesUpToItsAmplitudeAndSettlesWhereItWasLaidOut()
+        {
+            Stage();
+            FightController.Instance.AbortFight();
+            var place = new Vector2(30, 40);
+            WallShake wall = Game.Root<WallShake>(w => ((RectTransform)w.transform).anchoredPosition = place);
+            RectTransform rect = (RectTransform)wall.transform;
+            Engine.RunFrame();
+            Assert.Equal(place, rect.anchoredPosition);
+
+            // a catapult bullet's hit; the wall moves on the fight's ticks and is placed every frame
+            wall.TriggerShake();
+            float highest = 0;
+            for (int frame = 0; frame < 600; frame++)
+            {
+                FightController.Instance.OnTickInBetween(1f / 30f);
+                Engine.RunFrame();
+                highest = Math.Max(highest, Math.Abs(rect.anchoredPosition.y - place.y));
+            }
+            Assert.InRange(highest, wall.ShakeDistanceMin - wall.ShakeFraction, wall.ShakeDistanceMax);
+            Assert.Equal(place, rect.anchoredPosition);
         }
     }
 }

@@ -42,6 +42,59 @@ namespace CraftClicker.Tests
             return collection;
         }
 
+        /// <summary>Stands in for a monster prefab of the fight panel: its animator, crosshairs, glow and icon button.</summary>
+        static Monster StoodUp(bool elite)
+        {
+            return Game.Root<Monster>(m =>
+            {
+                m.IsElite = elite;
+                m.gameObject.AddComponent<Animator>();
+                m.crosshairVFX = new GameObject("crosshair");
+                m.crosshairVFXGray = new GameObject("crosshairGray");
+                m.crosshairGlow = new GameObject("glow").AddComponent<Image>();
+                m.Icon = new GameObject("icon").AddComponent<Image>();
+                m.Icon.gameObject.AddComponent<Button>();
+            });
+        }
+
+        [Fact]
+        public void MonstersAndTheirControllerHookOnAndRegisterOnce()
+        {
+            Fresh();
+            MonsterController controller = MonsterController.Instance;
+            // the City's fight panel is not in the stand-in's scene, so each Initialize is a retry
+            int disabled = 0;
+            MonsterController.ModeDelegate count = on => disabled++;
+            controller.OnCatchDisabled += count;
+            controller.Initialize();
+            controller.Initialize();
+            FightController.Instance.OnAbort();
+            controller.OnCatchDisabled -= count;
+            Assert.Equal(1, disabled);
+
+            // an elite monster registered again while a normal fight runs is kept once
+            bool eliteFight = FightController.Instance.IsEliteFight;
+            Monster elite = StoodUp(true);
+            FightController.Instance.IsEliteFight = true;
+            int alive = controller.AliveMonsters;
+            FightController.Instance.IsEliteFight = false;
+            controller.AddMonster(elite);
+            controller.AddMonster(elite);
+            FightController.Instance.IsEliteFight = true;
+            Assert.Equal(alive + 1, controller.AliveMonsters);
+            FightController.Instance.IsEliteFight = eliteFight;
+
+            // a monster enabled again and then destroyed leaves no handler on the bullet time
+            Monster monster = StoodUp(false);
+            monster.gameObject.SetActive(false);
+            monster.gameObject.SetActive(true);
+            Animator animator = monster.GetComponent<Animator>();
+            UnityEngine.Object.DestroyImmediate(monster.gameObject);
+            animator.speed = 0.5f;
+            GameController.Instance.BulletTimeEnd();
+            Assert.Equal(0.5f, animator.speed);
+        }
+
         [Fact]
         public void TrapsCatchEveryMonsterOfAPageAndItsBossComes()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Alvario.Modules.Core;
@@ -116,6 +117,22 @@ namespace CraftClicker.Tests
 
             Engine.RunFrames(3);
             Assert.InRange(rocket.Cooldown, 0.01f, 1.99f);
+            Assert.Equal(rocket.Cooldown, PlayerPrefs.GetFloat("Rocket", -1f));
+
+            // the shop's end of all cooldowns is saved too
+            SpellController.Instance.EndCooldowns();
+            Assert.Equal(0f, PlayerPrefs.GetFloat("Rocket", -1f));
+        }
+
+        [Fact]
+        public void DestroyedSpellBarIsCalledNoMore()
+        {
+            Scene();
+            // the fight screen's spell bar, gone with its screen while the controllers stay
+            UISpellBar bar = Game.Root<UISpellBar>(b => b.SpellButtons = new List<Button>());
+            UnityEngine.Object.DestroyImmediate(bar.gameObject);
+            Assert.DoesNotContain(FightController.Instance.OnTick.GetInvocationList(), d => ReferenceEquals(d.Target, bar));
+            Assert.DoesNotContain(SpellController.Instance.GetSpell(Spells.Flash).OnActiveStart.GetInvocationList(), d => ReferenceEquals(d.Target, bar));
         }
 
         [Fact]
