@@ -58,7 +58,7 @@ public class CatapultBullet : MonoBehaviour
     private void Tick(float deltaTime)
     {
         this.transform.Translate(this.MovingSpeed * deltaTime);
-        this.Emitter.ParentMovingSpeed = this.MovingSpeed * deltaTime;
+        this.Emitter.ParentMovingSpeed = this.MovingSpeed;
         this.LifeTime -= deltaTime;
 
         // Bullets only explode mid-flight while the Resource spell is active, and only once

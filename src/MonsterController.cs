@@ -140,7 +140,7 @@ public class MonsterController : IInitializable {
 	private void ApplySpellState(Spell spell) {
 		if(IsInitialized && spell.Type == Spells.Flash) {
 			if(FightController.Instance.IsBossFight) {
-				boss.Confuse(true);
+				boss.Confuse(spell.IsActive);
 			} else {
 				// Confused only while Flash is active and its normalized duration is exactly 0.
 				ConfuseMonsters(spell.IsActive && spell.NormalizedDuration == 0);

@@ -18,7 +18,7 @@ public class Trap
 
     public Trap(float percent, int price, GameCurrencies currency = GameCurrencies.Crystal)
     {
-        if (!(0 <= percent && percent <= 100)) throw new System.Exception(string.Format("Invalid level {0:000} for {1}", percent));
+        if (!(0 <= percent && percent <= 100)) throw new System.Exception(string.Format("Invalid level {0:000} for {1}", percent, GetType().Name));
 
         Required = currency;
         Price = price;

@@ -66,7 +66,11 @@ public class UIFight : UIScreen
         FightController.Instance.OnAbort -= Disable;
         PlayerInputEvent.Click -= TriggerClick;
 
-        scroller.OnEnd -= Actions.SkipTimer.Invoke;
+        // The scroller is set in InitializeCustom, which may not have run yet.
+        if (scroller != null)
+        {
+            scroller.OnEnd -= Actions.SkipTimer.Invoke;
+        }
     }
 
     void Enable()
