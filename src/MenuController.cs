@@ -132,13 +132,14 @@ public class MenuController : MonoBehaviour, IInitializable
 			uiscreen.TriggerOpen();
 		}
 
+		// Set before the city is re-triggered, so a help screen the city opens stays current.
+		CurrentScreen = screen;
 		// Every screen other than Dungeon re-triggers the city screen. The city is active only
 		// when it is the screen being opened.
 		if (screen != Screens.Dungeon)
 		{
 			OpenCity(screen == Screens.City);
 		}
-		CurrentScreen = screen;
 
 		if (IsClickerScreen(screen))
 		{

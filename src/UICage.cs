@@ -35,7 +35,7 @@ public class UICage : MonoBehaviour
             // prefab order must match.
             transform.GetChild(0).gameObject.SetActive(value);
             Railing.GetComponent<Image>().enabled = !value;
-            Railing.GetComponentInChildren<Image>(true).enabled = value;
+            Railing.GetComponentsInChildren<Image>(true)[1].enabled = value;
         }
     }
 

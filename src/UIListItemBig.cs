@@ -101,7 +101,7 @@ public class UIListItemBig : UIListItem
 	private void CurrencyChanged(double value, GameCurrencies currency)
 	{
 		// Only the Max step depends on the balance, so fixed steps skip the full refresh here.
-		if (this.upgradeTimes != 0)
+		if (UIScreen.UpgradeTimesCount != 0)
 		{
 			return;
 		}
@@ -181,7 +181,7 @@ public class UIListItemBig : UIListItem
 
 		// Max is recomputed from the current balance each Setup; at least one upgrade is always
 		// shown, even when none is affordable.
-		if(upgradeTimes == 0)
+		if(UIScreen.UpgradeTimesCount == 0)
 		{
             // upgradeTimes as Max
             this.upgradeTimes = Mathf.Max(1, Values.MaximumUpgrades(ValueMediators.Player, this.AttachedBuilding.BuildingData, this.Command, this.currentLevel, GameResources.Get(this.currencyToCheck), this.AttachedBuilding.ProducedCurrency));

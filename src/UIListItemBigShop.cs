@@ -96,7 +96,7 @@ public class UIListItemBigShop : UIListItemBig
 			if (reachedMaximum == false)
 			{
 				// differenceToNextValue
-				double nextValue = GetDisplayedValue(Command, Values.Upgrade(ValueMediators.Player, AttachedBuilding.BuildingData, Command, this.upgradedLevel));
+				double nextValue = GetDisplayedValue(Command, Values.Upgrade(ValueMediators.Player, AttachedBuilding.BuildingData, Command, this.upgradedLevel, this.AttachedBuilding.ProducedCurrency));
 				this.differenceToNextValue = nextValue - currentValue;
 				string sign = differenceToNextValue > 0 ? "+" : string.Empty;
 
@@ -178,7 +178,10 @@ public class UIListItemBigShop : UIListItemBig
             ShadowOverlay.SetActive(!interactable);
         }
 
-        // All state panels are reset first so exactly one of them ends up active below.
+        // All state panels are reset first so exactly one of them ends up active below; the title
+        // and description, hidden only for a quick reset without crystals, are shown again.
+        Title.gameObject.SetActive(true);
+        Description.gameObject.SetActive(true);
         PanelUnlocked.SetActive (false);
 		PanelLocked.SetActive (false);
         PanelLockedNoUncommittedCrystals.SetActive(false);

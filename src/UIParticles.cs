@@ -15,6 +15,7 @@ public class UIParticles : MaskableGraphic
     }
 
     int particleCount;
+    [SerializeField]
     Texture particleTexture;
     Vector4 particleUV = new Vector4(0, 0, 1, 1);
     ParticleSystem.Particle[] particles;

@@ -21,22 +21,24 @@ public class UIPopupQuestion : UIPopup
     }
 
 	/// <summary>
-	/// The callback runs before Close clears it, so it may open another popup.
+	/// The callback runs after Close has cleared it, so it may set up and open another popup.
 	/// </summary>
 	public void Ok()
 	{
-		if (onOK != null)
-            onOK();
-
+		UnityEngine.Events.UnityAction ok = onOK;
 		Close();
+
+		if (ok != null)
+            ok();
 	}
 
 	public void Cancel()
 	{
-		if (onCancel != null)
-			onCancel();
-
+		UnityEngine.Events.UnityAction cancel = onCancel;
 		Close();
+
+		if (cancel != null)
+			cancel();
 	}
 
 	/// <summary>

@@ -26,6 +26,7 @@ public abstract class UIScreenList : UIScreen
 	#region private vars
 
 	protected List<RectTransform> listItems = new List<RectTransform>();
+	private bool listPanelResized;
 
 	#endregion
 
@@ -117,11 +118,15 @@ public abstract class UIScreenList : UIScreen
 		Content.ListItemsContainer.sizeDelta = new Vector2(Content.ListItemsContainer.sizeDelta.x, containerHeight);
 		Content.ListItemsContainer.anchoredPosition = new Vector2(0, -Content.ListItemsContainer.rect.height / 2);
 
-		// Each call grows panel_List by 130 and moves it down by 65, so the change accumulates if
-		// this runs more than once.
-		this.Scroll.GetComponentInAncestorsByName<RectTransform>("panel_List").sizeDelta += new Vector2(0, 130);
-		RectTransform listTransform = this.Scroll.GetComponentInAncestorsByName<RectTransform>("panel_List");
-		listTransform.localPosition += new Vector3(0, -65, 0);
+		// The first call grows panel_List by 130 and moves it down by 65; later calls leave it, so
+		// the change does not accumulate.
+		if (!listPanelResized)
+		{
+			this.Scroll.GetComponentInAncestorsByName<RectTransform>("panel_List").sizeDelta += new Vector2(0, 130);
+			RectTransform listTransform = this.Scroll.GetComponentInAncestorsByName<RectTransform>("panel_List");
+			listTransform.localPosition += new Vector3(0, -65, 0);
+			listPanelResized = true;
+		}
 
 		Content.CheckScrollable();
 	}

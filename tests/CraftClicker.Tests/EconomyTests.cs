@@ -5,6 +5,7 @@ using System.Reflection;
 using Alvario.Modules.Core;
 using Alvario.Modules.FormulaEvaluator;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using UpgradeTypes = Data.UpgradeTypes;
 
@@ -259,6 +260,75 @@ namespace CraftClicker.Tests
 
             Assert.Equal(-1, crystalShop.GetMaxLevel(UpgradeTypes.CrystalShopIncreaseDamage));
             Assert.False(crystalShop.ReachedMaxLevel(UpgradeTypes.CrystalShopIncreaseDamage, 1000));
+        }
+
+        /// <summary>An upgrade row of a list screen in place of its prefab: texts, panels and its button.</summary>
+        static T Row<T>(Action<T> fields = null) where T : UIListItemBig
+        {
+            return Game.Root<T>(r =>
+            {
+                r.Button = r.gameObject.AddComponent<LongClickButton>();
+                r.TextLevelBonus = r.CurrentValue = r.DifferenceToNextValue = r.gameObject.AddComponent<Text>();
+                r.Upgrades = new GameObject("txt_Upgrades").AddComponent<Text>();
+                r.PanelLevelBonus = new GameObject("panel_LevelBonus");
+                r.PanelUnlocked = new GameObject("panel_Unlocked");
+                r.PanelLocked = new GameObject("panel_Locked");
+                fields?.Invoke(r);
+            });
+        }
+
+        [Fact]
+        public void TheMaxStepFollowsTheBalance()
+        {
+            Game.Village();
+            Building gold = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.GoldMine);
+            gold.BuildingData.SetLevel(UpgradeTypes.ClickerPPC, 0);
+            Func<int, double> price = level => Values.ResourcePrice(ValueMediators.Player, gold.BuildingData, UpgradeTypes.ClickerPPC, level - 1, level, GameCurrencies.Gold);
+            UIScreen.UpgradeTimesCount = 0;
+            UIListItemBig row = Row<UIListItemBig>();
+            GameResources.Set(price(1) + price(2) + price(3) / 2, GameCurrencies.Gold);
+            row.Setup(UpgradeTypes.ClickerPPC, gold);
+            Assert.Equal("x2", row.Upgrades.text);
+            // the balance grows by the third level's price: Max now buys three
+            GameResources.Add(price(3), GameCurrencies.Gold, false);
+            Assert.Equal("x3", row.Upgrades.text);
+            UIScreen.UpgradeTimesCount = 1;
+            UnityEngine.Object.Destroy(row.gameObject);
+            GameResources.Set(0, GameCurrencies.Gold);
+        }
+
+        [Fact]
+        public void QuickResetRowShowsItsTextsOnceCrystalsAreUncommitted()
+        {
+            Game.Village();
+            Func<string, Language> text = name =>
+            {
+                var go = new GameObject(name);
+                go.AddComponent<Text>();
+                return go.AddComponent<Language>();
+            };
+            UIListItemBigShop row = Row<UIListItemBigShop>(r =>
+            {
+                r.Title = text("txt_Title");
+                r.Description = text("txt_Description");
+                r.PanelLockedNoUncommittedCrystals = new GameObject("panel_NoCrystals");
+                r.PanelMaxLevelReached = new GameObject("panel_MaxLevel");
+                r.PanelLevel = new GameObject("panel_Level");
+            });
+            Building premium = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.PremiumShop);
+            double uncommitted = GameResources.CrystalsUncommitted;
+            GameResources.CrystalsUncommitted = 0;
+            row.Setup(UpgradeTypes.PremiumOnceQuickReset, premium);
+            Assert.False(row.Title.gameObject.activeSelf);
+            Assert.True(row.PanelLockedNoUncommittedCrystals.activeSelf);
+
+            GameResources.CrystalsUncommitted = 3;
+            row.Refresh();
+            Assert.True(row.Title.gameObject.activeSelf);
+            Assert.True(row.Description.gameObject.activeSelf);
+            Assert.False(row.PanelLockedNoUncommittedCrystals.activeSelf);
+            GameResources.CrystalsUncommitted = uncommitted;
+            UnityEngine.Object.Destroy(row.gameObject);
         }
 
         [Fact]

@@ -194,6 +194,8 @@ namespace CraftClicker.Tests
                         var child = new GameObject(part);
                         child.transform.SetParent(cage.transform);
                         if (part != "glow") child.AddComponent<Image>();
+                        // the railing's own glow image
+                        if (part == "railing") new GameObject("railing_glow").AddComponent<Image>().transform.SetParent(child.transform);
                     }
                     cage.AddComponent<UICage>();
                 }
@@ -211,6 +213,14 @@ namespace CraftClicker.Tests
                 Assert.Equal(times > 1, caught.CaughtAgain);
                 Assert.Equal(times > 1, caught.Railing.activeSelf);
             }
+            // a glowing cage shows the railing's glow image in place of the railing's own
+            Image railing = caught.Railing.GetComponent<Image>(), glow = caught.Railing.transform.GetChild(0).GetComponent<Image>();
+            Assert.True(caught.Glow);
+            Assert.False(railing.enabled);
+            Assert.True(glow.enabled);
+            caught.Glow = false;
+            Assert.True(railing.enabled);
+            Assert.False(glow.enabled);
         }
     }
 }

@@ -62,5 +62,52 @@ namespace CraftClicker.Tests
             Assert.False(UIScreenRating.Instance.IsActive);
             Assert.Equal(Screens.None, MenuController.Instance.CurrentScreen);
         }
+
+        [Fact]
+        public void AQuestionAskedFromAnAnswerStaysOpenUntilAnswered()
+        {
+            Game.Root<UIPopupQuestion>(q => q.Type = Popups.Confirm);
+            bool answered = false;
+            UIPopupQuestion question = MenuController.Instance.ShowQuestionPopup();
+            question.Setup("popup_Quit", () => MenuController.Instance.ShowQuestionPopup().Setup("popup_Quit", () => answered = true, null), null);
+            question.Ok();
+            Assert.True(question.gameObject.activeSelf);
+            Assert.Same(question, MenuController.Instance.ActivePopup);
+            question.Ok();
+            Assert.True(answered);
+            Assert.False(question.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void ThePremiumShopMovesItsListPanelOnceOverReopenings()
+        {
+            RectTransform panel = null;
+            // the shop's content with its scroll view, the list panel and the items' container
+            UIScreenPremiumCurrencyShop shop = Game.Root<UIScreenPremiumCurrencyShop>(s =>
+            {
+                s.Identifier = Screens.PremiumCurrencyShop;
+                s.HasStatusbar = false;
+                var content = new GameObject("panel_Content");
+                content.transform.SetParent(s.transform);
+                UIScreenContent screenContent = content.AddComponent<UIScreenContent>();
+                screenContent.ListScrollRectangle = content.AddComponent<ScrollRect>();
+                panel = (RectTransform)new GameObject("panel_List").transform;
+                panel.SetParent(content.transform);
+                screenContent.ListItemsContainer = (RectTransform)new GameObject("panel_Items").transform;
+                screenContent.ListItemsContainer.SetParent(panel);
+            });
+            shop.Initialize();
+            Assert.True(shop.IsInitialized);
+            Vector2 size = panel.sizeDelta;
+            Vector3 position = panel.localPosition;
+            for (int opening = 0; opening < 2; opening++)
+            {
+                shop.IsActive = true;
+                shop.TriggerOpen();
+                shop.Close();
+                Assert.Equal(size.y + 130, panel.sizeDelta.y);
+                Assert.Equal(position.y - 65, panel.localPosition.y);
+            }
+        }
     }
 }
