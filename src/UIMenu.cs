@@ -63,6 +63,11 @@ public class UIMenu : MonoBehaviour
 		UIOverlayRepeat.OnChangingVisibility += ResetOverlayChangingVisibility;
 	}
 
+	private void OnDestroy()
+	{
+		UIOverlayRepeat.OnChangingVisibility -= ResetOverlayChangingVisibility;
+	}
+
 	public void OpenClose()
 	{
 		opened = !opened;

@@ -51,6 +51,11 @@ public class UIQuickNavigationButton : MonoBehaviour
 		ResetState();
 	}
 
+	private void OnDestroy()
+	{
+		GameResources.OnValueChanged -= CurrencyChanged;
+	}
+
 	public void ResetState()
 	{
 		// The gold clicker screen is always Inactive; other screens are Inactive once bought,

@@ -50,9 +50,11 @@ public class UIScreenAcademy : UIScreenList
                 // The cast throws if the item is not a UIListItemBig, so the null check below only
                 // covers a null item.
                 UIListItemBig listItem = (UIListItemBig)GetItem(i);
-                listItem.Parent = this;
                 if (listItem != null)
+                {
+                    listItem.Parent = this;
                     listItem.Setup(ListItemsCommand[i], SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType));
+                }
             }
 
             RepositionItems();

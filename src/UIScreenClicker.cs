@@ -160,9 +160,9 @@ public class UIScreenClicker : UIScreenList
             {
                 Add(i);
                 UIListItemBig item = (UIListItemBig)GetItem(i);
-                item.Parent = this;
                 if (item != null)
                 {
+                    item.Parent = this;
                     item.Setup(ListItemsCommand[i], building);
                 }
             }

@@ -23,10 +23,10 @@ public class UIScreenShop : UIScreenList
 				Add (i);
 
 				UIListItemBigShop listItemBigShop = (UIListItemBigShop) GetItem (i);
-				listItemBigShop.Parent = this;
 
 				if (listItemBigShop != null)
 				{
+					listItemBigShop.Parent = this;
 					listItemBigShop.Setup (ListItemsCommand [i], attachedBuilding);
 				}
 			}

@@ -102,7 +102,7 @@ public class UISparcles : MonoBehaviour
 		}
 		for (int i = 0; i < times; i++)
 		{
-			InstantSparcle(new SparcleInfo(null, src, dst, randomSourceRange, randomDestinationRange, currency));
+			InstantSparcle(new SparcleInfo(trigger, src, dst, randomSourceRange, randomDestinationRange, currency));
 		}
 	}
 
