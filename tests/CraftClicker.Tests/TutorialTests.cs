@@ -3,6 +3,7 @@ using Alvario.Modules.Core;
 using Alvario.Modules.FormulaEvaluator;
 using CraftClicker.Tutorial;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace CraftClicker.Tests
@@ -83,6 +84,50 @@ namespace CraftClicker.Tests
             Assert.True(gems.IsFinished);
             // the controller's notice of the step's end checks the listener out
             tutorial.OnStepFinished(gems);
+        }
+
+        [Fact]
+        public void ResumeStartsNoStepForAnUnknownFallbackAndKeepsALastGoalAlreadyHeld()
+        {
+            var lost = new TutorialStep(1, 1, "test_lost", "test_gone", "test_lost", 0, "click", true, 1, false, false, false, 0, "normal", false);
+            // a save whose fallback step the sheet lacks starts no step
+            Assert.Null(Resume(lost.Name, lost).Current);
+
+            // the tutorial's last step, with no next one, while the player already holds its goal
+            GameResources.Set(30, GameCurrencies.Gems);
+            var last = new TutorialStep(1, 1, "test_last", "test_last", "", 0, "clicking", false, 1, false, false, false, 0, "normal", false);
+            last.AddRequirement("Gems", 30, false, 0, "City", true);
+            TutorialController tutorial = Resume(last.Name, last);
+            Assert.Same(last, tutorial.Current);
+            Engine.RunFrames(40);
+            // the balance held from the start counts once the tap block has run out
+            Assert.True(last.IsFinished);
+            tutorial.OnStepFinished(last);
+        }
+
+        [Fact]
+        public void GoalPanelShowsTheProgressOfTheResourceGoalOfAStepWithTwo()
+        {
+            TutorialStep step = Goal("clicking", "Gold", 100);
+            step.AddRequirement("Wood", 50, false, 0, "City", true);
+            // the panel's fill bar, label and goal text as the scene holds them
+            var bar = new GameObject("img_Fill");
+            ((RectTransform)bar.transform).sizeDelta = new Vector2(200, 10);
+            bar.AddComponent<TutorialQuestFillBar>();
+            TutorialProgress panel = Game.Root<TutorialProgress>(p =>
+            {
+                p.gameObject.AddComponent<Animator>();
+                new GameObject("txt_Info").AddComponent<Text>().transform.SetParent(p.transform);
+                var goal = new GameObject("txt_Goal");
+                goal.AddComponent<Text>();
+                goal.AddComponent<Language>();
+                goal.transform.SetParent(p.transform);
+                bar.transform.SetParent(p.transform);
+            });
+
+            panel.SetContent(step);
+            step.GetRequirement("Gold").Set(50);
+            Assert.Equal(100, ((RectTransform)bar.transform).sizeDelta.x);
         }
 
         [Fact]

@@ -442,10 +442,9 @@ namespace CraftClicker.Tutorial {
                         break;
                     }
                 }
-                if (success) {
-                    // Recursive, so several steps already met in a row are all skipped. This
-                    // assumes Next names an existing step: Find returns null there, and
-                    // HasRequirement is then called on null.
+                if (success && (Find(shallBeActivated.Next) != null)) {
+                    // Recursive, so several steps already met in a row are all skipped. The last
+                    // step has no next one to skip to, so it is returned and activated itself.
                     var possiblyFinished = FindStepAfterCurrencySkip(Find(shallBeActivated.Next));
                     Debug.Log("Out: " + shallBeActivated);
                     return possiblyFinished;
@@ -520,9 +519,11 @@ namespace CraftClicker.Tutorial {
                     } else {
                         Debug.LogWarning(("Unable to find fallback step for " + fallback));
                     }
-                    // Also reached when no fallback step was found, in which case Activate
-                    // receives null.
-                    Activate(waitingToBePerformed);
+                    // Skipped when no fallback step was found; the tutorial then has no current
+                    // step.
+                    if ((waitingToBePerformed != null)) {
+                        Activate(waitingToBePerformed);
+                    }
                 }
                 // Set in every branch, so Load does its work only once per process.
                 loaded = true;

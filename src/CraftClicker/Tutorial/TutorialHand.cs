@@ -59,8 +59,12 @@ namespace CraftClicker.Tutorial {
 
         /// <summary>
         /// Unsubscribes before Destroy so the controller's events never call a destroyed hand.
+        /// Only the end of the hand's own step removes it.
         /// </summary>
         private void OnStepFinished(TutorialStep step) {
+            if (step != Step) {
+                return;
+            }
             TutorialController.Instance.OnStepRequirementFinished -= OnStepRequirementFinished;
             TutorialController.Instance.OnStepFinished -= OnStepFinished;
             Destroy(gameObject);

@@ -88,6 +88,9 @@ namespace CraftClicker.Tutorial {
                 GameController.Instance.OnBulletTick -= Tick;
 
                 TutorialController.Instance.MayPerformCheck = true;
+                // The balances sent on CheckIn were held back by the block, so they are sent
+                // again now that they count.
+                CurrenciesAll();
             }
 
             // Opens the continue button only on the tick where the block changes state, not on

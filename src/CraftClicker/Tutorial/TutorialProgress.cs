@@ -38,7 +38,7 @@ namespace CraftClicker.Tutorial
             // Starts hidden; SetContent turns it on once a step with a resource requirement
             // arrives.
             gameObject.SetActive(false);
-            var fillBars = GetComponentsInChildren<TutorialQuestFillBar>();
+            var fillBars = GetComponentsInChildren<TutorialQuestFillBar>(true);
             // May stay null when no fill bar child exists, and RefreshProgress would then throw.
             tutorialQuestFillBar = fillBars.FirstOrDefault();
         }
@@ -134,7 +134,7 @@ namespace CraftClicker.Tutorial
         /// </summary>
         private static TutorialRequirement GetCorrectRequirementFromStep(TutorialStep step)
         {
-            if ((step.Requirements.Count != 1) && (step.Requirements.Count == 2) && !step.HasRequirement("mouse"))
+            if ((step.Requirements.Count != 1) && (step.Requirements.Count != 2) && !step.HasRequirement("mouse"))
                 throw new TutorialException("Invalid requirement count (" + step.Requirements.Count + ") for " + typeof(TutorialProgress).Name + "!");
             else
                 return step.GetRequirement(GetRequirementGoalIdentifier(step));
