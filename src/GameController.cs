@@ -418,11 +418,15 @@ public class GameController : MonoBehaviour, IInitializable
 			WWW request = new WWW(url);
 			yield return request;
 
-			if (request != null)
+			if (string.IsNullOrEmpty(request.error))
 			{
-				// Files are added one by one. If a file is skipped, input.Count never reaches
-				// files.Count and Load never runs.
+				// Files are added one by one; a file that fails to download is taken from the
+				// bundled copies, so input.Count still reaches files.Count.
 				input.Add(file, ReformatTextFromRequest(request.text));
+			}
+			else
+			{
+				input.Add(file, Resources.Load<TextAsset>("Config/" + file.Replace(".csv", string.Empty)).text);
 			}
 
 			request.Dispose();
