@@ -77,8 +77,7 @@ namespace Alvario.Modules.Core
         {
             IModule module;
             // Only an exact match on the type used at registration is found.
-            var tryGetValue = Modules.TryGetValue(typeof(T), out module);
-            if (tryGetValue)
+            if (Modules.TryGetValue(typeof(T), out module))
             {
                 Debug.Log("Unregistering " + module);
                 // Disposed before removal, so the module is still registered while it cleans up.
