@@ -200,9 +200,9 @@ namespace Alvario.Modules.PortalAds
 					if (prefab == null)
 						throw new PortalAdsControllerException("Unable to load PortalAdsLayout!");
 				}
-				GameObject obj = GameObject.Instantiate<GameObject>(prefab);
-				obj.name = prefab.name;
-				return obj.GetComponent<PortalAdsLayout>();
+				GameObject instance = GameObject.Instantiate<GameObject>(prefab);
+				instance.name = prefab.name;
+				return instance.GetComponent<PortalAdsLayout>();
 			}
 		}
 	}

@@ -117,7 +117,7 @@ namespace Alvario.Modules.PortalAds
 		{
 			toInspect.Clear();
 			toInspect.Enqueue(root.transform);
-			List<T> list = new List<T>();
+			List<T> components = new List<T>();
 			while (toInspect.Count > 0)
 			{
 				current = toInspect.Dequeue();
@@ -126,10 +126,10 @@ namespace Alvario.Modules.PortalAds
 					currentsChild = current.GetChild(i);
 					toInspect.Enqueue(currentsChild);
 					if (currentsChild.GetComponents<T>() != null)
-						list.AddRange(currentsChild.GetComponents<T>());
+						components.AddRange(currentsChild.GetComponents<T>());
 				}
 			}
-			return list.ToArray();
+			return components.ToArray();
 		}
 		public static T GetComponentInAnchestor<T>(this Component root)
 		{
@@ -165,9 +165,9 @@ namespace Alvario.Modules.PortalAds
 					toInspect.Enqueue(currentsChild);
 					if (currentsChild.name.Equals(name))
 					{
-						T t = currentsChild.GetComponent<T>();
-						if (t != null)
-							return t;
+						T component = currentsChild.GetComponent<T>();
+						if (component != null)
+							return component;
 					}
 				}
 			}
