@@ -37,7 +37,7 @@ namespace Alvario.Modules.PortalAds
 					isCloseLocked = false;
 				}
 				// Fill goes from 1 to 0 over closeTimerMax; at 2.5 s left it shows 0.5.
-				currentlyActive.transform.GetComponentInAnchestorsByName<Image>("img_Fill").fillAmount = Mathf.Clamp01(closeTimer / closeTimerMax);
+				currentlyActive.transform.GetComponentInDescendantsByName<Image>("img_Fill").fillAmount = Mathf.Clamp01(closeTimer / closeTimerMax);
 			}
 		}
 		internal void Open()
@@ -49,12 +49,12 @@ namespace Alvario.Modules.PortalAds
 		{
 			isCloseLocked = true;
 			// Close stays locked until EnableCloseTimer has run and the countdown reaches zero.
-			currentlyActive.transform.GetComponentInAnchestorsByName<Image>("img_Fill").fillAmount = 1;
+			currentlyActive.transform.GetComponentInDescendantsByName<Image>("img_Fill").fillAmount = 1;
 		}
 		internal void EnableCloseTimer()
 		{
 			closeTimer = closeTimerMax;
-			currentlyActive.transform.GetComponentInAnchestorsByName<Image>("img_Fill").fillAmount = 1;
+			currentlyActive.transform.GetComponentInDescendantsByName<Image>("img_Fill").fillAmount = 1;
 		}
 		internal void AttachModule(PortalAdsModule module)
 		{
@@ -74,7 +74,7 @@ namespace Alvario.Modules.PortalAds
 		}
 		internal void SetAd(Texture2D tex)
 		{
-			this.GetComponentInAnchestorsByName<RawImage>("btn_Ad").texture = tex;
+			this.GetComponentInDescendantsByName<RawImage>("btn_Ad").texture = tex;
 		}
 		internal void SetURL(string url)
 		{
@@ -82,11 +82,11 @@ namespace Alvario.Modules.PortalAds
 		}
 		internal void SetRemoveAds(string removeAds)
 		{
-			this.GetComponentInAnchestorsByName<Text>("txt_RemoveAds").text = removeAds;
+			this.GetComponentInDescendantsByName<Text>("txt_RemoveAds").text = removeAds;
 		}
 		internal void SetOperatingSystem(OperatingSystems os)
 		{
-			this.GetComponentInAnchestor<PortalAdsStorePanel>().SetStore(os);
+			this.GetComponentInDescendant<PortalAdsStorePanel>().SetStore(os);
 		}
 		internal void SetOrientation(Orientations orientation)
 		{
@@ -102,17 +102,17 @@ namespace Alvario.Modules.PortalAds
 			AddButtonListeningFor(currentlyActive.transform);
 			// Loading and the fill image live inside the orientation child, so these lookups must
 			// follow each rebuild.
-			loading = currentlyActive.transform.GetComponentInAnchestorsByName<RectTransform>("img_Loading");
+			loading = currentlyActive.transform.GetComponentInDescendantsByName<RectTransform>("img_Loading");
 		}
 		private void AddButtonListeningFor(Component c)
 		{
 			//remove all ads
-			c.transform.GetComponentInAnchestorsByName<Button>("btn_RemoveAds").onClick.AddListener(OnRemoveAds);
+			c.transform.GetComponentInDescendantsByName<Button>("btn_RemoveAds").onClick.AddListener(OnRemoveAds);
 			//Open store
-			c.transform.GetComponentInAnchestorsByName<Button>("btn_Ad").onClick.AddListener(OnOpenStore);
-			c.transform.GetComponentInAnchestorsByName<Button>("btn_Store").onClick.AddListener(OnOpenStore);
+			c.transform.GetComponentInDescendantsByName<Button>("btn_Ad").onClick.AddListener(OnOpenStore);
+			c.transform.GetComponentInDescendantsByName<Button>("btn_Store").onClick.AddListener(OnOpenStore);
 			//Close
-			c.transform.GetComponentInAnchestorsByName<Button>("btn_Close").onClick.AddListener(OnClose);
+			c.transform.GetComponentInDescendantsByName<Button>("btn_Close").onClick.AddListener(OnClose);
 		}
 		
 		private void OnOpenStore()

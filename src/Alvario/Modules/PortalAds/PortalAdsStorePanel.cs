@@ -11,7 +11,7 @@ namespace Alvario.Modules.PortalAds
 		{
 			// The store button is looked up once and cached for this panel.
 			if (graphic == null)
-				graphic = this.GetComponentInAnchestorsByName<Image>("btn_Store");
+				graphic = this.GetComponentInDescendantsByName<Image>("btn_Store");
 			graphic.sprite = StoreIconLoader.Get(system);
 		}
 		private static class StoreIconLoader

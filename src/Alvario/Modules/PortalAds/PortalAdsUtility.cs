@@ -111,9 +111,9 @@ namespace Alvario.Modules.PortalAds
 		}
 
 		/// <summary>
-		/// Breadth-first over descendants, excluding root itself, despite the name.
+		/// Breadth-first over descendants, excluding root itself.
 		/// </summary>
-		public static T[] GetComponentsInAnchestors<T>(this Component root) where T : Component
+		public static T[] GetComponentsInDescendants<T>(this Component root) where T : Component
 		{
 			toInspect.Clear();
 			toInspect.Enqueue(root.transform);
@@ -131,7 +131,7 @@ namespace Alvario.Modules.PortalAds
 			}
 			return components.ToArray();
 		}
-		public static T GetComponentInAnchestor<T>(this Component root)
+		public static T GetComponentInDescendant<T>(this Component root)
 		{
 			toInspect.Clear();
 			toInspect.Enqueue(root.transform);
@@ -152,7 +152,7 @@ namespace Alvario.Modules.PortalAds
 		/// Returns the first descendant in breadth-first order with this exact name that also has a
 		/// T; null if none, so callers dereferencing it throw.
 		/// </summary>
-		public static T GetComponentInAnchestorsByName<T>(this Component root, string name) where T : Component
+		public static T GetComponentInDescendantsByName<T>(this Component root, string name) where T : Component
 		{
 			toInspect.Clear();
 			toInspect.Enqueue(root.transform);
