@@ -76,19 +76,19 @@ public class AssetController : MonoBehaviour
             if (upgradeType == Data.UpgradeTypes.ClickerPPC || upgradeType == Data.UpgradeTypes.ClickerPPS)
             {
                 if(currency != GameCurrencies.Wood)
-                    return UpgradeIconsClicker[(int)upgradeType - 26];
+                    return UpgradeIconsClicker[(int)upgradeType - (int)Data.UpgradeTypes.ClickerPPC];
                 else
-                    return UpgradeIconsClicker[(int)upgradeType - 26 + 2];
+                    return UpgradeIconsClicker[(int)upgradeType - (int)Data.UpgradeTypes.ClickerPPC + 2];
             }
             else
                 return UpgradeIconsClicker[(int)currency - 1 + 4];
         }
         else if (type == "premium")
         {
-            return UpgradesPremiumShop[(int)upgradeType - 13];
+            return UpgradesPremiumShop[(int)upgradeType - (int)Data.UpgradeTypes.PremiumOnceCooldownReset];
         }
         else if (type == "crystal")
-            return UpgradesCrystalShop[(int)upgradeType - 19];
+            return UpgradesCrystalShop[(int)upgradeType - (int)Data.UpgradeTypes.CrystalShopIncreaseDamage];
 
         // Any other base type uses the raw enum value as the index.
         return UpgradeIconsMageArcherWall[(int)upgradeType];
