@@ -22,8 +22,6 @@ public static class EventsExtension
         eventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
         system.RaycastAll(eventData, RaycastResults);
 
-        bool b = RaycastResults.Count > 0;
-
-        return b;
+        return RaycastResults.Count > 0;
     }
 }
