@@ -50,7 +50,7 @@ public class PrefabHolder : MonoBehaviour, IInitializable
 					instance = instantiated[i];
 				else
 				{
-					instance = Instantiate(prefab) as GameObject;
+					instance = Instantiate(prefab);
 				
 					if (instance != null)
 					{
