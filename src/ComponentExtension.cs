@@ -34,10 +34,10 @@ public static class ComponentExtension
     {
         if (root.name.Equals(name))
         {
-            T t = root.GetComponent<T>();
-            if (t != null)
+            T component = root.GetComponent<T>();
+            if (component != null)
             {
-                return t;
+                return component;
             }
         }
 
@@ -159,11 +159,11 @@ public static class ComponentExtension
             throw new NotSupportedException("Given type is not an interface! " + typeof(T));
         }
 
-        IEnumerable<T> q = root.GetComponents<MonoBehaviour>()
+        IEnumerable<T> interfaces = root.GetComponents<MonoBehaviour>()
             .Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T)))
             .Select(a => (T)(object)a);
 
-        return q.FirstOrDefault();
+        return interfaces.FirstOrDefault();
     }
 
     public static T[] GetInterfaces<T>(this Component root)
@@ -173,11 +173,11 @@ public static class ComponentExtension
             throw new NotSupportedException("Given type is not an interface! " + typeof(T));
         }
 
-        IEnumerable<T> q = root.GetComponents<MonoBehaviour>()
+        IEnumerable<T> interfaces = root.GetComponents<MonoBehaviour>()
             .Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T)))
             .Select(a => (T)(object)a);
 
-        return q.ToArray();
+        return interfaces.ToArray();
     }
 
     public static T GetInterfaceInChildren<T>(this Component root, bool active = false)
@@ -189,8 +189,8 @@ public static class ComponentExtension
 
         // The active argument here means include inactive children, as in Unity's
         // GetComponentsInChildren.
-        IEnumerable<T> q = root.GetComponentsInChildren<MonoBehaviour>(active).Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T))).Select(a => (T)(object)a);
-        return q.FirstOrDefault();
+        IEnumerable<T> interfaces = root.GetComponentsInChildren<MonoBehaviour>(active).Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T))).Select(a => (T)(object)a);
+        return interfaces.FirstOrDefault();
     }
 
     public static T[] GetInterfacesInChildren<T>(this Component original, bool active)
@@ -200,8 +200,8 @@ public static class ComponentExtension
             throw new NotSupportedException("Given type is not an interface! " + typeof(T));
         }
 
-        IEnumerable<T> c = original.GetComponentsInChildren<MonoBehaviour>(active).Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T))).Select(a => (T)(object)a);
-        return c.ToArray();
+        IEnumerable<T> interfaces = original.GetComponentsInChildren<MonoBehaviour>(active).Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T))).Select(a => (T)(object)a);
+        return interfaces.ToArray();
     }
 
     public static T GetInterfaceInAnyChildren<T>(this Component original, bool active = false)
@@ -211,8 +211,8 @@ public static class ComponentExtension
             throw new NotSupportedException("Given type is not an interface! " + typeof(T));
         }
 
-        IEnumerable<T> c = original.GetComponentsRecursively<MonoBehaviour>(active).Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T))).Select(a => (T)(object)a);
-        return c.FirstOrDefault();
+        IEnumerable<T> interfaces = original.GetComponentsRecursively<MonoBehaviour>(active).Where(a => a.GetType().GetInterfaces().Any(k => k == typeof(T))).Select(a => (T)(object)a);
+        return interfaces.FirstOrDefault();
     }
 
     public static T[] GetInterfacesInAnyChildren<T>(this Component original, bool active = false)
@@ -224,8 +224,8 @@ public static class ComponentExtension
 
         // HasInterface is used here, while the other lookups compare the directly listed
         // interfaces.
-        IEnumerable<T> c = original.GetComponentsRecursively<MonoBehaviour>(active).Where(a => a.GetType().HasInterface(typeof(T))).Select(a => (T)(object)a);
-        return c.ToArray();
+        IEnumerable<T> interfaces = original.GetComponentsRecursively<MonoBehaviour>(active).Where(a => a.GetType().HasInterface(typeof(T))).Select(a => (T)(object)a);
+        return interfaces.ToArray();
     }
 
     public static T GetInterfaceInScene<T>(bool active = false)
@@ -235,23 +235,23 @@ public static class ComponentExtension
             throw new NotSupportedException("Given type is not an interface! " + typeof(T));
         }
 
-        List<T> c = new List<T>();
+        List<T> interfaces = new List<T>();
         foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
         {
             if (active || root.activeSelf)
             {
                 // root.GetComponent<Component>() supplies the root's Transform so the recursive
                 // search can start there.
-                c.AddRange(GetInterfacesInAnyChildren<T>(root.GetComponent<Component>(), active));
-                if (c.Count > 0)
+                interfaces.AddRange(GetInterfacesInAnyChildren<T>(root.GetComponent<Component>(), active));
+                if (interfaces.Count > 0)
                 {
-                    c.FirstOrDefault();
+                    interfaces.FirstOrDefault();
                 }
             }
         }
 
         // Returns the first match in root order, or default(T) when nothing matches.
-        return c.FirstOrDefault();
+        return interfaces.FirstOrDefault();
     }
 
     public static T[] GetInterfacesInScene<T>(bool active = false)
@@ -261,15 +261,15 @@ public static class ComponentExtension
             throw new NotSupportedException("Given type is not an interface! " + typeof(T));
         }
 
-        List<T> c = new List<T>();
+        List<T> interfaces = new List<T>();
         foreach (GameObject root in SceneManager.GetActiveScene().GetRootGameObjects())
         {
             if (active || root.activeSelf)
             {
-                c.AddRange(GetInterfacesInAnyChildren<T>(root.GetComponent<Component>(), active));
+                interfaces.AddRange(GetInterfacesInAnyChildren<T>(root.GetComponent<Component>(), active));
             }
         }
 
-        return c.ToArray();
+        return interfaces.ToArray();
     }
 }
