@@ -107,16 +107,16 @@ public static class GameUtility
         // Days wrap at 365 and years are dropped, e.g. 90061 gives "1d 1h 1m 1s".
         int days = (int)Math.Floor(seconds / 86400) % 365;
         List<string> timerStrings = new List<string>() { days > 0 ? days.ToString() + "d" : string.Empty, hrs > 0 ? hrs.ToString() + "h" : string.Empty, mins > 0 ? mins.ToString() + "m" : string.Empty, secs > 0 ? secs.ToString() + "s" : string.Empty };
-        string tmp = "&";
+        string timeText = "&";
         for (int i = 0; i < timerStrings.Count; i++)
         {
             if (!string.IsNullOrEmpty(timerStrings[i]))
             {
-                tmp += timerStrings[i] + " ";
+                timeText += timerStrings[i] + " ";
             }
         }
 
-        return result + tmp.Replace("&", string.Empty).Trim();
+        return result + timeText.Replace("&", string.Empty).Trim();
     }
 
     public static Vector2 Ease(Vector2 src, Vector2 dst, float ease)
