@@ -102,21 +102,21 @@ public class ParticleEffect : MonoBehaviour
         if (particle == null)
         {
             // Nothing in the container, let's make one
-            GameObject obj = Instantiate(prefab);
-            particle = obj.GetComponent<Particle>();
+            GameObject instance = Instantiate(prefab);
+            particle = instance.GetComponent<Particle>();
             // The name is the container's grouping key, so all copies of one prefab share one
             // list.
             particle.name = prefab.name;
             container.Add(particle);
         }
 
-        RectTransform t = particle.transform as RectTransform;
+        RectTransform particleTransform = particle.transform as RectTransform;
         // worldPositionStays false keeps the prefab's local layout relative to this transform.
-        t.SetParent(transform, false);
-        t.localScale = Vector3.one * particleScale.RandomInBetween;
+        particleTransform.SetParent(transform, false);
+        particleTransform.localScale = Vector3.one * particleScale.RandomInBetween;
         // Offset is half the rect size times a value in -1..1 times the source factor; for a
         // 200-wide rect and factor 1 the x lies in -100..100.
-        t.anchoredPosition = new Vector2((transform as RectTransform).rect.width * UnityEngine.Random.Range(-1f, 1f) * 0.5f * particleSource.RandomInBetween, (transform as RectTransform).rect.height * UnityEngine.Random.Range(-1f, 1f) * 0.5f * particleSource.RandomInBetween);
+        particleTransform.anchoredPosition = new Vector2((transform as RectTransform).rect.width * UnityEngine.Random.Range(-1f, 1f) * 0.5f * particleSource.RandomInBetween, (transform as RectTransform).rect.height * UnityEngine.Random.Range(-1f, 1f) * 0.5f * particleSource.RandomInBetween);
 
         Vector2 direction = new Vector2(particleHorizontalDirection.RandomInBetween, particleVerticalDirection.RandomInBetween);
 
