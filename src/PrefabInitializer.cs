@@ -34,17 +34,17 @@ public class PrefabInitializer : IInitializable
 		{
 			// Loading fails fast, so an entry always holds a prefab; later null checks guard
 			// against it being destroyed.
-			GamoObject = Resources.Load<GameObject>(path);
+			Prefab = Resources.Load<GameObject>(path);
 		
-			if (GamoObject == null)
+			if (Prefab == null)
 				throw new Exception("Unable to load prefab from resources! " + path);
 		}
 	
 		public PrefabEntry(string path, string parent)
 		{
-			GamoObject = Resources.Load<GameObject>(path);
+			Prefab = Resources.Load<GameObject>(path);
 		
-			if (GamoObject == null)
+			if (Prefab == null)
 				throw new Exception("Unable to load prefab from resources! " + path);
 		
 		 	Parent = parent;
@@ -66,14 +66,14 @@ public class PrefabInitializer : IInitializable
 			}
 		}
 	
-		public GameObject GamoObject { get; private set; }
+		public GameObject Prefab { get; private set; }
 		public PrefabItem PrefabItem
 		{
 			get
 			{
-				if (GamoObject != null)
+				if (Prefab != null)
 				{
-					return GamoObject.GetComponent<PrefabItem>();
+					return Prefab.GetComponent<PrefabItem>();
 				}
 
 				throw new Exception("Prefab is null!");
@@ -82,8 +82,8 @@ public class PrefabInitializer : IInitializable
 
 		public Component[] GetComponents()
 		{
-			if (GamoObject != null)
-				return GamoObject.GetComponents<Component>();
+			if (Prefab != null)
+				return Prefab.GetComponents<Component>();
 
 			throw new Exception("Prefab is null!");
 		}
