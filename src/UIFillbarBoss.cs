@@ -43,27 +43,27 @@ public class UIFillbarBoss : MonoBehaviour
 		Vector2 anchoredPosition = Vector2.zero;
 		anchoredPosition.x = (0f - fillContainer.rect.width) / 2f;
 		// A fill whose name matches no type keeps the previous fill's type, starting from Fire.
-		MonsterTypes monsterTypes = MonsterTypes.Fire;
+		MonsterTypes fillType = MonsterTypes.Fire;
 		Array values = Enum.GetValues(typeof(MonsterTypes));
 		for (int i = 0; i < fills.Length; i++)
 		{
-			foreach (MonsterTypes item in values)
+			foreach (MonsterTypes type in values)
 			{
-				if (fills[i].name.ToLower().Contains(item.ToString().ToLower()))
+				if (fills[i].name.ToLower().Contains(type.ToString().ToLower()))
 				{
-					monsterTypes = item;
+					fillType = type;
 					break;
 				}
 			}
-			fills[i].GetComponent<Image>().color = Colors.GetColorForMonsterType(monsterTypes);
+			fills[i].GetComponent<Image>().color = Colors.GetColorForMonsterType(fillType);
 			// Every fill is given zero width, so all of them sit at the container's left edge.
-			float num = 0f;
+			float fillWidth = 0f;
 			sizeDelta = fills[i].sizeDelta;
-			sizeDelta.x = num;
+			sizeDelta.x = fillWidth;
 			fills[i].sizeDelta = sizeDelta;
-			anchoredPosition.x += num / 2f;
+			anchoredPosition.x += fillWidth / 2f;
 			fills[i].anchoredPosition = anchoredPosition;
-			anchoredPosition.x += num / 2f;
+			anchoredPosition.x += fillWidth / 2f;
 		}
 	}
 }

@@ -17,14 +17,14 @@ public class UIResistanceBar : MonoBehaviour
 	{
 		DataFight dataFight = FightController.Instance.DataFight;
 		// Channels the fight lists no resistance for get no entry, and their fills are skipped.
-		Dictionary<Entity.DamageChannel, float> dictionary = new Dictionary<Entity.DamageChannel, float>();
+		Dictionary<Entity.DamageChannel, float> weights = new Dictionary<Entity.DamageChannel, float>();
 		foreach (ResistanceWeight enemyResistance in dataFight.EnemyResistances)
 		{
-			dictionary.Add(enemyResistance.Channel, enemyResistance.GetWeight(FightController.Instance.LevelCurrent));
+			weights.Add(enemyResistance.Channel, enemyResistance.GetWeight(FightController.Instance.LevelCurrent));
 		}
-		float num = 0f;
-		float num2 = 0f;
-		Vector2 vector = Vector2.zero;
+		float placedWidth = 0f;
+		float weight = 0f;
+		Vector2 position = Vector2.zero;
 		Entity.DamageChannel channel = Entity.DamageChannel.Fire;
 		for (int i = 0; i < Fills.Length; i++)
 		{
@@ -38,18 +38,18 @@ public class UIResistanceBar : MonoBehaviour
 					break;
 				}
 			}
-			if (dictionary.TryGetValue(channel, out num2))
+			if (weights.TryGetValue(channel, out weight))
 			{
 				Fills[i].color = Colors.GetColorForDamageChannel(channel);
 				// Weights are fractions of the total width, for example 0.25 of a width of 400
 				// gives 100.
-				Fills[i].rectTransform.sizeDelta = new Vector2(num2 * Width, 1f);
-				vector = Fills[i].rectTransform.anchoredPosition;
+				Fills[i].rectTransform.sizeDelta = new Vector2(weight * Width, 1f);
+				position = Fills[i].rectTransform.anchoredPosition;
 				// Fills are laid out left to right: each is centered after the widths already
 				// placed.
-				vector.x = (0f - Width) / 2f + num + Fills[i].rectTransform.rect.width / 2f;
-				Fills[i].rectTransform.anchoredPosition = vector;
-				num += Fills[i].rectTransform.rect.width;
+				position.x = (0f - Width) / 2f + placedWidth + Fills[i].rectTransform.rect.width / 2f;
+				Fills[i].rectTransform.anchoredPosition = position;
+				placedWidth += Fills[i].rectTransform.rect.width;
 			}
 		}
 	}

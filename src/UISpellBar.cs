@@ -32,20 +32,20 @@ public class UISpellBar : MonoBehaviour
 			// Any exception, such as a missing building or spell, leaves initialized false so the
 			// next call retries the whole setup.
 			SBuildingsContainer.Instance.GetBuilding(BuildingTypes.MagesAcademy).BuildingData.OnValueChanged += RefreshData;
-			foreach (Spells spells in Enum.GetValues(typeof(Spells)))
+			foreach (Spells spellType in Enum.GetValues(typeof(Spells)))
 			{
-				if (spells != Spells.Resource)
+				if (spellType != Spells.Resource)
 				{
 					foreach (Button button in SpellButtons)
 					{
 						// Buttons are matched by case-insensitive name substring; two matching
 						// buttons for one spell make Add throw.
-						if (button.name.ToLower().Contains(spells.ToString().ToLower()))
+						if (button.name.ToLower().Contains(spellType.ToString().ToLower()))
 						{
-							buttons.Add(spells, button);
+							buttons.Add(spellType, button);
 						}
 					}
-					Spell spell = SpellController.Instance.GetSpell(spells);
+					Spell spell = SpellController.Instance.GetSpell(spellType);
 					spell.OnActiveStart += Refresh;
 					spell.OnActiveEnd += Refresh;
 					spell.OnCooldownEnd += Refresh;
@@ -56,9 +56,9 @@ public class UISpellBar : MonoBehaviour
 			FightController.Instance.OnTickInBetween += Refresh;
 			initialized = true;
 		}
-		catch (Exception message)
+		catch (Exception exception)
 		{
-			Debug.Log(message);
+			Debug.Log(exception);
 		}
 	}
 
@@ -72,11 +72,11 @@ public class UISpellBar : MonoBehaviour
 			return;
 		}
 		SBuildingsContainer.Instance.GetBuilding(BuildingTypes.MagesAcademy).BuildingData.OnValueChanged -= RefreshData;
-		foreach (Spells spells in Enum.GetValues(typeof(Spells)))
+		foreach (Spells spellType in Enum.GetValues(typeof(Spells)))
 		{
-			if (spells != Spells.Resource)
+			if (spellType != Spells.Resource)
 			{
-				Spell spell = SpellController.Instance.GetSpell(spells);
+				Spell spell = SpellController.Instance.GetSpell(spellType);
 				spell.OnActiveStart -= Refresh;
 				spell.OnActiveEnd -= Refresh;
 				spell.OnCooldownEnd -= Refresh;
@@ -87,7 +87,7 @@ public class UISpellBar : MonoBehaviour
 		FightController.Instance.OnTickInBetween -= Refresh;
 	}
 
-	private void RefreshData(global::Data d)
+	private void RefreshData(Data d)
 	{
 		Refresh(null);
 	}
@@ -107,21 +107,21 @@ public class UISpellBar : MonoBehaviour
 		}
 		// Upgrade type name is built as "spell" plus the lower-case spell type and must exist in
 		// Data.
-		global::Data.UpgradeTypes type = Data.ParseType("spell" + s.Type.ToString().ToLower());
-		int num = Values.Level(ValueMediators.Player, type);
+		Data.UpgradeTypes type = Data.ParseType("spell" + s.Type.ToString().ToLower());
+		int level = Values.Level(ValueMediators.Player, type);
 		// A spell with upgrade level 0 is shown disabled even when usable.
-		bool flag = num > 0;
-		buttons[s.Type].interactable = s.IsUsable && flag;
+		bool hasLevel = level > 0;
+		buttons[s.Type].interactable = s.IsUsable && hasLevel;
 		// Child 0 is the icon and child 1 the overlay; the overlay shows only when the spell
 		// cannot be cast and fills with remaining duration if active, else with cooldown.
-		Image component = buttons[s.Type].transform.GetChild(0).GetComponent<Image>();
-		component.color = ((s.IsUsable && flag) ? cEnabled : cDisabled);
-		component = buttons[s.Type].transform.GetChild(1).GetComponent<Image>();
-		component.gameObject.SetActive(!(s.IsUsable && flag));
-		if (component.gameObject.activeSelf)
+		Image image = buttons[s.Type].transform.GetChild(0).GetComponent<Image>();
+		image.color = ((s.IsUsable && hasLevel) ? cEnabled : cDisabled);
+		image = buttons[s.Type].transform.GetChild(1).GetComponent<Image>();
+		image.gameObject.SetActive(!(s.IsUsable && hasLevel));
+		if (image.gameObject.activeSelf)
 		{
-			component.color = (s.IsActive ? cActive : cCooldown);
-			component.fillAmount = (s.IsActive ? s.NormalizedDuration : s.NormalizedCooldown);
+			image.color = (s.IsActive ? cActive : cCooldown);
+			image.fillAmount = (s.IsActive ? s.NormalizedDuration : s.NormalizedCooldown);
 		}
 	}
 
