@@ -29,8 +29,8 @@ public class ArcherTower : MonoBehaviour
 			GameObject arrowPrefab = SpellController.Instance.IsSpellActive(Spells.Rocket) ? ArrowFireworksPrefab : ArrowPrefab;
 			if(arrowPrefab)
 			{
-				GameObject obj = (GameObject)Instantiate(arrowPrefab);
-				RectTransform rect = obj.GetComponent<RectTransform>();
+				GameObject arrowObject = Instantiate(arrowPrefab);
+				RectTransform rect = arrowObject.GetComponent<RectTransform>();
 				rect.SetParent(ArrowsContainer);
 				// Both the arrow and this tower are placed by anchoredPosition, so the arrow's
 				// container and the tower's parent need the same anchor space for the start point
@@ -38,7 +38,7 @@ public class ArcherTower : MonoBehaviour
 				rect.anchoredPosition = ((RectTransform)transform).anchoredPosition;
 				rect.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 				
-				Arrow arrow = obj.GetComponent<Arrow>();
+				Arrow arrow = arrowObject.GetComponent<Arrow>();
 				// SetChannel runs before Start and Destination are set, because it is what decides
 				// whether this arrow is a firework.
 				arrow.SetChannel(channels[UnityEngine.Random.Range(0, channels.Length)]);
@@ -63,13 +63,13 @@ public class ArcherTower : MonoBehaviour
 			GameObject arrowPrefab = SpellController.Instance.IsSpellActive(Spells.Rocket) ? ArrowFireworksPrefab : ArrowPrefab;
 			if(arrowPrefab)
 			{
-				GameObject obj = (GameObject)Instantiate(arrowPrefab);
-				RectTransform rect = obj.GetComponent<RectTransform>();
+				GameObject arrowObject = Instantiate(arrowPrefab);
+				RectTransform rect = arrowObject.GetComponent<RectTransform>();
 				rect.SetParent(ArrowsContainer);
 				rect.anchoredPosition = ((RectTransform)transform).anchoredPosition;
 				rect.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 				
-				Arrow arrow = obj.GetComponent<Arrow>();
+				Arrow arrow = arrowObject.GetComponent<Arrow>();
 				arrow.SetChannel(channels[UnityEngine.Random.Range(0, channels.Length)]);
 				arrow.Start = rect.anchoredPosition;
 				arrow.Destination = ((RectTransform)goal.transform).anchoredPosition;

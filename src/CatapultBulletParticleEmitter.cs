@@ -38,7 +38,7 @@ public class CatapultBulletParticleEmitter : MonoBehaviour
 
             for (int i = 0; i < count; i++)
             {
-                RectTransform rt = UnityEngine.Object.Instantiate(this.ParticlePrefab) as RectTransform;
+                RectTransform rt = UnityEngine.Object.Instantiate(this.ParticlePrefab);
                 rt.SetParent(this.transform);
                 rt.name = "particle_" + i;
                 rt.localScale = Vector3.one;

@@ -70,12 +70,12 @@ public class Meteor : MonoBehaviour
             RectTransform parentRT = (RectTransform)transform.parent;
             RectTransform rt = (RectTransform)transform;
 
-            Vector3 source = (Vector3)Destination;
+            Vector3 source = Destination;
             // Starts one meteor-height plus 128 units above the parent's top edge, at the same x
             // as the destination.
             source.y = (parentRT.rect.height * 0.5f) + rt.rect.height + 128f;
 
-            Source = (Vector2)source;
+            Source = source;
             CalculatedSource = true;
         }
 

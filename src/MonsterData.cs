@@ -64,7 +64,7 @@ public class MonsterData {
         {
             sum += data.weight;
         }
-        return (float)weight / (float)sum;
+        return (float)weight / sum;
     }
 
     public void Load() {

@@ -117,17 +117,17 @@ public class Spell
 								if (Type == Spells.Meteor) {
 										meteorAttackTimer += deltaTime;
 										if (OnPerformAction != null && actionsPerSecond > 0) {
-												var calls = 1f / ((float)actionsPerSecond);
+												var actionInterval = 1f / actionsPerSecond;
 												
 												
 												// Fires one action per elapsed 1/actionsPerSecond
 												// and carries the remainder forward, so a long frame
 												// can fire several. With 4 actions per second and a
-												// 0.6 s frame, calls is 0.25, two actions fire and
+												// 0.6 s frame, actionInterval is 0.25, two actions fire and
 												// 0.1 s is kept.
-												while (meteorAttackTimer > calls) {
+												while (meteorAttackTimer > actionInterval) {
 														OnPerformAction (this);
-														meteorAttackTimer -= calls;
+														meteorAttackTimer -= actionInterval;
 												}
 										}
 								}

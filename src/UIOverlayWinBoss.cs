@@ -78,8 +78,8 @@ public class UIOverlayWinBoss : UIOverlay {
 
         // Converts the shine's screen position to the -1..1 range; the screen centre maps to (0,
         // 0).
-        float ratioWidth = (float)ItemShine.position.x / Screen.width;
-        float ratioHeight = (float)ItemShine.position.y / Screen.height;
+        float ratioWidth = ItemShine.position.x / Screen.width;
+        float ratioHeight = ItemShine.position.y / Screen.height;
 
         ParticleMaterial.SetVector("EmitterPosition", new Vector2(ratioWidth, ratioHeight) * 2 - Vector2.one);
     }
