@@ -266,7 +266,7 @@ public class Catapult : MonoBehaviour
     private void ShowText(CatapultBullet bullet)
     {
         var go = new GameObject();
-        Ascend ap = go.AddComponent<Ascend>();
+        Ascend ascend = go.AddComponent<Ascend>();
         var text = go.AddComponent<Text>();
 
         // Every explosion grants the dark ritual value, rounded, to each of the four currencies.
@@ -283,7 +283,7 @@ public class Catapult : MonoBehaviour
         text.fontSize = 48;
 
         // The floating text lasts a random 0.5 to 0.75 seconds.
-        ap.Lifetime = UnityEngine.Random.Range(0.5f, 0.75f);
+        ascend.Lifetime = UnityEngine.Random.Range(0.5f, 0.75f);
     }
     #endregion
 

@@ -36,10 +36,10 @@ public class CatapultController : IInitializable {
 				}
 				var parent = GameUtility.GetChild(city.transform, "panel_FightVFX");
 				if(parent == null) { return;}
-				var Catapults			= parent.GetComponentsInChildren<Catapult>(true);
+				var catapults			= parent.GetComponentsInChildren<Catapult>(true);
 				// Any catapult whose Left flag is false counts as the right one; with several, the
 				// last one found of each side wins.
-				foreach(var catapult in Catapults) {
+				foreach(var catapult in catapults) {
 					if(catapult.Left) {
 						LeftCatapult	= catapult;
 					} else {

@@ -84,15 +84,15 @@ public class Entity : Fighter
 		var datamage = (DataMage)SBuildingsContainer.Instance.GetBuilding(BuildingTypes.MagesAcademy).BuildingData;
 		var darkRitual = datamage.GetValue(Data.UpgradeTypes.SpellDarkRitual, datamage.DarkRitualCounter);
 	
-		var data = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.ArchersAcademy).BuildingData;
-		DamagePerClick = Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ArcherDPC) * darkRitual;
-		DamagePerSecond = Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ArcherDPS) * darkRitual;
+		var archersData = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.ArchersAcademy).BuildingData;
+		DamagePerClick = Values.Upgrade(ValueMediators.Player, archersData, Data.UpgradeTypes.ArcherDPC) * darkRitual;
+		DamagePerSecond = Values.Upgrade(ValueMediators.Player, archersData, Data.UpgradeTypes.ArcherDPS) * darkRitual;
 		
-		var data2 = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.CrystalShop).BuildingData;
-		CriticalBonus = Values.Upgrade(ValueMediators.Player, data2, Data.UpgradeTypes.CrystalShopArcherCriticalBonus);
+		var crystalShopData = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.CrystalShop).BuildingData;
+		CriticalBonus = Values.Upgrade(ValueMediators.Player, crystalShopData, Data.UpgradeTypes.CrystalShopArcherCriticalBonus);
 	
-		var data3 = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.Wall).BuildingData;
-		var wallResi = Values.Upgrade(ValueMediators.Player, data3, Data.UpgradeTypes.WallResistance);
+		var wallData = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.Wall).BuildingData;
+		var wallResi = Values.Upgrade(ValueMediators.Player, wallData, Data.UpgradeTypes.WallResistance);
 	
 		Data.UpgradeTypes upgradeKey;
 		foreach (DamageChannel channel in Entity.channels)
@@ -100,14 +100,14 @@ public class Entity : Fighter
 			// Upgrade names must follow "ArcherBonus" plus the enum name, e.g. "ArcherBonusFire";
 			// renaming a channel breaks this lookup.
 			upgradeKey = Data.FindUpgradeTypeByName("ArcherBonus" + channel.ToString());
-			typeBonus.Add(channel, Values.Upgrade(ValueMediators.Player, data, upgradeKey));
+			typeBonus.Add(channel, Values.Upgrade(ValueMediators.Player, archersData, upgradeKey));
 			typeResistance.Add(channel, wallResi);
 		}
 	
 		// Keeps the health ratio across an upgrade. Example: 30 of 100, and a new max of 200,
 		// gives 60. On the initial call health starts full.
 		var prev = initial ? 1.0f : Mathf.Clamp01((float)(Health.Value / Health.ValueMax));
-		var healthMax = Values.Upgrade(ValueMediators.Player, data3, Data.UpgradeTypes.WallHealth) * darkRitual;
+		var healthMax = Values.Upgrade(ValueMediators.Player, wallData, Data.UpgradeTypes.WallHealth) * darkRitual;
 		// Value is set before ValueMax; each setter fires OnChanged, so listeners may briefly see
 		// a value above the old maximum.
 		Health.Value = healthMax * prev;

@@ -193,9 +193,9 @@ public class Monster : MonoBehaviour {
 			var anim		= trap.GetComponent<Animator>();
 			anim.Rebind();
 			anim.Play(success ? "TrapWork" : "TrapBroke");
-			var t			= trap.GetComponent<MonsterTrap>();
-			t.TrapIndex		= trapIndex;
-			t.UpdateContent(trapIndex, this);
+			var monsterTrap	= trap.GetComponent<MonsterTrap>();
+			monsterTrap.TrapIndex		= trapIndex;
+			monsterTrap.UpdateContent(trapIndex, this);
 			// Marked dead at once so clicks and KillMonsters ignore it while the trap animation
 			// runs.
 			Alive			= false;
@@ -254,13 +254,13 @@ public class Monster : MonoBehaviour {
 	/// <summary>
 	/// Case-insensitive enum lookup; an unknown name throws instead of returning a default.
 	/// </summary>
-	public static MonsterTypes GetType(string v) {
-		v	= v.ToLower();
+	public static MonsterTypes GetType(string typeName) {
+		typeName	= typeName.ToLower();
 		foreach(MonsterTypes type in System.Enum.GetValues(typeof(MonsterTypes))) {
-			if(type.ToString().ToLower() == v) {
+			if(type.ToString().ToLower() == typeName) {
 				return type;
 			}
 		}
-		throw new System.Exception("Unable to find correct monster type for '" + v + "'!");
+		throw new System.Exception("Unable to find correct monster type for '" + typeName + "'!");
     }
 }

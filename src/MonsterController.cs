@@ -395,17 +395,17 @@ public class MonsterController : IInitializable {
 
 	private List<MonsterData> GetDistribution(int amount) {
 		Dictionary<MonsterTypes, int>	amountPerMonster	= new Dictionary<MonsterTypes, int>();
-		int		rest		= 0;
-		int		restMonster	= 0;
+		int		amountTotal	= 0;
+		int		typeAmount	= 0;
 		foreach(var resistance in FightController.Instance.DataFight.EnemyResistances) {
 			// Each resistance weight gives a rounded share. Example: amount 5 with weight 0.3
 			// gives 2. Rounding can make the total fall short of or exceed amount, so amount is
 			// capped below.
-			restMonster		= (int)Mathf.Round(amount * resistance.GetWeight(FightController.Instance.LevelCurrent));
-			amountPerMonster.Add(GetAssociatedMonster(resistance.Channel), restMonster);
-			rest	+= restMonster;
+			typeAmount		= (int)Mathf.Round(amount * resistance.GetWeight(FightController.Instance.LevelCurrent));
+			amountPerMonster.Add(GetAssociatedMonster(resistance.Channel), typeAmount);
+			amountTotal	+= typeAmount;
 		}
-		amount	= Mathf.Min(amount, rest);
+		amount	= Mathf.Min(amount, amountTotal);
 		List<MonsterData>				monsters			= new List<MonsterData>();
 
 		List<MonsterData>				allUnlocked			= DataMonsterCollection.Instance.GetAvailableMonsters(FightController.Instance.LevelCurrent);

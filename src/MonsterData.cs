@@ -9,8 +9,8 @@ public class MonsterData {
 
     private int weight;
 
-    public MonsterData(MonsterTypes m, int index) {
-        Type = m;
+    public MonsterData(MonsterTypes type, int index) {
+        Type = type;
         Index = index;
     }
 

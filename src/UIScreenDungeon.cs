@@ -163,24 +163,24 @@ public class UIScreenDungeon : UIScreen
         pages.Clear();
 
         RectTransform page;
-        Vector2 sD = Vector2.zero;
+        Vector2 contentSize = Vector2.zero;
 
         for (int i = 0; i < contentPanel.childCount; i++)
         {
             page = (RectTransform)contentPanel.GetChild(i);
             pages.Add(page.GetComponent<UIDungeonPage>());
-            sD.x += page.rect.width;
+            contentSize.x += page.rect.width;
         }
 
-        this.contentPanel.sizeDelta = sD;
+        this.contentPanel.sizeDelta = contentSize;
         this.contentPanel.anchoredPosition = Vector2.zero;
 
         // Page width assumes exactly 16 equal-width children; the layout below centres them in a
         // row around the content origin.
-        this.pageWidth = sD.x / sites;
+        this.pageWidth = contentSize.x / sites;
 
         Vector2 position = Vector2.zero;
-        position.x -= sD.x / 2;
+        position.x -= contentSize.x / 2;
 
         for (int i = 0; i < contentPanel.childCount; i++)
         {
@@ -266,8 +266,8 @@ public class UIScreenDungeon : UIScreen
     {
         // The scroll range is the content width minus one page, so normalized 0..1 maps onto page
         // 0..15.
-        float v = normalizedPosition.x * (contentPanel.rect.width - pageWidth);
-        return Mathf.Clamp((int)Mathf.Round(v / pageWidth), 0, 15);
+        float scrollOffset = normalizedPosition.x * (contentPanel.rect.width - pageWidth);
+        return Mathf.Clamp((int)Mathf.Round(scrollOffset / pageWidth), 0, 15);
     }
 
     private void SnapToPage(int pageIndex)

@@ -43,8 +43,8 @@ public class UITrapBar : MonoBehaviour
         {
             // Keyed by the last character of the button's name: with four buttons, names ending 1
             // to 4 give keys 75, 50, 25 and 0.
-            int val = (int)(100f * (Mathf.Abs(int.Parse(string.Empty + btn.name[btn.name.Length - 1]) - trapButtons.Count) / (float)trapButtons.Count));
-            counters.Add(val, btn.GetComponentInAncestorsByName<Text>("txt_Count"));
+            int key = (int)(100f * (Mathf.Abs(int.Parse(string.Empty + btn.name[btn.name.Length - 1]) - trapButtons.Count) / (float)trapButtons.Count));
+            counters.Add(key, btn.GetComponentInAncestorsByName<Text>("txt_Count"));
         }
 
         RefreshButtons(null);
