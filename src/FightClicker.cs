@@ -201,7 +201,7 @@ public class FightClicker : Clicker
     public override void PerformClick()
     {
         // Clicks count only on screen 0.
-        if (MenuController.Instance.CurrentScreen != 0)
+        if (MenuController.Instance.CurrentScreen != Screens.City)
             return;
 
         if (!IsInDrive)

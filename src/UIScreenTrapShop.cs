@@ -145,11 +145,9 @@ public class UIScreenTrapShop : UIScreen
 
 	private void AddItem(int index)
 	{
-		RectTransform rtItemBig = itemBig;
-
-		if (rtItemBig != null)
+		if (itemBig != null)
 		{
-			RectTransform rt = Object.Instantiate<RectTransform>(rtItemBig);
+			RectTransform rt = Object.Instantiate<RectTransform>(itemBig);
 			rt.SetParent (Content.ListItemsContainer);
 			rt.localScale = Vector3.one;
 			rt.name = "panel_TrapItem" + index;
