@@ -345,10 +345,10 @@ public class Building : MonoBehaviour
 				// Random.Range with int arguments gives 1 or 2 seconds, staggering the first star
 				// animation between buildings.
 				animationPauseTimer = UnityEngine.Random.Range(1, 3);
-				checker.Checked += (bool flag) =>
+				checker.Checked += (bool available) =>
 				{
-					spineUpgradeStar.gameObject.SetActive(flag && Unlock.HasBeenBought && CraftClicker.Tutorial.TutorialController.Instance.Finished);
-					if(!flag)
+					spineUpgradeStar.gameObject.SetActive(available && Unlock.HasBeenBought && CraftClicker.Tutorial.TutorialController.Instance.Finished);
+					if(!available)
 					{
 						// Resets the parent's long-click animation when the quick upgrade stops
 						// being affordable.

@@ -192,8 +192,8 @@ public class BuildingButton : Selectable, IPointerClickHandler, IEventSystemHand
     {
         if (interactable)
         {
-            var btnRaycaster = GetComponent<Image>().sprite;
-            var texture = btnRaycaster.texture;
+            var sprite = GetComponent<Image>().sprite;
+            var texture = sprite.texture;
             var rect = GetComponent<RectTransform>();
             Vector2 localpoint;
 

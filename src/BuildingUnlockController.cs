@@ -39,10 +39,10 @@ public class BuildingUnlockController : MonoBehaviour
     /// </summary>
     public void Initialize()
     {
-        var evaulator = Alvario.Modules.Core.ModuleManager.GetModule<Alvario.Modules.FormulaEvaluator.IFormulaEvaluatorModule>();
+        var evaluator = Alvario.Modules.Core.ModuleManager.GetModule<Alvario.Modules.FormulaEvaluator.IFormulaEvaluatorModule>();
         // Counters come from PlayerPrefs, while the trap shop depends on the fight's highest
         // level.
-        TrapShopUnlockLevel = (int)evaulator.Evaluate("trapShopUnlockLevel");
+        TrapShopUnlockLevel = (int)evaluator.Evaluate("trapShopUnlockLevel");
         buildingBonusShop = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.CrystalShop).gameObject;
         buildingTrapShop = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.TrapShop).gameObject;
         buildingDungeon = SBuildingsContainer.Instance.GetBuilding(BuildingTypes.Dungeon).gameObject;
