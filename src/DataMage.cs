@@ -57,7 +57,7 @@ public class DataMage : Data {
         throw UnsupportedUpgradeType(type);
 	}
 
-    public override double GetUpgradePrice(UpgradeTypes type, int level, double priceFactor = 1, GameCurrencies currencyProducedByBuilding = 0) {
+    public override double GetUpgradePrice(UpgradeTypes type, int level, double priceFactor = 1, GameCurrencies currencyProducedByBuilding = GameCurrencies.Default) {
         if(IsSupportedType(type)) {
             // Formula names follow "GetPrice" + spell name, so renaming a Spells member needs a
             // matching formula.

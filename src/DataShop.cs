@@ -47,7 +47,7 @@ public class DataShop : Data {
         }
     }
 
-    public override double GetUpgradePrice(UpgradeTypes type, int level, double priceFactor = 1, GameCurrencies requiredCurrency = 0) {
+    public override double GetUpgradePrice(UpgradeTypes type, int level, double priceFactor = 1, GameCurrencies currencyProducedByBuilding = GameCurrencies.Default) {
         if (IsSupportedType(type)) {
             switch(type) {
                 case UpgradeTypes.PremiumOnceCooldownReset:
@@ -161,11 +161,11 @@ public class DataShop : Data {
     private static double GetOnceQuickResetFragments(int level) {
         // Float Random.Range includes both bounds. Example: level 50 gives bounds 2 and 4 (3.5
         // rounds to 4), then ceiling gives 2, 3 or 4.
-        return System.Math.Ceiling((double) Random.Range(Mathf.Round(0.03f * level), Mathf.Round(0.07f * level)));
+        return System.Math.Ceiling(Random.Range(Mathf.Round(0.03f * level), Mathf.Round(0.07f * level)));
     }
 
     private static double GetBalancingUpgradePrice(string function, int level, int maxLevel = -1) {
-        if(maxLevel != -1 && level > maxLevel && level > maxLevel) {
+        if(maxLevel != -1 && level > maxLevel) {
             throw new System.Exception("Upgrade is at maximum level!");
         }
 
