@@ -102,10 +102,10 @@ public class GameResources
             // total; decreases never reduce it.
             if (loaded)
             {
-                double crystalsPerma = _crystal;
+                double previousCrystals = _crystal;
                 _crystal = (value >= 0) ? value : 0;
-                if (crystalsPerma < _crystal)
-                    _crystalPermanent += Math.Abs(_crystal - crystalsPerma);
+                if (previousCrystals < _crystal)
+                    _crystalPermanent += Math.Abs(_crystal - previousCrystals);
             }
             else
                 _crystal = (value >= 0) ? value : 0;
@@ -253,11 +253,11 @@ public class GameResources
 
         Save();
     }
-    public static void AddRandom(double d, params GameCurrencies[] currencies)
+    public static void AddRandom(double amount, params GameCurrencies[] currencies)
     {
         // Random.Range(int, int) excludes its upper bound, so every listed currency can be picked;
         // an empty array throws.
-        Add(d, currencies[UnityEngine.Random.Range(0, currencies.Length)]);
+        Add(amount, currencies[UnityEngine.Random.Range(0, currencies.Length)]);
     }
 
     public static double Get(GameCurrencies currency)
@@ -295,11 +295,11 @@ public class GameResources
         seconds = Math.Min(seconds, offlineLimit);
 
         //Get building producing currency
-        Data type = SBuildingsContainer.Instance.GetBuildingProducingCurrency(currency).BuildingData;
+        Data data = SBuildingsContainer.Instance.GetBuildingProducingCurrency(currency).BuildingData;
 
         //PPC
-        double ppc = Values.Upgrade(ValueMediators.Player, type, Data.UpgradeTypes.ClickerPPS, currency) / Values.Upgrade(ValueMediators.Player, type, Data.UpgradeTypes.ClickerPPF, currency);
-        double reward = Values.Upgrade(ValueMediators.Player, type, Data.UpgradeTypes.ClickerReward, currency);
+        double ppc = Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerPPS, currency) / Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerPPF, currency);
+        double reward = Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerReward, currency);
 
         // For example, ppc 2, reward 5 and 60 seconds earn 600 before the factor is applied.
         double earning = ppc * reward * seconds;

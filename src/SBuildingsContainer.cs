@@ -51,11 +51,11 @@ public class SBuildingsContainer : IInitializable
     public Building GetBuildingAssociatedToScreen(Screens screen)
     {
         // Returns the first match in dictionary order and throws when no building matches.
-        foreach (KeyValuePair<BuildingTypes, Building> type in buildings)
+        foreach (KeyValuePair<BuildingTypes, Building> entry in buildings)
         {
-            if (type.Value.AttachedScreen == screen)
+            if (entry.Value.AttachedScreen == screen)
             {
-                return type.Value;
+                return entry.Value;
             }
         }
 
@@ -64,11 +64,11 @@ public class SBuildingsContainer : IInitializable
 
     public Building GetBuildingProducingCurrency(GameCurrencies currency)
     {
-        foreach (KeyValuePair<BuildingTypes, Building> type in buildings)
+        foreach (KeyValuePair<BuildingTypes, Building> entry in buildings)
         {
-            if (type.Value.ProducedCurrency == currency)
+            if (entry.Value.ProducedCurrency == currency)
             {
-                return type.Value;
+                return entry.Value;
             }
         }
 
@@ -97,23 +97,23 @@ public class SBuildingsContainer : IInitializable
             GetBuilding(type).BuildingData.SoftReset();
         }
 
-        foreach (KeyValuePair<BuildingTypes, Building> type in buildings)
+        foreach (KeyValuePair<BuildingTypes, Building> entry in buildings)
         {
-            type.Value.Unlock.Reset();
+            entry.Value.Unlock.Reset();
         }
     }
 
     /// <summary>
     /// Default currency refreshes every building; any other currency refreshes only the buildings
-    /// that require it, so the changed amount d is not used here.
+    /// that require it, so the changed amount value is not used here.
     /// </summary>
-    public void RefreshBuildingsState(double d = 0, GameCurrencies currency = GameCurrencies.Default)
+    public void RefreshBuildingsState(double value = 0, GameCurrencies currency = GameCurrencies.Default)
     {
-        foreach (KeyValuePair<BuildingTypes, Building> type in buildings)
+        foreach (KeyValuePair<BuildingTypes, Building> entry in buildings)
         {
-            if (type.Value.RequiredCurrency == currency || currency == GameCurrencies.Default)
+            if (entry.Value.RequiredCurrency == currency || currency == GameCurrencies.Default)
             {
-                type.Value.Refresh();
+                entry.Value.Refresh();
             }
         }
     }
