@@ -289,12 +289,12 @@ public class ResourceClicker : Clicker
 
             // The currency sound plays only while its own clicker screen is open and is
             // suppressed on every other screen.
-            var respectCrystalShop = MenuController.Instance.CurrentScreen != Screens.ClickerGold || ProducedCurrency != GameCurrencies.Gold;
-            respectCrystalShop = respectCrystalShop && (MenuController.Instance.CurrentScreen != Screens.ClickerStone || ProducedCurrency != GameCurrencies.Stone);
-            respectCrystalShop = respectCrystalShop && (MenuController.Instance.CurrentScreen != Screens.ClickerWood || ProducedCurrency != GameCurrencies.Wood);
-            respectCrystalShop = respectCrystalShop && (MenuController.Instance.CurrentScreen != Screens.ClickerGems || ProducedCurrency != GameCurrencies.Gems);
+            var suppressAudio = MenuController.Instance.CurrentScreen != Screens.ClickerGold || ProducedCurrency != GameCurrencies.Gold;
+            suppressAudio = suppressAudio && (MenuController.Instance.CurrentScreen != Screens.ClickerStone || ProducedCurrency != GameCurrencies.Stone);
+            suppressAudio = suppressAudio && (MenuController.Instance.CurrentScreen != Screens.ClickerWood || ProducedCurrency != GameCurrencies.Wood);
+            suppressAudio = suppressAudio && (MenuController.Instance.CurrentScreen != Screens.ClickerGems || ProducedCurrency != GameCurrencies.Gems);
 
-            GameResources.Add(Reward*filledTimes, RewardType, suppressAudio: respectCrystalShop);
+            GameResources.Add(Reward*filledTimes, RewardType, suppressAudio: suppressAudio);
             PointsCurrent -= PointsPerFillbar*filledTimes;
 
             if (OnFilled != null)

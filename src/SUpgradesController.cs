@@ -78,11 +78,11 @@ public class SUpgradesController
 			// recomputed below.
 			GameResources.Add(GameResources.CrystalsUncommitted, GameCurrencies.Crystal, false);
 			double crystals = 0;
-			double rage = Values.Upgrade(ValueMediators.Player, Data.UpgradeTypes.CrystalShopIncreaseCrystals);
+			double bonus = Values.Upgrade(ValueMediators.Player, Data.UpgradeTypes.CrystalShopIncreaseCrystals);
 			// Crystals are summed for every level below the highest reached, so a player whose
 			// highest level is 0 gets 0.
 			for (int i=0, imax=FightController.Instance.HighestLevelAchieved; i<imax; ++i) {
-				crystals += DataCrystal.GetCrystalsForLevel(i, rage);
+				crystals += DataCrystal.GetCrystalsForLevel(i, bonus);
 			}
 			GameResources.CrystalsUncommitted = crystals;
 			
