@@ -43,9 +43,7 @@ public static class Values
         var local = d.GetLevel(upgradeType);
         var global = Values.Skill(mediator, upgradeType, producedCurrency);
 
-        var level = local + global;
-
-        return level;
+        return local + global;
     }
 
     /// <summary>
@@ -178,8 +176,6 @@ public static class Values
     /// <returns></returns>
     public static double Upgrade(ValueMediator mediator, Data data, UpgradeTypes upgradeType, int level, GameCurrencies producedCurrency)
     {
-        double value;
-
         // A level of -1 is a sentinel that tells the method to read the current level from the
         // data.
         if (level == -1)
@@ -197,8 +193,7 @@ public static class Values
             case UpgradeTypes.SpellRocket:
             case UpgradeTypes.SpellFlash:
             case UpgradeTypes.SpellDarkRitual:
-                double cooldown = mediator.GetSpellCooldown(data, upgradeType, level + skill);
-                return cooldown;
+                return mediator.GetSpellCooldown(data, upgradeType, level + skill);
 
             case UpgradeTypes.ArcherDPC:
             case UpgradeTypes.ArcherDPS:
@@ -274,8 +269,7 @@ public static class Values
 
             case UpgradeTypes.ClickerPPF:
             case UpgradeTypes.ClickerReward:
-                value = ValueMediators.Player.GetProductionValue(data, upgradeType, producedCurrency, level + skill);
-                return value;
+                return ValueMediators.Player.GetProductionValue(data, upgradeType, producedCurrency, level + skill);
         }
         // Upgrade types not handled above return -1.
         return -1;
@@ -368,8 +362,7 @@ public static class Values
             level = Values.Level(ValueMediators.Player, spell, GameCurrencies.Default);
         }
 
-        float duration = (float)ValueMediators.Player.GetSpellDuration(crystalData, spell, level);
-        return duration;
+        return (float)ValueMediators.Player.GetSpellDuration(crystalData, spell, level);
     }
 
     #region Private methods
@@ -378,28 +371,26 @@ public static class Values
     {
         // With Any, the cache key is just the upgrade name. Otherwise the currency is prefixed, so
         // "Gold" plus ClickerPPC gives "GoldClickerPPC".
-        var str = string.Empty;
+        var prefix = string.Empty;
 
         if (producedCurrency != GameCurrencies.Any)
         {
-            str = "" + producedCurrency;
+            prefix = "" + producedCurrency;
         }
 
-        var assoct = str + upgrade;
+        var key = prefix + upgrade;
 
         // The first lookup fixes which building's data is used for this key. Later changes to the
         // building container are not seen.
-        if (!upgradeDataAssociation.ContainsKey(assoct))
+        if (!upgradeDataAssociation.ContainsKey(key))
         {
             var buildType = Building.GetBuildingTypeForUpgradeType(upgrade, producedCurrency);
 
             var d = SBuildingsContainer.Instance.GetBuilding(buildType).BuildingData;
 
-            upgradeDataAssociation[assoct] = d;
+            upgradeDataAssociation[key] = d;
         }
-        var data = upgradeDataAssociation[assoct];
-
-        return data;
+        return upgradeDataAssociation[key];
     }
     #endregion
 }
