@@ -87,8 +87,8 @@ public class ValueMediator
         GameCurrencies currencyForPrice = Data.GetAssociatedCurrency(upgrade);
         // Factor and reduction multiply; with a factor of 0.9 and a reduction of 0.8 the price
         // multiplier passed on is 0.72.
-        double reductionCFP = (GetPriceFactor(currencyForPrice) * GetPriceReduction(currencyForPrice));
-        return d.GetUpgradePrice(upgrade, level, reductionCFP, producedByBuilding);
+        double priceFactor = (GetPriceFactor(currencyForPrice) * GetPriceReduction(currencyForPrice));
+        return d.GetUpgradePrice(upgrade, level, priceFactor, producedByBuilding);
     }
     /// <summary>
     /// Gets the reduction of price for a certain currency.
@@ -191,7 +191,7 @@ public class ValueMediator
         double f = 1;
         // Base value is read before the factor so that other upgrade types still return their
         // unscaled value.
-        double lv = d.GetValue(upgrade, level);
+        double baseValue = d.GetValue(upgrade, level);
         switch (upgrade)
         {
             case Data.UpgradeTypes.ArcherDPS:
@@ -203,7 +203,7 @@ public class ValueMediator
             default:
                 break;
         }
-        return lv * f;
+        return baseValue * f;
     }
     /// <summary>
     /// Gets the archer critical multiplicator value based on the crystalshop data and the bonus items.
@@ -303,14 +303,13 @@ public class ValueMediator
         // factor.
         if (spellUpgrade == Data.UpgradeTypes.CrystalShopSpellDuration)
         {
-            double fix = crystalShop.GetValue(Data.UpgradeTypes.CrystalShopSpellDuration, level);
-            return fix;
+            return crystalShop.GetValue(Data.UpgradeTypes.CrystalShopSpellDuration, level);
         }
         // Other spell upgrades use the spell's base duration scaled by the item duration factor;
         // level is not used on this path.
-        double f = DataMage.GetDuration(DataMage.GetAssociatedSpell(spellUpgrade));
+        double duration = DataMage.GetDuration(DataMage.GetAssociatedSpell(spellUpgrade));
         double factor = Boni.GetFactor("spellDurationBonus");
-        return f * factor;
+        return duration * factor;
     }
 
     /// <summary>
@@ -328,11 +327,11 @@ public class ValueMediator
             return -1;
         }
 
-        double f = DataMage.GetCooldown(DataMage.GetAssociatedSpell(spellUpgrade), level);
-        double reduc = Boni.GetReduction("spellCooldownReduction");
+        double cooldown = DataMage.GetCooldown(DataMage.GetAssociatedSpell(spellUpgrade), level);
+        double reduction = Boni.GetReduction("spellCooldownReduction");
         // The reduction multiplies the cooldown; a 10 s cooldown with a reduction of 0.75 becomes
         // 7.5 s.
-        return f * reduc;
+        return cooldown * reduction;
     }
 
     /// <summary>
