@@ -33,18 +33,18 @@ public class VillageInitializer : IInitializable
         // IsInitialized, so a later call tries again.
         if (!this.IsInitialized)
         {
-            var bse = UnityEngine.GameObject.Find("City");
+            var city = UnityEngine.GameObject.Find("City");
 
-            if (bse == null)
+            if (city == null)
             {
                 Debug.Log("Unable to find City!");
                 return;
             }
 
-            var bs = GameUtility.GetChild(bse.transform, "panel_Buildings");
-            if (bs == null)
+            var buildingsPanel = GameUtility.GetChild(city.transform, "panel_Buildings");
+            if (buildingsPanel == null)
             {
-                Debug.Log("Unable to find panel_Buildings in " + bse);
+                Debug.Log("Unable to find panel_Buildings in " + city);
                 return;
             }
 
@@ -53,27 +53,27 @@ public class VillageInitializer : IInitializable
             {
                 if (VillageInitializer.villageEntries[i].IsBuilding)
                 {
-                    var go = VillageInitializer.villageEntries[i].InstantiateBuilding(bs);
+                    var building = VillageInitializer.villageEntries[i].InstantiateBuilding(buildingsPanel);
 
                     // Building entries are registered with the container so GetBuilding can find
                     // them later.
-                    SBuildingsContainer.Instance.AddBuilding(go);
+                    SBuildingsContainer.Instance.AddBuilding(building);
                 }
                 else
                 {
-                    var go = VillageInitializer.villageEntries[i].InstantiateEntry(bs);
+                    var go = VillageInitializer.villageEntries[i].InstantiateEntry(buildingsPanel);
 
-                    var phold = go.GetComponent<PrefabHolder>();
+                    var prefabHolder = go.GetComponent<PrefabHolder>();
 
-                    if (phold != null)
+                    if (prefabHolder != null)
                     {
-                        phold.Initialize();
+                        prefabHolder.Initialize();
                     }
 
                     // Popups are only activated here. Other non-building entries keep whatever
                     // active state their prefab has.
-                    var uipop = (UIPopup)go.GetComponent(typeof(UIPopup));
-                    if (uipop != null)
+                    var popup = (UIPopup)go.GetComponent(typeof(UIPopup));
+                    if (popup != null)
                     {
                         go.SetActive(true);
                     }
