@@ -276,26 +276,26 @@ public class GameController : MonoBehaviour, IInitializable
 				toInitialize.Add(OverlayController.Instance);
 			}
 
-			foreach (IInitializable itu in toInitialize)
+			foreach (IInitializable initializable in toInitialize)
 			{
 				// Every flag is cleared first, so each attempt initializes all components again
 				// and not just the ones that failed before.
-				itu.IsInitialized = false;
+				initializable.IsInitialized = false;
 			}
 
 			IsInitialized = true;
-			foreach (IInitializable itu in toInitialize)
+			foreach (IInitializable initializable in toInitialize)
 			{
-				if (!itu.IsInitialized)
+				if (!initializable.IsInitialized)
 				{
-					itu.Initialize();
+					initializable.Initialize();
 					// IsInitialized stays true only if every component reports ready after its own
 					// Initialize call.
-					IsInitialized &= itu.IsInitialized;
+					IsInitialized &= initializable.IsInitialized;
 
-					if (!itu.IsInitialized)
+					if (!initializable.IsInitialized)
 					{
-						Debug.Log(itu.GetType() + " is not initialized yet!");
+						Debug.Log(initializable.GetType() + " is not initialized yet!");
 					}
 				}
 			}
