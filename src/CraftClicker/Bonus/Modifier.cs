@@ -39,8 +39,7 @@ namespace CraftClicker.Bonus
 	
 		private static Ranks GetRank (int value)
 		{
-			Array values = Enum.GetValues (typeof(Ranks));
-			foreach (Ranks rank in values) {
+			foreach (Ranks rank in Enum.GetValues (typeof(Ranks))) {
 				if ((int)rank == value) {
 					return rank;
 				}
@@ -63,9 +62,9 @@ namespace CraftClicker.Bonus
 			InitializeEvaluator ();
 		
 			if (IsLimited) {
-				return (double)evaluator.Evaluate ("LimitedSum(" + (BaseValue * 0.01).ToString (CultureInfo.InvariantCulture) + ", LimitedMult(" + (StepValue * 0.01).ToString (CultureInfo.InvariantCulture) + "," + (level - 1) + "))") * 100.0;
+				return evaluator.Evaluate ("LimitedSum(" + (BaseValue * 0.01).ToString (CultureInfo.InvariantCulture) + ", LimitedMult(" + (StepValue * 0.01).ToString (CultureInfo.InvariantCulture) + "," + (level - 1) + "))") * 100.0;
 			} else {
-				return (double)(BaseValue + (level - 1) * StepValue);
+				return BaseValue + (level - 1) * StepValue;
 			}
 		}
 

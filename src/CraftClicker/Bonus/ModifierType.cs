@@ -7,10 +7,10 @@ namespace CraftClicker.Bonus
 	/// </summary>
 	public class ModifierType
 	{
-		public ModifierType (string identifier, object o)
+		public ModifierType (string identifier, object value)
 		{
 			Identifier = identifier;
-			Value = o;
+			Value = value;
 		}
 
 		public string Identifier { get; private set; }

@@ -101,9 +101,9 @@ namespace CraftClicker.Bonus
 			var list = new List<ItemSchema> ();
 		
 			// Throws KeyNotFoundException when the type has no schemas.
-			foreach (ItemSchema i in typeMap[type]) {
-				if (i.IsInPool(pool)) {
-					list.Add (i);
+			foreach (ItemSchema schema in typeMap[type]) {
+				if (schema.IsInPool(pool)) {
+					list.Add (schema);
 				}
 			}
 		
@@ -118,9 +118,9 @@ namespace CraftClicker.Bonus
 		{
 			var list = new List<ItemSchema> ();
 		
-			foreach (ItemSchema i in typeMap[type]) {
-				if (i.Rank == rank) {
-					list.Add (i);
+			foreach (ItemSchema schema in typeMap[type]) {
+				if (schema.Rank == rank) {
+					list.Add (schema);
 				}
 			}
 		
@@ -139,7 +139,7 @@ namespace CraftClicker.Bonus
 				int max = page / 4;
 				int sum = 0;
 				for (int i = 0; i < max; i++) {
-					sum += (int)(1 << (i % 32));
+					sum += 1 << (i % 32);
 				}
 				return sum;
 			}
