@@ -67,16 +67,14 @@ public class SBonusItemDataContainer : IInitializable
 	public BonusItemData GenerateAndAdd (MonsterTypes type, int level)
 	{
 		ItemSchema schema = SItemSchemaContainer.Instance.Get ((int)type, level);
-		BonusItemData newItem = new BonusItemData (schema);
 		
-		return AddItem (newItem);
+		return AddItem (new BonusItemData (schema));
 	}
 
 	public BonusItemData GenerateAndAdd (MonsterTypes type, Ranks rank)
 	{
 		ItemSchema schema = SItemSchemaContainer.Instance.Get ((int)type, rank);
-		BonusItemData newItem = new BonusItemData (schema);
-		return AddItem (newItem);
+		return AddItem (new BonusItemData (schema));
 	}
 
 	/// <summary>
@@ -389,7 +387,7 @@ public class SBonusItemDataContainer : IInitializable
 				if (SItemSchemaContainer.Instance.IsInitialized && SModifierContainer.Instance.IsInitialized) {
 					// Defaults for a new save are 3 active slots and 9 stack slots.
 					MaximumActive = PlayerPrefs.GetInt ("BonusMaximumActive", 3);
-					MaximumStack = PlayerPrefs.GetInt ("BonusMaximumStacked", 9);
+					MaximumStack = PlayerPrefs.GetInt ("BonusMaximumStacked", InitialMaximumStackSize);
 
 					ActiveItems = new List<BonusItemData> ();
 					StackedItems = new List<BonusItemData> ();
