@@ -68,7 +68,7 @@ public class UIBonusItem : MonoBehaviour, IPointerClickHandler, ISubmitHandler
         get { return data; }
         set
         {
-            if ((object)data != (object)value)
+            if (data != value)
             {
                 if (data != null)
                 {
@@ -171,7 +171,7 @@ public class UIBonusItem : MonoBehaviour, IPointerClickHandler, ISubmitHandler
         // The colour index is log2 of the item type, so one-bit flag values map 1, 2, 4, 8 to 0,
         // 1, 2, 3. When the item is selected and useTrue is false, the colour is blended from
         // black at 0.7; otherwise it is blended from white at 0.9.
-        return Color.Lerp(Selected && !useTrue ? Color.black : Color.white, Colors[(int)Mathf.Log((float)Data.Type, 2) % Colors.Length], Selected && !useTrue ? 0.7f : 0.9f);
+        return Color.Lerp(Selected && !useTrue ? Color.black : Color.white, Colors[(int)Mathf.Log(Data.Type, 2) % Colors.Length], Selected && !useTrue ? 0.7f : 0.9f);
     }
 
     public void OnPointerClick(PointerEventData eventData)

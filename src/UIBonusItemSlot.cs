@@ -127,8 +127,7 @@ public class UIBonusItemSlot : MonoBehaviour, IPointerDownHandler, IPointerUpHan
         pressed = true;
         if (PressTimerMax == 0f)
         {
-            IFormulaEvaluatorModule eval = ModuleManager.GetModule<IFormulaEvaluatorModule>();
-            PressTimerMax = (float)eval.Evaluate("dragPressTimer");
+            PressTimerMax = (float)ModuleManager.GetModule<IFormulaEvaluatorModule>().Evaluate("dragPressTimer");
         }
     }
 
@@ -141,8 +140,7 @@ public class UIBonusItemSlot : MonoBehaviour, IPointerDownHandler, IPointerUpHan
         {
             if (Mathf.Abs((eventData.position - eventData.pressPosition).magnitude) < 3f)
             {
-                UIScreenItems items = GetComponentInParent<UIScreenItems>();
-                items.SpawnItemTooltip(ItemInSlot);
+                GetComponentInParent<UIScreenItems>().SpawnItemTooltip(ItemInSlot);
             }
         }
     }

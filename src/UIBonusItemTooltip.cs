@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using CraftClicker.Bonus;
 
 /// <summary>
 /// Tooltip for one bonus item, with modifiers that can be hidden and a delete step that needs
@@ -67,7 +68,7 @@ public class UIBonusItemTooltip : MonoBehaviour
                     languageModifierLockedTexts[i - 1].SetIdentifier("modifier_available_at_level");
                     textModifierTexts[i].color = new Color(.5f, .5f, .5f);
                     textModifierValues[i].color = new Color(.5f, .5f, .5f);
-                    languageModifierLockedTexts[i - 1].Format(i == 2 ? 7 : 4);
+                    languageModifierLockedTexts[i - 1].Format(i == 2 ? BonusItemData.UNLOCK_STAGE_THIRD : BonusItemData.UNLOCK_STAGE_SECOND);
                 }
             }
         }

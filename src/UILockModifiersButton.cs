@@ -50,10 +50,10 @@ public class UILockModifiersButton : MonoBehaviour
 
 	public void SetLockState(bool lockState, bool ropeAnimation)
 	{
-		bool flag = isLocked;
+		bool wasLocked = isLocked;
 		isLocked = lockState;
 		// Animates only on a real change of state, so setting the same state again is silent.
-		if (ropeAnimation && flag != isLocked)
+		if (ropeAnimation && wasLocked != isLocked)
 		{
 			AnimationCircle.SetActive(!isLocked);
 			Animator.SetTrigger(isLocked ? "Lock" : "Unlock");
