@@ -287,11 +287,11 @@ public class DragAndDrop : MonoBehaviour
         return desiredTransform;
     }
 
-    private Transform SearchArray(UISlot[] array)
+    private Transform SearchArray(UISlot[] slots)
     {
         Transform desiredTransform = null;
 
-        foreach (var uiSlot in array)
+        foreach (var uiSlot in slots)
         {
             desiredTransform = IsSlotDesired(uiSlot);
             if (desiredTransform != null)

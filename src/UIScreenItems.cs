@@ -127,19 +127,19 @@ public class UIScreenItems : UIScreen {
 
 		// The merge panel lists active items first, then stored ones, so the first MaximumActive
 		// entries there are the active ones.
-		List<BonusItemData> tempBonusItems = new List<BonusItemData>();
+		List<BonusItemData> mergeBonusItems = new List<BonusItemData>();
 
 		foreach(BonusItemData activeBonus in SBonusItemDataContainer.Instance.ActiveItems)
 		{
-			tempBonusItems.Add(activeBonus);
+			mergeBonusItems.Add(activeBonus);
 		}
 
 		foreach(BonusItemData stackedBonus in SBonusItemDataContainer.Instance.StackedItems)
 		{
-			tempBonusItems.Add(stackedBonus);
+			mergeBonusItems.Add(stackedBonus);
 		}
 
-		this.InitializeItems(tempBonusItems, this.MergeItemsContent, SBonusItemDataContainer.Instance.MaximumActive + SBonusItemDataContainer.Instance.MaximumStack, SBonusItemDataContainer.Instance.MaximumActive);
+		this.InitializeItems(mergeBonusItems, this.MergeItemsContent, SBonusItemDataContainer.Instance.MaximumActive + SBonusItemDataContainer.Instance.MaximumStack, SBonusItemDataContainer.Instance.MaximumActive);
 	}
 
 	private void ClearMergeSlots()
@@ -172,11 +172,11 @@ public class UIScreenItems : UIScreen {
             {
                 for (int i = container.childCount; i < maximum; i++)
                 {
-                    RectTransform tempTransform = Instantiate(this.SlotPrefab);
-                    tempTransform.SetParent(container);
-                    tempTransform.SetAsLastSibling();
-                    tempTransform.localScale = Vector3.one;
-                    tempTransform.name = "panel_Slot_" + i;
+                    RectTransform slotTransform = Instantiate(this.SlotPrefab);
+                    slotTransform.SetParent(container);
+                    slotTransform.SetAsLastSibling();
+                    slotTransform.localScale = Vector3.one;
+                    slotTransform.name = "panel_Slot_" + i;
                 }
             }
         }
@@ -202,19 +202,19 @@ public class UIScreenItems : UIScreen {
 
     public UIBonusItem CreateItemInSlot(UIBonusItemSlot bonusItemSlot, BonusItemData bonusItemData)
     {
-        RectTransform tempTransform = GameObject.Instantiate(this.ItemPrefab);
+        RectTransform itemTransform = GameObject.Instantiate(this.ItemPrefab);
         // Clears the slot before assigning so the old item is released through the slot's own
         // setter.
         bonusItemSlot.ItemInSlot = null;
-        bonusItemSlot.ItemInSlot = tempTransform.GetComponent<UIBonusItem>();
+        bonusItemSlot.ItemInSlot = itemTransform.GetComponent<UIBonusItem>();
         bonusItemSlot.ItemInSlot.Data = bonusItemData;
 		bonusItemSlot.ItemInSlot.Dragable = true;
 
-        tempTransform.name = "panel_BonusItem_" + bonusItemSlot.ItemInSlot.Data.ID;
+        itemTransform.name = "panel_BonusItem_" + bonusItemSlot.ItemInSlot.Data.ID;
 
 		// Dragging lifts the item into DragArea; dropping re-evaluates the merge area.
-		tempTransform.GetComponent<DragAndDrop>().OnStart += this.ParentToDragLayer;
-		tempTransform.GetComponent<DragAndDrop>().OnEnd += CheckMergeArea;
+		itemTransform.GetComponent<DragAndDrop>().OnStart += this.ParentToDragLayer;
+		itemTransform.GetComponent<DragAndDrop>().OnEnd += CheckMergeArea;
 
         return bonusItemSlot.ItemInSlot;
     }
@@ -342,14 +342,14 @@ public class UIScreenItems : UIScreen {
 			// and increase chance, and the current modifier choosing method.
 			BonusItemData bonusItemData = new BonusItemData(this.MergeLeft.ItemInSlot.Data, this.MergeRight.ItemInSlot.Data, (float)ValueMediators.Player.GetItemModifierRankPreference(MonsterTypes.Fire), (int)ValueMediators.Player.GetItemModifierRankIncreaseChance(MonsterTypes.Fire), modifierChoosingMethod);
 
-            RectTransform tempTransform = Instantiate(ItemPrefab);
+            RectTransform resultTransform = Instantiate(ItemPrefab);
 
-			MergeResult.ItemInSlot = tempTransform.GetComponent<UIBonusItem>();
+			MergeResult.ItemInSlot = resultTransform.GetComponent<UIBonusItem>();
             MergeResult.ItemInSlot.Data = bonusItemData;
 			// The result is a preview and cannot be dragged out; it is only committed by
 			// PerformMerge.
 			MergeResult.ItemInSlot.Dragable = false;
-            tempTransform.name = "panel_BonusItem_MergeResult";
+            resultTransform.name = "panel_BonusItem_MergeResult";
         }
 		else
 		{
