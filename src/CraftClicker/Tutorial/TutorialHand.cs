@@ -33,7 +33,7 @@ namespace CraftClicker.Tutorial {
                     // The hand is moved under the panel's overlay so it draws above it. The
                     // original parent is kept as a proxy whose movement the hand follows.
                     proxyParent = transform.parent;
-                    old = proxyParent.transform.position;
+                    lastProxyPosition = proxyParent.transform.position;
                     // Hands on the City panel stay fixed. On all other panels they follow the
                     // proxy as it scrolls or moves.
                     updatePosition = requirement.ParentPanel != "City";
@@ -70,14 +70,14 @@ namespace CraftClicker.Tutorial {
             Destroy(gameObject);
         }
 
-        private Vector3 old = Vector3.zero;
+        private Vector3 lastProxyPosition = Vector3.zero;
 
         private void Update() {
             if (proxyParent != null && updatePosition) {
                 // Applies only the proxy's movement since the last frame. E.g. if the proxy moves
                 // from x=10 to x=14, the hand moves +4.
-                transform.position -= (old - proxyParent.transform.position);
-                old = proxyParent.transform.position;
+                transform.position -= (lastProxyPosition - proxyParent.transform.position);
+                lastProxyPosition = proxyParent.transform.position;
             }
         }
 

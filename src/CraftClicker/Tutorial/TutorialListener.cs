@@ -32,8 +32,6 @@ namespace CraftClicker.Tutorial {
 
             continueButtonAnimator = continueButton.GetComponent<Animator>();
 
-            continueButtonAnimator = continueButton.GetComponent<Animator>();
-
             if (continueButtonAnimator == null) {
                 throw new TutorialException("Unable to find animator for! " + continueButton);
             }
@@ -70,11 +68,11 @@ namespace CraftClicker.Tutorial {
             if (toEnable == null) {
                 return;
             }
-            var old = clickPrevention;
+            var wasClickPrevented = clickPrevention;
             clickPreventionTimer -= deltaTime;
-            var tmp = toEnable.ToList();
-            tmp.RemoveAll(i => i == null);
-            toEnable = tmp.ToArray();
+            var remaining = toEnable.ToList();
+            remaining.RemoveAll(i => i == null);
+            toEnable = remaining.ToArray();
 
 
             // When the block ends, the step's clickable objects are enabled again, ticking stops
@@ -95,7 +93,7 @@ namespace CraftClicker.Tutorial {
 
             // Opens the continue button only on the tick where the block changes state, not on
             // every tick.
-            if (clickPrevention != old) {
+            if (clickPrevention != wasClickPrevented) {
                 continueButtonAnimator.SetTrigger("Open");
             }
         }
@@ -201,20 +199,20 @@ namespace CraftClicker.Tutorial {
             TutorialController.Instance.CheckAction("clicking", true, new TutorialArgument("mouse", 1));
         }
 
-        private void ButtonPress(Behaviour b) {
+        private void ButtonPress(Behaviour button) {
             if (TutorialController.Instance.Current != null) {
                 if (clickPrevention) {
                     return;
                 }
                 //also generated a click
-                TutorialController.Instance.CheckAction("buttonPress", true, new TutorialArgument(b.name, 1));
+                TutorialController.Instance.CheckAction("buttonPress", true, new TutorialArgument(button.name, 1));
                 //disable if required by step
 
-                if (TutorialController.Instance.Current.HasRequirement(b.name)) {
+                if (TutorialController.Instance.Current.HasRequirement(button.name)) {
                     // Once its requirement is met, the pressed button is disabled so it cannot be
                     // pressed again during the step.
-                    if (TutorialController.Instance.Current.GetRequirement(b.name).Ready) {
-                        b.enabled = false;
+                    if (TutorialController.Instance.Current.GetRequirement(button.name).Ready) {
+                        button.enabled = false;
                     }
                 }
             }
@@ -280,7 +278,7 @@ namespace CraftClicker.Tutorial {
         /// everything stays enabled. Returns the behaviours left enabled for this step.
         /// </summary>
         private Behaviour[] SetUIObjectLocked(TutorialStep trigger) {
-            var tmp = new List<Behaviour>();
+            var enabledBehaviours = new List<Behaviour>();
 
             var excludeInteraction = trigger.LockInteraction;
             var excludedObjects = trigger.ClickableObjects;
@@ -304,17 +302,17 @@ namespace CraftClicker.Tutorial {
                 }
             }
 
-            var _behaviours = behaviours.Select(s => s)
+            var lockableBehaviours = behaviours.Select(s => s)
 
                 //disable
                 .Where(ShallBeLocked);
 
             var count = 0;
-            foreach (var behaviour in _behaviours) {
+            foreach (var behaviour in lockableBehaviours) {
                 behaviour.enabled = !excludeInteraction || excludedObjects.Contains(behaviour.name);
                 if (behaviour.enabled) {
                     count++;
-                    tmp.Add(behaviour);
+                    enabledBehaviours.Add(behaviour);
                 }
             }
 
@@ -323,7 +321,7 @@ namespace CraftClicker.Tutorial {
             // The name "null" as the first clickable means the step intends no clickable object.
             // Otherwise each listed name must match exactly one lockable behaviour, so duplicates
             // also fail the count.
-            if (first != "null" && excludeInteraction && tmp.Count != excludedObjects.Length) {
+            if (first != "null" && excludeInteraction && enabledBehaviours.Count != excludedObjects.Length) {
                 throw new TutorialException("Unable to find all required objects! Missing: " + String.Join(", ",
                                                 (excludedObjects.Where(s =>
                                                     !behaviours.Where(ShallBeLocked)
@@ -333,17 +331,17 @@ namespace CraftClicker.Tutorial {
             }
 
 
-            return tmp.ToArray();
+            return enabledBehaviours.ToArray();
         }
 
         private void GenerateHand(Transform parent, TutorialStep step) {
             if (TutorialHandPrefab != null) {
-                var b = Instantiate(TutorialHandPrefab);
-                b.SetParent(parent, false);
-                b.localScale = Vector3.one;
-                b.SetAsLastSibling();
-                b.GetComponent<TutorialHand>().Step = step;
-                b.GetComponent<TutorialHand>().Requirement = step.GetRequirement(parent.name);
+                var hand = Instantiate(TutorialHandPrefab);
+                hand.SetParent(parent, false);
+                hand.localScale = Vector3.one;
+                hand.SetAsLastSibling();
+                hand.GetComponent<TutorialHand>().Step = step;
+                hand.GetComponent<TutorialHand>().Requirement = step.GetRequirement(parent.name);
             }
         }
 
@@ -396,7 +394,7 @@ namespace CraftClicker.Tutorial {
                     btn.IsLongClickEnabled = false;
                 }
 
-                clickable.Add(c as UnityEngine.EventSystems.IPointerClickHandler);
+                clickable.Add(c);
             }
         }
 
@@ -435,12 +433,12 @@ namespace CraftClicker.Tutorial {
                 behaviours.AddRange(go.transform.GetComponentsRecursively<Behaviour>(true));
             }
 
-            var _behaviours = behaviours.Select(s => s)
+            var lockableBehaviours = behaviours.Select(s => s)
 
                 //disable
                 .Where(ShallBeLocked);
 
-            foreach (var behaviour in _behaviours) {
+            foreach (var behaviour in lockableBehaviours) {
                 behaviour.enabled = true;
             }
         }
