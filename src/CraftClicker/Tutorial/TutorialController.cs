@@ -429,14 +429,14 @@ namespace CraftClicker.Tutorial {
             // Only these five currencies lead to a skip; a step with any other requirement is
             // returned as it is.
             var required = new List<GameCurrencies>{ GameCurrencies.Gold, GameCurrencies.Gems, GameCurrencies.Wood, GameCurrencies.Stone, GameCurrencies.Crystal};
-            var currentString = "clicking";
+            var actionIdentifier = "clicking";
             if (shallBeActivated.HasRequirement(required.Select(c => c.ToString()).ToArray())) {
                 Debug.Log(("In: " + shallBeActivated));
                 var success = false;
                 foreach(var currency in required) {
                     // Checked with the player's current amount of each currency; the first
                     // currency that would finish the step stops the loop.
-                    success |= shallBeActivated.CanTutorialStepBeFinished(currentString, false, new TutorialArgument(currency.ToString(), GameResources.Get(currency)));
+                    success |= shallBeActivated.CanTutorialStepBeFinished(actionIdentifier, false, new TutorialArgument(currency.ToString(), GameResources.Get(currency)));
                     if (success) {
                         Debug.Log((shallBeActivated + (" can be finished! " + currency)));
                         break;

@@ -34,15 +34,15 @@ namespace CraftClicker.Tutorial
         /// <summary>
         /// Set, Add and Reset all raise OnChanged so listeners such as the progress panel refresh.
         /// </summary>
-        public void Set(double v)
+        public void Set(double value)
         {
-            Value = v;
+            Value = value;
             if (OnChanged != null)
                 OnChanged(this);
         }
-        public void Add(double v)
+        public void Add(double value)
         {
-            Value += v;
+            Value += value;
             if (OnChanged != null)
                 OnChanged(this);
         }

@@ -203,8 +203,8 @@ namespace CraftClicker.Tutorial
         {
             if (!TapToContinue)
             {
-                var r = requirements.Where(r1 => r1.Name == name).FirstOrDefault();
-                if (r != null) return r;
+                var requirement = requirements.Where(r => r.Name == name).FirstOrDefault();
+                if (requirement != null) return requirement;
             }
             throw new TutorialException("Unable to find requirement '" + name + "' for step '" + Name + "'!");
         }
