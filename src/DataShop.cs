@@ -117,7 +117,7 @@ public class DataShop : Data {
                 case UpgradeTypes.CrystalShopArcherCriticalBonus:
                 case UpgradeTypes.CrystalShopSpellDuration:
                 case UpgradeTypes.CrystalShopReduceUpgradeCost: {
-                    // Above the cap the value is taken at maxLevel - 1 instead of throwing.
+                    // Above the cap the value is taken at maxLevel instead of throwing.
                     return GetBalancingUpgradeValue("Value" + type, level, (int) Evaluator.Evaluate("shopMaximum" + type));
                 }
                 default: {

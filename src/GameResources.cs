@@ -297,12 +297,12 @@ public class GameResources
         //Get building producing currency
         Data data = SBuildingsContainer.Instance.GetBuildingProducingCurrency(currency).BuildingData;
 
-        //PPC
-        double ppc = Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerPPS, currency) / Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerPPF, currency);
+        //Fills per second
+        double fillsPerSecond = Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerPPS, currency) / Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerPPF, currency);
         double reward = Values.Upgrade(ValueMediators.Player, data, Data.UpgradeTypes.ClickerReward, currency);
 
-        // For example, ppc 2, reward 5 and 60 seconds earn 600 before the factor is applied.
-        double earning = ppc * reward * seconds;
+        // For example, 2 fills per second, reward 5 and 60 seconds earn 600 before the factor is applied.
+        double earning = fillsPerSecond * reward * seconds;
         // Result is rounded to the nearest whole unit.
         return Math.Round(factor * earning);
     }

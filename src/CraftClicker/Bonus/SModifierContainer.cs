@@ -23,8 +23,8 @@ namespace CraftClicker.Bonus
 		private Dictionary<string, Modifier> modifiers = new Dictionary<string, Modifier>();
 		private Dictionary<Ranks, List<Modifier>> rankMap = new Dictionary<Ranks, List<Modifier>>();
 		/// <summary>
-		/// Shift binds looser than addition, so this is 1 &lt;&lt; (rankCount + 1); with 4 ranks
-		/// that is 32.
+		/// Shift binds looser than addition, so this is 1 &lt;&lt; (rankCount + 1); with 5 ranks
+		/// that is 64.
 		/// </summary>
 		private readonly int maxPool = 1 << Enum.GetValues(typeof(Ranks)).Length + 1;
 		/// <summary>
