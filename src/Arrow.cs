@@ -68,8 +68,8 @@ public class Arrow : MonoBehaviour
 	private void Tick(float deltaTime)
 	{
 		movementTimer += deltaTime;
-		// Flight lasts 0.4 s in a straight line, or 0.8 s with a Back ease for fireworks. The
-		// timer is not clamped, so the position can run past Destination.
+		// Flight lasts 0.4 s in a straight line, or 0.8 s with a Back ease for fireworks. EaseIn
+		// clamps the time, so the position stops at Destination.
 		MyTransform.anchoredPosition = Start + (Destination - Start) * Easings.EaseIn(movementTimer / (IsFirework ? 0.8f : 0.4f), IsFirework ? EasingTypes.Back : EasingTypes.Linear);
 		// An arrow within 12 units counts as arrived. The fallback destroys it, and OnDestroy
 		// delivers the hit.

@@ -146,8 +146,8 @@ public class ResourceClicker : Clicker
 
         Building assoBuilding = null;
 
-        // assoBuilding.BuildingData is read before the null check, so a missing building throws a
-        // NullReferenceException before the explicit exception below.
+        // A currency that no building produces already throws in GetBuildingProducingCurrency,
+        // before the explicit exception below.
         assoBuilding = SBuildingsContainer.Instance.GetBuildingProducingCurrency(producedCurrency);
 
         associatedData = assoBuilding.BuildingData;
