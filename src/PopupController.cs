@@ -49,12 +49,12 @@ public class PopupController : IInitializable
     private readonly int count = Enum.GetValues(typeof(Popups)).Length;
     private readonly Dictionary<Popups, UIPopup> entries = new Dictionary<Popups, UIPopup>();
 
-    public void Add(Popups type, UIPopup overlay)
+    public void Add(Popups type, UIPopup popup)
     {
         // A duplicate type logs a warning and keeps the first popup.
         if (!entries.ContainsKey(type))
         {
-            entries.Add(type, overlay);
+            entries.Add(type, popup);
         }
         else
         {
