@@ -41,8 +41,7 @@ public class UIHelpChapter : MonoBehaviour
 
 	private void SetArrow(bool active)
 	{
-		Image componentInAncestorsByName = base.transform.GetChild(0).GetComponentInAncestorsByName<Image>("img_Arrow");
-		componentInAncestorsByName.sprite = GetArrow(active);
+		base.transform.GetChild(0).GetComponentInAncestorsByName<Image>("img_Arrow").sprite = GetArrow(active);
 	}
 
 	private void Setup(global::UIScreenHelp.Chapter chapter)
@@ -76,12 +75,12 @@ public class UIHelpChapter : MonoBehaviour
 		}
 		if (prefab == null)
 		{
-			prefab = Resources.Load<GameObject>("Prefabs/UI/Help/panel_HelpChapter");
+			prefab = Resources.Load<GameObject>(prefabPath);
 		}
-		GameObject sc = UnityEngine.Object.Instantiate(prefab);
-		UIHelpChapter component = sc.GetComponent<UIHelpChapter>();
-		component.Setup(chapter);
-		return component;
+		GameObject go = UnityEngine.Object.Instantiate(prefab);
+		UIHelpChapter helpChapter = go.GetComponent<UIHelpChapter>();
+		helpChapter.Setup(chapter);
+		return helpChapter;
 	}
 
 	private static Sprite GetArrow(bool active)

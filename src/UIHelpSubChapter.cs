@@ -31,15 +31,15 @@ public class UIHelpSubChapter : MonoBehaviour
 		}
 		// Scales the sprite's height to the image width, e.g. a 1078-wide, 400-high sprite in a
 		// 539-wide image gets height 200.
-		float num = img.rectTransform.rect.width / spr.rect.width;
-		if (num == 0f)
+		float scale = img.rectTransform.rect.width / spr.rect.width;
+		if (scale == 0f)
 		{
 			// Before layout the image width can be 0, so 539 is used as the width instead.
-			num = 539f / spr.rect.width;
+			scale = 539f / spr.rect.width;
 		}
-		LayoutElement componentInAncestorsByName = this.GetComponentInAncestorsByName<LayoutElement>("img_Image");
-		componentInAncestorsByName.minHeight = spr.rect.height * num;
-		componentInAncestorsByName.preferredHeight = spr.rect.height * num;
+		LayoutElement layoutElement = this.GetComponentInAncestorsByName<LayoutElement>("img_Image");
+		layoutElement.minHeight = spr.rect.height * scale;
+		layoutElement.preferredHeight = spr.rect.height * scale;
 		img.sprite = spr;
 	}
 
@@ -60,11 +60,11 @@ public class UIHelpSubChapter : MonoBehaviour
 	{
 		if (prefab == null)
 		{
-			prefab = Resources.Load<GameObject>("Prefabs/UI/Help/panel_SubChapter");
+			prefab = Resources.Load<GameObject>(prefabPath);
 		}
-		GameObject sc = UnityEngine.Object.Instantiate(prefab);
-		UIHelpSubChapter component = sc.GetComponent<UIHelpSubChapter>();
-		component.Setup(index, identifier, isLast);
-		return component;
+		GameObject go = UnityEngine.Object.Instantiate(prefab);
+		UIHelpSubChapter subChapter = go.GetComponent<UIHelpSubChapter>();
+		subChapter.Setup(index, identifier, isLast);
+		return subChapter;
 	}
 }
