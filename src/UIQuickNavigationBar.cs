@@ -28,13 +28,12 @@ public class UIQuickNavigationBar : MonoBehaviour
 			Animator.SetTrigger("Open");
 			isOpen = true;
 		}
-		UIQuickNavigationButton[] array = buttons;
-		foreach (UIQuickNavigationButton uIQuickNavigationButton in array)
+		foreach (UIQuickNavigationButton button in buttons)
 		{
-			uIQuickNavigationButton.Reset();
-			if (uIQuickNavigationButton.Screen == screen)
+			button.Reset();
+			if (button.Screen == screen)
 			{
-				uIQuickNavigationButton.SetState(UIQuickNavigationButton.States.Active);
+				button.SetState(UIQuickNavigationButton.States.Active);
 			}
 		}
 	}

@@ -89,23 +89,23 @@ public class UIScreenContent : MonoBehaviour
 
 	public virtual void TriggerOpen()
 	{
-		Animator component = base.GetComponent<Animator>();
-		if (component != null)
+		Animator animator = base.GetComponent<Animator>();
+		if (animator != null)
 		{
-			component.Play("Open");
+			animator.Play("Open");
 			// Reopen is set after Play, and cleared by TriggerClose, so a pending reopen does not
 			// outlast a close.
-			component.SetTrigger("Reopen");
+			animator.SetTrigger("Reopen");
 		}
 	}
 
 	public virtual void TriggerClose()
 	{
-		Animator component = base.GetComponent<Animator>();
-		if (component != null)
+		Animator animator = base.GetComponent<Animator>();
+		if (animator != null)
 		{
-			component.Play("Close");
-			component.ResetTrigger("Reopen");
+			animator.Play("Close");
+			animator.ResetTrigger("Reopen");
 		}
 	}
 

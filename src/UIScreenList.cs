@@ -41,10 +41,10 @@ public abstract class UIScreenList : UIScreen
 			if (animator.enabled)
 			{
 				AnimatorStateInfo animStateInfo = animator.GetCurrentAnimatorStateInfo(0);
-				int x = (int)Mathf.Floor(animStateInfo.normalizedTime);
+				int loops = (int)Mathf.Floor(animStateInfo.normalizedTime);
 				// True only during the first loop of the current state, i.e. normalizedTime below
 				// 1.
-				return (animStateInfo.normalizedTime - x < 1) && (x <= 0);
+				return (animStateInfo.normalizedTime - loops < 1) && (loops <= 0);
 			}else{
 				return false;
 			}
@@ -145,9 +145,9 @@ public abstract class UIScreenList : UIScreen
             if (listItemBig != null)
                 listItemBig.Refresh();
 
-            var smallListItemShop = rectTransform.GetComponent<UIListItemBigShop>();
-            if (smallListItemShop != null)
-                smallListItemShop.Refresh();
+            var listItemBigShop = rectTransform.GetComponent<UIListItemBigShop>();
+            if (listItemBigShop != null)
+                listItemBigShop.Refresh();
 
         }
     }
