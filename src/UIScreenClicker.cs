@@ -97,9 +97,9 @@ public class UIScreenClicker : UIScreenList
         // Sparkle count is 5 minus the fill speed capped at 1, rounded, so 4 to 5 at normal speed
         // and exactly 1 while skipping. Range(1, 2) on ints excludes the upper bound, so a fill by
         // points per click always adds exactly 1.
-        int projection = (Clicker.IsSkipping ? 1 : (int)Mathf.Round(5f - (Mathf.Min(1, Clicker.NormalizedFillSpeed)))) + (Clicker.FilledByPPC ? UnityEngine.Random.Range(1, 2) : 0);
+        int sparcleCount = (Clicker.IsSkipping ? 1 : (int)Mathf.Round(5f - (Mathf.Min(1, Clicker.NormalizedFillSpeed)))) + (Clicker.FilledByPPC ? UnityEngine.Random.Range(1, 2) : 0);
 
-        UISparcles.Instance.InstantSparcleClamped(projection, null, SparcleItemSource, SparcleItemDestination, SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType).ProducedCurrency, Clicker.FilledByPPC, 60f, 15f);
+        UISparcles.Instance.InstantSparcleClamped(sparcleCount, null, SparcleItemSource, SparcleItemDestination, SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType).ProducedCurrency, Clicker.FilledByPPC, 60f, 15f);
     }
 
     public override void TriggerOpen()
@@ -210,8 +210,8 @@ public class UIScreenClicker : UIScreenList
             }
         }
 
-        Building b = SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType);
-        b.BuildingData.OnValueChanged -= SetRewardValue;
+        Building building = SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType);
+        building.BuildingData.OnValueChanged -= SetRewardValue;
     }
 
     /// <summary>
@@ -237,22 +237,22 @@ public class UIScreenClicker : UIScreenList
 
         HasStartedClicking = true;
 
-        Vector2 alphaCoordinate;
+        Vector2 clickPosition;
 
         if (GeneratePoints)
         {
             // The viewport point lies in 0..1; subtracting 0.5 centres it and scaling by the
             // container size gives an anchored position. For example, 0.75 in a 400 px container
             // gives +100.
-            alphaCoordinate = Camera.main.ScreenToViewportPoint(Input.mousePosition);
-            alphaCoordinate.x -= 0.5f;
-            alphaCoordinate.y -= 0.5f;
-            alphaCoordinate.x *= GeneratedClicksContainer.rect.width;
-            alphaCoordinate.y *= GeneratedClicksContainer.rect.height;
+            clickPosition = Camera.main.ScreenToViewportPoint(Input.mousePosition);
+            clickPosition.x -= 0.5f;
+            clickPosition.y -= 0.5f;
+            clickPosition.x *= GeneratedClicksContainer.rect.width;
+            clickPosition.y *= GeneratedClicksContainer.rect.height;
         }
         else
         {
-            alphaCoordinate = PickRandomGenerationPoint();
+            clickPosition = PickRandomGenerationPoint();
         }
 
         if (Clicker != null)
@@ -265,7 +265,7 @@ public class UIScreenClicker : UIScreenList
             OverlayAnimator.Play("Rumble");
         }
 
-        GenerateClickItem(alphaCoordinate);
+        GenerateClickItem(clickPosition);
     }
 
     public void EnableClicking()
@@ -311,10 +311,10 @@ public class UIScreenClicker : UIScreenList
         }
         else
         {
-            RectTransform cl = inactive.transform as RectTransform;
+            RectTransform itemTransform = inactive.transform as RectTransform;
 
-            cl.anchoredPosition = position;
-            cl.Rotate(new Vector3(0f, 0f, UnityEngine.Random.Range(-25, 25)));
+            itemTransform.anchoredPosition = position;
+            itemTransform.Rotate(new Vector3(0f, 0f, UnityEngine.Random.Range(-25, 25)));
 
             inactive.gameObject.SetActive(true);
             inactive.GetComponent<Animator>().Play("Play");
@@ -430,22 +430,22 @@ public class UIScreenClicker : UIScreenList
     {
         if (GenerationPoints.Count == 0)
         {
-            string f = "PointDensityClouds/Points_" + SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType).ProducedCurrency;
-            TextAsset asset = Resources.Load<TextAsset>(f);
+            string path = "PointDensityClouds/Points_" + SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType).ProducedCurrency;
+            TextAsset asset = Resources.Load<TextAsset>(path);
             if (asset == null)
             {
-                throw new Exception("Unable to load points! " + f);
+                throw new Exception("Unable to load points! " + path);
             }
 
             // Each non-empty line holds "x|y". float.Parse uses the current culture, so a
             // comma-decimal locale reads such a file differently.
             string[] points = asset.text.Split('\n');
-            foreach (string p in points)
+            foreach (string line in points)
             {
-                if (p != string.Empty)
+                if (line != string.Empty)
                 {
-                    string[] tmp = p.Split('|');
-                    GenerationPoints.Add(new Vector2(float.Parse(tmp[0]), float.Parse(tmp[1])));
+                    string[] coordinates = line.Split('|');
+                    GenerationPoints.Add(new Vector2(float.Parse(coordinates[0]), float.Parse(coordinates[1])));
                 }
             }
         }
@@ -518,26 +518,26 @@ public class UIScreenClicker : UIScreenList
         Building building = SBuildingsContainer.Instance.GetBuilding(AttachedBuildingType);
         DataClicker data = building.BuildingData as DataClicker;
 
-        bool flag = false;
+        bool anyAffordable = false;
 
         // Prices are checked for at least one upgrade, even when the selected upgrade count is 0.
         int times = Mathf.Max(1, UIScreen.UpgradeTimesCount);
 
         foreach (Data.UpgradeTypes type in ListItemsCommand)
         {
-            // The flag goes on as soon as any one upgrade is affordable, and then drives the list
+            // anyAffordable goes on as soon as any one upgrade is affordable, and then drives the list
             // sparkle and star indicator.
-            flag |= Values.ResourcePrice(ValueMediators.Player, data, type, times, building.ProducedCurrency) <= value;
+            anyAffordable |= Values.ResourcePrice(ValueMediators.Player, data, type, times, building.ProducedCurrency) <= value;
 
-            if (flag)
+            if (anyAffordable)
                 break;
         }
 
-        ParticleEffect pp = this.GetComponentInAncestorsByName<ParticleEffect>("panel_ListSparcle");
-        pp.SetEmitEnabled(flag);
+        ParticleEffect listSparcle = this.GetComponentInAncestorsByName<ParticleEffect>("panel_ListSparcle");
+        listSparcle.SetEmitEnabled(anyAffordable);
 
         Image star = this.GetComponentInAncestorsByName<Image>("img_Star");
-        star.gameObject.SetActive(flag);
+        star.gameObject.SetActive(anyAffordable);
     }
 
     /// <summary>
