@@ -101,14 +101,14 @@ public class UIStatusbar : MonoBehaviour, IInitializable
 			Parent = base.transform.parent.gameObject.GetComponent<UIScreen>();
 			if (Parent != null)
 			{
-				Button componentRecursively = this.GetComponentRecursively<Button>();
+				Button closeButton = this.GetComponentRecursively<Button>();
 				// listensTo keeps the Exit listener from being added twice; if no button is found
 				// IsInitialized stays false and a later call retries.
-				if (componentRecursively != null && !listensTo.Contains(componentRecursively))
+				if (closeButton != null && !listensTo.Contains(closeButton))
 				{
-					componentRecursively.onClick.AddListener(Parent.Exit);
-					listensTo.Add(componentRecursively);
-					componentRecursively.name = "btn_Close" + Parent.Identifier;
+					closeButton.onClick.AddListener(Parent.Exit);
+					listensTo.Add(closeButton);
+					closeButton.name = "btn_Close" + Parent.Identifier;
 					IsInitialized = true;
 				}
 			}
@@ -151,7 +151,7 @@ public class UIStatusbar : MonoBehaviour, IInitializable
 		{
 			// Each frame moves 15% of the remaining gap if GameUtility.Lerp is linear, e.g. from 0
 			// towards 1000 it reads 150, then 277.5, then about 386.
-			lerpedValueExtraLeft = GameUtility.Lerp(lerpedValueExtraLeft, valueExtraLeft, 0.15f);
+			lerpedValueExtraLeft = GameUtility.Lerp(lerpedValueExtraLeft, valueExtraLeft, lerpSpeed);
 			// Snapping once within 2 ends the approach, which would otherwise never reach the
 			// target exactly.
 			if (Math.Abs(lerpedValueExtraLeft - valueExtraLeft) < 2.0)
@@ -164,7 +164,7 @@ public class UIStatusbar : MonoBehaviour, IInitializable
 		// old value.
 		if (LeftCurrency != null && LeftText != null && lerpedValueLeft != valueLeft)
 		{
-			lerpedValueLeft = GameUtility.Lerp(lerpedValueLeft, valueLeft, 0.15f);
+			lerpedValueLeft = GameUtility.Lerp(lerpedValueLeft, valueLeft, lerpSpeed);
 			if (Math.Abs(lerpedValueLeft - valueLeft) < 2.0)
 			{
 				lerpedValueLeft = valueLeft;
@@ -173,7 +173,7 @@ public class UIStatusbar : MonoBehaviour, IInitializable
 		}
 		if (RightCurrency != null && RightText != null && lerpedValueRight != valueRight)
 		{
-			lerpedValueRight = GameUtility.Lerp(lerpedValueRight, valueRight, 0.15f);
+			lerpedValueRight = GameUtility.Lerp(lerpedValueRight, valueRight, lerpSpeed);
 			if (Math.Abs(lerpedValueRight - valueRight) < 2.0)
 			{
 				lerpedValueRight = valueRight;
@@ -183,26 +183,26 @@ public class UIStatusbar : MonoBehaviour, IInitializable
 		if (IsInResourceAnimation)
 		{
 			animationTime += Time.deltaTime;
-			Vector3 a;
+			Vector3 scale;
 			if (animationTime <= animationTimeHalf)
 			{
 				// The icon grows from 1x to 1.35x over the first 0.25 s and shrinks back over the
 				// next 0.25 s.
-				a = GameUtility.Ease(ScaleMin, ScaleMax, Easings.EaseIn(animationTime / animationTimeHalf, EasingTypes.Quadratic, 1.70158f, 0.3f));
+				scale = GameUtility.Ease(ScaleMin, ScaleMax, Easings.EaseIn(animationTime / animationTimeHalf, EasingTypes.Quadratic, 1.70158f, 0.3f));
 			}
 			else
 			{
-				a = GameUtility.Ease(ScaleMax, ScaleMin, Easings.EaseOut((animationTime - animationTimeHalf) / animationTimeHalf, EasingTypes.Quadratic, 1.70158f, 0.3f));
+				scale = GameUtility.Ease(ScaleMax, ScaleMin, Easings.EaseOut((animationTime - animationTimeHalf) / animationTimeHalf, EasingTypes.Quadratic, 1.70158f, 0.3f));
 			}
 			// Hard stop at 0.5 s forces the scale back to exactly 1, whatever the last eased value
 			// was.
-			if (animationTime >= 0.5f)
+			if (animationTime >= animationTimeMax)
 			{
 				IsInResourceAnimation = false;
-				a = ScaleMin;
+				scale = ScaleMin;
 			}
 			// Only the left icon pulses; the right one never scales.
-			LeftScale = a;
+			LeftScale = scale;
 		}
 	}
 
@@ -290,8 +290,7 @@ public class UIStatusbar : MonoBehaviour, IInitializable
 		{
 			SetRightCurrency(rightCurrency);
 		}
-		bool flag = left || right || close;
-		base.gameObject.SetActive(flag);
+		base.gameObject.SetActive(left || right || close);
 		// The move-in animation replays only when the visible set of parts changes, not on every
 		// call.
 		if (activeExit != close || activeLeft != left || activeRight != right)
@@ -375,16 +374,16 @@ public class UIStatusbar : MonoBehaviour, IInitializable
 
 	private void ResetPositions()
 	{
-		int num = 0;
+		int activeParts = 0;
 		if (LeftPart != null && LeftPart.activeSelf)
 		{
-			num++;
+			activeParts++;
 		}
 		if (RightPart != null && RightPart.activeSelf)
 		{
-			num++;
+			activeParts++;
 		}
-		switch (num)
+		switch (activeParts)
 		{
 		case 1:
 		case 2:
