@@ -134,9 +134,9 @@ public class UIListUpgradeCount : MonoBehaviour
 
 	void ClearSupportedTypes()
 	{
-		foreach (var v in supportedStepsUI)
+		foreach (var stepText in supportedStepsUI)
 		{
-            Destroy(v.gameObject);
+            Destroy(stepText.gameObject);
 		}
 
 		supportedStepsUI.Clear();

@@ -112,17 +112,17 @@ public class UISparcles : MonoBehaviour
 		rectTransform.SetParent(base.transform);
 		// First sibling draws beneath existing children, so newer sparkles sit behind older ones.
 		rectTransform.SetAsFirstSibling();
-		UISparcleItem component = rectTransform.GetComponent<UISparcleItem>();
-		component.Info = info;
-		component.Scale = Vector3.zero;
-		component.Icon.sprite = AssetController.Instance.GetCurrency(info.Currency);
+		UISparcleItem sparcleItem = rectTransform.GetComponent<UISparcleItem>();
+		sparcleItem.Info = info;
+		sparcleItem.Scale = Vector3.zero;
+		sparcleItem.Icon.sprite = AssetController.Instance.GetCurrency(info.Currency);
 		if (Progress != null && Progress.Parent != null)
 		{
 			// Each sparkle that lands pokes the status bar's pulse animation; skipped when no
 			// progress screen or parent is set.
-			component.OnReachedDestination += Progress.Parent.Statusbar.TriggerAddResource;
+			sparcleItem.OnReachedDestination += Progress.Parent.Statusbar.TriggerAddResource;
 		}
-		component.Overlap = UnityEngine.Random.Range(1.5f, 2.5f);
+		sparcleItem.Overlap = UnityEngine.Random.Range(1.5f, 2.5f);
 	}
 
 	public void Sparcle(UIItem trigger, Vector2 src, Vector2 dst, GameCurrencies currency = GameCurrencies.Default)

@@ -40,7 +40,7 @@ public class UIUnlockItem : UIItem
         transform.GetChild(0).gameObject.SetActive(Visible);
     }
 
-    public void UpdateColor(double d, GameCurrencies currency)
+    public void UpdateColor(double amount, GameCurrencies currency)
     {
         // Calls for other currencies are ignored, so this can subscribe to every currency change.
         if (currency != this.currency)
@@ -49,20 +49,20 @@ public class UIUnlockItem : UIItem
         }
 
         // Equal to the price counts as affordable.
-        bool areThereEnoughCoins = d >= price;
+        bool areThereEnoughCoins = amount >= price;
 
         priceText.color = areThereEnoughCoins ? Colors.SufficientResources : Colors.InsufficientResources;
         priceText.GetComponent<Outline>().effectColor = (areThereEnoughCoins ? Colors.SufficientResourcesOutline : Colors.InsufficientResourcesOutline);
 
-        SpriteState st = ButtonBuy.spriteState;
-        st.disabledSprite = areThereEnoughCoins ? ButtonSpriteActive : ButtonSpriteDisabled;
-        st.highlightedSprite = areThereEnoughCoins ? ButtonSpriteActive : ButtonSpriteDisabled;
+        SpriteState spriteState = ButtonBuy.spriteState;
+        spriteState.disabledSprite = areThereEnoughCoins ? ButtonSpriteActive : ButtonSpriteDisabled;
+        spriteState.highlightedSprite = areThereEnoughCoins ? ButtonSpriteActive : ButtonSpriteDisabled;
         ButtonBuyText.color = areThereEnoughCoins ? Colors.SufficientResources : Colors.InsufficientResourcesBlack;
 
         ButtonBuyTextOutline.effectColor = areThereEnoughCoins ? Colors.SufficientResourcesOutlineBlue : Colors.InsufficientResourcesOutlineBlack;
 
         // Applies it the state so that the visuals are updated earlier than the animations finish
-        ButtonBuy.spriteState = st;
+        ButtonBuy.spriteState = spriteState;
     }
     #endregion Public methods
 }
