@@ -64,5 +64,5 @@ public abstract class UIListItem : UIItem
 
     public abstract void Refresh(Data d);
 
-    protected abstract void RefreshValues(double d, GameCurrencies currency);
+    protected abstract void RefreshValues(double value, GameCurrencies currency);
 }

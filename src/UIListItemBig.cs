@@ -164,8 +164,8 @@ public class UIListItemBig : UIListItem
             {
                 case Data.UpgradeTypes.SpellMeteor:
 
-                    IFormulaEvaluatorModule f = ModuleManager.GetModule<Alvario.Modules.FormulaEvaluator.IFormulaEvaluatorModule>();
-                    int damage = (int)f.Evaluate("meteorValueBase");
+                    IFormulaEvaluatorModule module = ModuleManager.GetModule<Alvario.Modules.FormulaEvaluator.IFormulaEvaluatorModule>();
+                    int damage = (int)module.Evaluate("meteorValueBase");
                     Description.Format(damage, Values.SpellDuration(Command));
                     break;
 

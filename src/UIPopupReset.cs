@@ -250,11 +250,11 @@ public class UIPopupReset : UIPopup
             // A local that hides the field. The field still holds the amount read at open, and the
             // counter animates from that value.
             double crystalAmount = 0;
-            var ResetCostRatioIncreaseValue = Values.Upgrade(ValueMediators.Player, Data.UpgradeTypes.CrystalShopIncreaseCrystals, GameCurrencies.Default);
+            var crystalBonus = Values.Upgrade(ValueMediators.Player, Data.UpgradeTypes.CrystalShopIncreaseCrystals, GameCurrencies.Default);
             // Adds one payout for each level below the fight's start level. LevelStart 0 or less
             // gives 0 crystals.
             for (int i = 0; i < FightController.Instance.LevelStart; i++)
-                crystalAmount += DataCrystal.GetCrystalsForLevel(i, ResetCostRatioIncreaseValue);
+                crystalAmount += DataCrystal.GetCrystalsForLevel(i, crystalBonus);
             GameResources.CrystalsUncommitted = crystalAmount;
 
             PanelContent.SetActive(false);
