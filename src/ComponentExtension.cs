@@ -50,10 +50,10 @@ public static class ComponentExtension
     }
 
     /// <summary>
-    /// Despite the name this searches descendants breadth first, excluding root, and matches the
-    /// component's object name.
+    /// Searches descendants breadth first, excluding root, and matches the component's object
+    /// name.
     /// </summary>
-    public static T GetComponentInAncestorsByName<T>(this Component root, string name) where T : Component
+    public static T GetComponentInDescendantsByName<T>(this Component root, string name) where T : Component
     {
         Queue<Transform> q = new Queue<Transform>();
         q.Enqueue(root.transform);

@@ -16,11 +16,11 @@ public class UIBuildingUpgradeFeedback : MonoBehaviour
 
     void Awake()
     {
-        pressIndicator = this.GetComponentInAncestorsByName<Image>("img_Duration");
-        count = this.GetComponentInAncestorsByName<Text>("txt_Upgrade");
+        pressIndicator = this.GetComponentInDescendantsByName<Image>("img_Duration");
+        count = this.GetComponentInDescendantsByName<Text>("txt_Upgrade");
         animator = GetComponent<Animator>();
         // The badge stays hidden until the counter first becomes non-zero.
-        this.GetComponentInAncestorsByName<Transform>("scaler").gameObject.SetActive(false);
+        this.GetComponentInDescendantsByName<Transform>("scaler").gameObject.SetActive(false);
         // The counter animates with the event trigger
         Add(0);
     }
@@ -33,7 +33,7 @@ public class UIBuildingUpgradeFeedback : MonoBehaviour
 
         if (counter != 0)
         {
-            this.GetComponentInAncestorsByName<Transform>("scaler").gameObject.SetActive(true);
+            this.GetComponentInDescendantsByName<Transform>("scaler").gameObject.SetActive(true);
         }
 
         // Restarts the Start animation on every add, including the zero add from Awake.

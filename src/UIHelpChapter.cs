@@ -41,7 +41,7 @@ public class UIHelpChapter : MonoBehaviour
 
 	private void SetArrow(bool active)
 	{
-		base.transform.GetChild(0).GetComponentInAncestorsByName<Image>("img_Arrow").sprite = GetArrow(active);
+		base.transform.GetChild(0).GetComponentInDescendantsByName<Image>("img_Arrow").sprite = GetArrow(active);
 	}
 
 	private void Setup(global::UIScreenHelp.Chapter chapter)
@@ -52,7 +52,7 @@ public class UIHelpChapter : MonoBehaviour
 		}
 		Chapter = chapter;
 		// Title key follows "help_<identifier>_Title".
-		this.GetComponentInAncestorsByName<Language>("txt_FeatureTitle").SetIdentifier("help_" + chapter.Identifier + "_Title");
+		this.GetComponentInDescendantsByName<Language>("txt_FeatureTitle").SetIdentifier("help_" + chapter.Identifier + "_Title");
 		for (int i = 0; i < chapter.SubChapterCount; i++)
 		{
 			// Only the final sub-chapter is flagged last, which hides its connecting arrow.

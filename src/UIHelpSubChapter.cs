@@ -12,11 +12,11 @@ public class UIHelpSubChapter : MonoBehaviour
 	private void Setup(int index, string identifier, bool isLast)
 	{
 		// Shown numbering starts at 1, so index 0 reads "1)".
-		this.GetComponentInAncestorsByName<Text>("txt_Index").text = index + 1 + ")";
+		this.GetComponentInDescendantsByName<Text>("txt_Index").text = index + 1 + ")";
 		// Text key follows "help_<identifier>_Text<index>", zero-based.
-		this.GetComponentInAncestorsByName<Language>("txt_Description").SetIdentifier("help_" + identifier + "_Text" + index);
-		SetSprite(this.GetComponentInAncestorsByName<Image>("img_Image"), GetImage(index, identifier));
-		this.GetComponentInAncestorsByName<Image>("img_Arrow").gameObject.SetActive(!isLast);
+		this.GetComponentInDescendantsByName<Language>("txt_Description").SetIdentifier("help_" + identifier + "_Text" + index);
+		SetSprite(this.GetComponentInDescendantsByName<Image>("img_Image"), GetImage(index, identifier));
+		this.GetComponentInDescendantsByName<Image>("img_Arrow").gameObject.SetActive(!isLast);
 	}
 
 	private void SetSprite(UnityEngine.UI.Image img, Sprite spr)
@@ -37,7 +37,7 @@ public class UIHelpSubChapter : MonoBehaviour
 			// Before layout the image width can be 0, so 539 is used as the width instead.
 			scale = 539f / spr.rect.width;
 		}
-		LayoutElement layoutElement = this.GetComponentInAncestorsByName<LayoutElement>("img_Image");
+		LayoutElement layoutElement = this.GetComponentInDescendantsByName<LayoutElement>("img_Image");
 		layoutElement.minHeight = spr.rect.height * scale;
 		layoutElement.preferredHeight = spr.rect.height * scale;
 		img.sprite = spr;

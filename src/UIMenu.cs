@@ -43,21 +43,21 @@ public class UIMenu : MonoBehaviour
 		Instance = this;
 		// Both the open and closed buttons toggle, so opened must track the animator's actual
 		// state.
-		this.GetComponentInAncestorsByName<Button>("btn_MenuClosed").onClick.AddListener(OpenClose);
-		this.GetComponentInAncestorsByName<Button>("btn_MenuOpened").onClick.AddListener(OpenClose);
-		this.GetComponentInAncestorsByName<Button>("btn_Shop").onClick.AddListener(delegate
+		this.GetComponentInDescendantsByName<Button>("btn_MenuClosed").onClick.AddListener(OpenClose);
+		this.GetComponentInDescendantsByName<Button>("btn_MenuOpened").onClick.AddListener(OpenClose);
+		this.GetComponentInDescendantsByName<Button>("btn_Shop").onClick.AddListener(delegate
 		{
 			Click(Menus.Shop);
 		});
-		this.GetComponentInAncestorsByName<Button>("btn_Help").onClick.AddListener(delegate
+		this.GetComponentInDescendantsByName<Button>("btn_Help").onClick.AddListener(delegate
 		{
 			Click(Menus.Help);
 		});
-		this.GetComponentInAncestorsByName<Button>("btn_Settings").onClick.AddListener(delegate
+		this.GetComponentInDescendantsByName<Button>("btn_Settings").onClick.AddListener(delegate
 		{
 			Click(Menus.Settings);
 		});
-		trigger = this.GetComponentInAncestorsByName<Animator>("panel_Main");
+		trigger = this.GetComponentInDescendantsByName<Animator>("panel_Main");
 		FightController.Instance.OnStartBegan += OnFightStarted;
 		FightController.Instance.OnAbort += OnFightAborted;
 		UIOverlayRepeat.OnChangingVisibility += ResetOverlayChangingVisibility;

@@ -24,14 +24,14 @@ public class UIPopupResources : UIPopup
         if (!hasBeenSetup)
         {
             // Runs once, so the Ok listener is never added twice.
-            Transform panelParent = ComponentExtension.GetComponentInAncestorsByName<Transform>(this, "panel_Items");
+            Transform panelParent = ComponentExtension.GetComponentInDescendantsByName<Transform>(this, "panel_Items");
             for (int i = 0; i < panelParent.childCount; i++)
             {
                 Transform child = panelParent.GetChild(i);
                 rewardTexts.Add(GameResources.GetCurrency(child.name.Replace("panel_RewardItem", string.Empty)),
                                 child.GetComponentInChildren<Text>(true));
             }
-            ComponentExtension.GetComponentInAncestorsByName<Button>(this, "btn_Ok").onClick.AddListener(Close);
+            ComponentExtension.GetComponentInDescendantsByName<Button>(this, "btn_Ok").onClick.AddListener(Close);
             hasBeenSetup = true;
         }
     }

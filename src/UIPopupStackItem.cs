@@ -19,25 +19,25 @@ public class UIPopupStackItem : UIPopup
 
     protected override void InitializeCustom()
     {
-        bonusItem = ComponentExtension.GetComponentInAncestorsByName<UIBonusItem>(this, "panel_BonusItem");
+        bonusItem = ComponentExtension.GetComponentInDescendantsByName<UIBonusItem>(this, "panel_BonusItem");
         if (bonusItem == null)
         {
             throw new System.NullReferenceException("bonusItem");
         }
 
-        currency = ComponentExtension.GetComponentInAncestorsByName<Image>(this, "img_Currency");
+        currency = ComponentExtension.GetComponentInDescendantsByName<Image>(this, "img_Currency");
         if (currency == null)
         {
             throw new System.NullReferenceException("currency");
         }
 
-        Button btnUpgradeStack = ComponentExtension.GetComponentInAncestorsByName<Button>(this, "btn_UpgradeStack");
+        Button btnUpgradeStack = ComponentExtension.GetComponentInDescendantsByName<Button>(this, "btn_UpgradeStack");
         if (btnUpgradeStack == null)
         {
             throw new System.NullReferenceException("btn_UpgradeStack");
         }
 
-        Button btnTrash = ComponentExtension.GetComponentInAncestorsByName<Button>(this, "btn_Trash");
+        Button btnTrash = ComponentExtension.GetComponentInDescendantsByName<Button>(this, "btn_Trash");
         if (btnTrash == null)
         {
             throw new System.NullReferenceException("btn_Trash");
@@ -48,7 +48,7 @@ public class UIPopupStackItem : UIPopup
         // item's modifier count have their texts hidden.
         for (int i = 0; i < 3; i++)
         {
-            modifiers.Add(i, ComponentExtension.GetComponentInAncestorsByName<RectTransform>(this, "panel_Effect_" + i));
+            modifiers.Add(i, ComponentExtension.GetComponentInDescendantsByName<RectTransform>(this, "panel_Effect_" + i));
         }
         btnUpgradeStack.onClick.AddListener(OnUpgradeStack);
         btnTrash.onClick.AddListener(OnTrash);
@@ -63,16 +63,16 @@ public class UIPopupStackItem : UIPopup
         {
             if (data.AvailableModifiers.Length > pair.Key)
             {
-                ComponentExtension.GetComponentInAncestorsByName<Text>(pair.Value, "txt_ModifierValue").gameObject.SetActive(true);
-                ComponentExtension.GetComponentInAncestorsByName<Language>(pair.Value, "txt_ModifierDescription").gameObject.SetActive(true);
+                ComponentExtension.GetComponentInDescendantsByName<Text>(pair.Value, "txt_ModifierValue").gameObject.SetActive(true);
+                ComponentExtension.GetComponentInDescendantsByName<Language>(pair.Value, "txt_ModifierDescription").gameObject.SetActive(true);
 
-                ComponentExtension.GetComponentInAncestorsByName<Text>(pair.Value, "txt_ModifierValue").text = "+" + data.AvailableModifiers[pair.Key].GetBonus(data.Level);
-                ComponentExtension.GetComponentInAncestorsByName<Language>(pair.Value, "txt_ModifierDescription").SetIdentifier("modifier_" + data.AvailableModifiers[pair.Key].Name);
+                ComponentExtension.GetComponentInDescendantsByName<Text>(pair.Value, "txt_ModifierValue").text = "+" + data.AvailableModifiers[pair.Key].GetBonus(data.Level);
+                ComponentExtension.GetComponentInDescendantsByName<Language>(pair.Value, "txt_ModifierDescription").SetIdentifier("modifier_" + data.AvailableModifiers[pair.Key].Name);
             }
             else
             {
-                ComponentExtension.GetComponentInAncestorsByName<Text>(pair.Value, "txt_ModifierValue").gameObject.SetActive(false);
-                ComponentExtension.GetComponentInAncestorsByName<Language>(pair.Value, "txt_ModifierDescription").gameObject.SetActive(false);
+                ComponentExtension.GetComponentInDescendantsByName<Text>(pair.Value, "txt_ModifierValue").gameObject.SetActive(false);
+                ComponentExtension.GetComponentInDescendantsByName<Language>(pair.Value, "txt_ModifierDescription").gameObject.SetActive(false);
             }
         }
 

@@ -533,10 +533,10 @@ public class UIScreenClicker : UIScreenList
                 break;
         }
 
-        ParticleEffect listSparcle = this.GetComponentInAncestorsByName<ParticleEffect>("panel_ListSparcle");
+        ParticleEffect listSparcle = this.GetComponentInDescendantsByName<ParticleEffect>("panel_ListSparcle");
         listSparcle.SetEmitEnabled(anyAffordable);
 
-        Image star = this.GetComponentInAncestorsByName<Image>("img_Star");
+        Image star = this.GetComponentInDescendantsByName<Image>("img_Star");
         star.gameObject.SetActive(anyAffordable);
     }
 

@@ -80,7 +80,7 @@ public class UIScreenHelp : UIScreen
 
     protected override void InitializeCustom()
     {
-        Button button = this.GetComponentInAncestorsByName<Button>("btn_Close");
+        Button button = this.GetComponentInDescendantsByName<Button>("btn_Close");
         // Clearing the listeners first stops repeated initialization from stacking duplicate close
         // handlers.
         button.onClick.RemoveAllListeners();

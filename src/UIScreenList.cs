@@ -122,8 +122,8 @@ public abstract class UIScreenList : UIScreen
 		// the change does not accumulate.
 		if (!listPanelResized)
 		{
-			this.Scroll.GetComponentInAncestorsByName<RectTransform>("panel_List").sizeDelta += new Vector2(0, 130);
-			RectTransform listTransform = this.Scroll.GetComponentInAncestorsByName<RectTransform>("panel_List");
+			this.Scroll.GetComponentInDescendantsByName<RectTransform>("panel_List").sizeDelta += new Vector2(0, 130);
+			RectTransform listTransform = this.Scroll.GetComponentInDescendantsByName<RectTransform>("panel_List");
 			listTransform.localPosition += new Vector3(0, -65, 0);
 			listPanelResized = true;
 		}

@@ -42,7 +42,7 @@ public class UIScreenPause : UIScreen
 	protected override void InitializeCustom()
 	{
         // The resume button closes the screen, which resumes the game through Close.
-        this.GetComponentInAncestorsByName<Button>("btn_Resume").onClick.AddListener(Close);
+        this.GetComponentInDescendantsByName<Button>("btn_Resume").onClick.AddListener(Close);
     }
 
 

@@ -32,7 +32,7 @@ public class UITrapBar : MonoBehaviour
             btn.onClick.RemoveAllListeners();
             btn.onClick.AddListener(() => PressTrap(number));
 
-            Image icon = btn.GetComponentInAncestorsByName<Image>("img_TrapIcon");
+            Image icon = btn.GetComponentInDescendantsByName<Image>("img_TrapIcon");
             icon.sprite = UIListItemTrap.GetIcon(i);
             icon.color = (DataTraps.Instance.Traps[i].Stored > 0 ? Color.white : disabled);
             // Buttons and counters are refreshed whenever any trap's data changes.
@@ -44,7 +44,7 @@ public class UITrapBar : MonoBehaviour
             // Keyed by the last character of the button's name: with four buttons, names ending 1
             // to 4 give keys 75, 50, 25 and 0.
             int key = (int)(100f * (Mathf.Abs(int.Parse(string.Empty + btn.name[btn.name.Length - 1]) - trapButtons.Count) / (float)trapButtons.Count));
-            counters.Add(key, btn.GetComponentInAncestorsByName<Text>("txt_Count"));
+            counters.Add(key, btn.GetComponentInDescendantsByName<Text>("txt_Count"));
         }
 
         RefreshButtons(null);
@@ -62,7 +62,7 @@ public class UITrapBar : MonoBehaviour
             Button btn = trapButtons[i];
             btn.enabled = amount > 0;
 
-            Image icon = btn.GetComponentInAncestorsByName<Image>("img_TrapIcon");
+            Image icon = btn.GetComponentInDescendantsByName<Image>("img_TrapIcon");
             icon.color = (amount > 0 ? Color.white : disabled);
             // Looks counters up at 25, 50, 75 and 100, so this only matches the keys above with
             // four buttons and suitable name digits.

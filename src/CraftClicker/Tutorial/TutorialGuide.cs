@@ -296,7 +296,7 @@ namespace CraftClicker.Tutorial {
         /// </summary>
         private void SetImage(string pose) {
             if (image != pose) {
-                this.GetComponentInAncestorsByName<Image>("img_Guide").sprite = Resources.Load<Sprite>("Tutorial/tutorialGuide_" + pose);
+                this.GetComponentInDescendantsByName<Image>("img_Guide").sprite = Resources.Load<Sprite>("Tutorial/tutorialGuide_" + pose);
                 image = pose;
             }
         }
