@@ -140,7 +140,7 @@ namespace Alvario.Modules.FormulaEvaluator
                         string newInput = input.Substring(id.Length); //selecting next bracket
 
                         FunctionNode node = new FunctionNode(fun) { Parent = parent };
-                        Node root = this.Parse(node, newInput, parsed, compiled, constants, parameters);
+                        this.Parse(node, newInput, parsed, compiled, constants, parameters);
                         // Checks the argument count right after parsing, so a wrong arity fails
                         // here and not later.
                         node.ApplyParameters(); //update the function's parameters after parsing

@@ -167,7 +167,6 @@ namespace Alvario.Modules.PortalAds
 			Layout.EnableCloseTimer();
 			isSendingImageRequest = false;
 			Layout.SetLoadingIndicatorEnabled(false);
-			isSendingImageRequest = false;
 		}
 		
 		private PortalAdsFallbackResponse PickRandom()
