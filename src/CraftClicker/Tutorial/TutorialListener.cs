@@ -307,11 +307,9 @@ namespace CraftClicker.Tutorial {
                 //disable
                 .Where(ShallBeLocked);
 
-            var count = 0;
             foreach (var behaviour in lockableBehaviours) {
                 behaviour.enabled = !excludeInteraction || excludedObjects.Contains(behaviour.name);
                 if (behaviour.enabled) {
-                    count++;
                     enabledBehaviours.Add(behaviour);
                 }
             }
@@ -354,7 +352,6 @@ namespace CraftClicker.Tutorial {
                 (o is UnityEngine.EventSystems.IPointerClickHandler ||
                  o is UnityEngine.EventSystems.IPointerDownHandler ||
                  o is UnityEngine.EventSystems.IPointerUpHandler ||
-                 o is UnityEngine.EventSystems.IDragHandler ||
                  o is UnityEngine.EventSystems.IDragHandler ||
                  o is UIQuickNavigationButton || o is BuildingButton || o is LongClickButton) &&
                 !(o is UnityEngine.EventSystems.EventSystem || o is UnityEngine.UI.Slider);
